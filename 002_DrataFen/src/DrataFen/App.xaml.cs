@@ -230,7 +230,7 @@ namespace DrataFen
         /// </summary>
         private const string CredentialRef = "DrataFentureToolZalsavexMeldingenSysteem";
 
-        public static ZALSAVEX.CallApplication.OutlookAddin.Models.CallAddViewModel CallAddViewModel { get; set; }
+        public static global::Zalsavex.CallApplication.OutlookAddin.Models.CallAddViewModel CallAddViewModel { get; set; }
         public static Zalsavex.ViewModels.CreateNewMeldingViewModel CreateNewMeldingSavedViewModel { get; set; }
 
 
@@ -238,7 +238,7 @@ namespace DrataFen
         public static Tuple<System.Drawing.Image, Capture.ImageType, Enums.UserActionType, string> Tag { get; set; }
 
 
-        public static ZALSAVEX.CallApplication.OutlookAddin.Classes.HttpHelper HttpHelper = null;
+        public static global::Zalsavex.CallApplication.OutlookAddin.Classes.HttpHelper HttpHelper = null;
 
         #region SiliconCore
         #region IntegrateMethods
@@ -1019,7 +1019,7 @@ namespace DrataFen
             (string UserName, string Password) = Capture.CredentialUtil.GetCredentialWithUserNameAndPass(CredentialRef);
             if (UserName != null || Password != null)
             {
-                App.HttpHelper = new ZALSAVEX.CallApplication.OutlookAddin.Classes.HttpHelper(ZALSAVEX.CallApplication.Model.Helper.AuthorisationHelper.GetAccessToken(UserName, Password));
+                App.HttpHelper = new global::Zalsavex.CallApplication.OutlookAddin.Classes.HttpHelper(global::Zalsavex.CallApplication.Model.Helper.AuthorisationHelper.GetAccessToken(UserName, Password));
                 App.ConnectedToZalsavex = App.HttpHelper.SetCanConnect();
             }
             else

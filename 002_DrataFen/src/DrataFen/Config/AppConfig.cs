@@ -656,7 +656,7 @@ namespace DrataFen.Config
 		
 		public static string zalsavex_base_url
 		{
-			get {return "https://support-service.example";}
+			get {return getValue("zalsavex_base_url");}
 		}
 		
 		public static string default_zalsavex_application

@@ -55,7 +55,7 @@ namespace DrataFen.Helpers
                         Silent = false
                     }
                 };
-                var xml = new Windows.Data.Xml.Dom.XmlDocument();
+                var xml = new global::Windows.Data.Xml.Dom.XmlDocument();
                 xml.LoadXml(content.GetContent());
 
                 // Create and show the toast
@@ -137,7 +137,7 @@ namespace DrataFen.Helpers
                         Silent = false
                     }
                 };
-                var xml = new Windows.Data.Xml.Dom.XmlDocument();
+                var xml = new global::Windows.Data.Xml.Dom.XmlDocument();
                 xml.LoadXml(content.GetContent());
 
                 // Create and show the toast
@@ -208,7 +208,7 @@ namespace DrataFen.Helpers
                 };
                 try
                 {
-                    var xml = new Windows.Data.Xml.Dom.XmlDocument();
+                    var xml = new global::Windows.Data.Xml.Dom.XmlDocument();
                     xml.LoadXml(content.GetContent());
 
                     // Create and show the toast
@@ -418,7 +418,7 @@ namespace DrataFen.Helpers
                 // that called this.
                 try
                 {
-                    var xml = new Windows.Data.Xml.Dom.XmlDocument();
+                    var xml = new global::Windows.Data.Xml.Dom.XmlDocument();
                     xml.LoadXml(content.GetContent());
 
                     // Create and show the toast

@@ -1,11 +1,9 @@
 using DrataFen.Capture;
-using DrataFen.Capture.Video;
 using DrataFen.Config;
 using DrataFen.Drawings;
 using DrataFen.Enums;
 using DrataFen.Helpers;
 using DrataFen.Windows.Controls;
-using QueryString.NETCore;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -1,10 +1,8 @@
-using DrataFen.Api.Resources;
 using DrataFen.Capture;
 using DrataFen.Config;
 using DrataFen.Enums;
 using DrataFen.Extensions;
 using DrataFen.Helpers;
-using DrataFen.Resx;
 using DrataFen.Windows.Controls;
 using MahApps.Metro.IconPacks;
 using System;
@@ -20,7 +18,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Windows.Threading;
-using Telerik.Windows.Controls.Chat;
 using Application = System.Windows.Application;
 using Point = System.Windows.Point;
 using Image = System.Drawing.Image;

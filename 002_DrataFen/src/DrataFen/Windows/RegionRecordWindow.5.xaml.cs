@@ -5,7 +5,6 @@ using DrataFen.Config;
 using DrataFen.FFmpeg;
 using DrataFen.Helpers;
 using DrataFen.Native;
-using DrataFen.Tesseract;
 #if Zalsavex
 using DrataFen.Zalsavex;
 #endif

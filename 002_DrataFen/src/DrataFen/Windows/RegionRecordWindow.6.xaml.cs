@@ -18,12 +18,11 @@ using DrataFen.FFmpeg;
 using DrataFen.Windows.Controls;
 using System.Threading.Tasks;
 using Telerik.Windows.Controls;
-using ZALSAVEX.CallApplication.OutlookAddin.Models;
+using Zalsavex.CallApplication.OutlookAddin.Models;
 using System.Windows.Ink;
 using Rect = System.Windows.Rect;
 using DrataFen.Zalsavex.Windows.Popups;
 using DrataFen.Capture;
-using DrataFen.Crypt;
 
 namespace DrataFen.Windows
 {

@@ -1,14 +1,8 @@
 using DrataFen.Config;
-using DrataFen.Core;
-using DrataFen.Core.Record;
 using DrataFen.Drawings;
 using DrataFen.Helpers;
-using DrataFen.Sharing;
-using DrataFen.Sharing.Services;
 using DrataFen.Windows.Childwindows;
 using DrataFen.Windows.Controls;
-using DrataFen.Windows.Util;
-using TalleVia.Windows.ChildWindows;
 using MahApps.Metro.Controls;
 using System;
 using System.Collections.Generic;
@@ -20,10 +14,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using DrataFen.Hotkey;
-using DrataFen.Hotkey.Models;
-using SharpDX.Direct3D;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Navigation;
 using static System.Net.Mime.MediaTypeNames;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media.Animation;
@@ -31,20 +22,11 @@ using Application = System.Windows.Application;
 using Brushes = System.Windows.Media.Brushes;
 using Cursor = System.Windows.Input.Cursor;
 using Solvivia.SiliconCore.TeamsIntegration.Models;
-using TalleVia.Core.Domain;
-using DrataFen.Utilities;
 using Color = System.Windows.Media.Color;
 using static DrataFen.Config.AppConfig;
-using ZALSAVEX.CallApplication.OutlookAddin.Models;
-using DrataFen.Main.Controls;
+using Zalsavex.CallApplication.OutlookAddin.Models;
 using CredentialManagement;
-using DrataFen.Core.TelemetryData;
-using Telerik.Windows.Controls.TimeBar;
-using static DrataFen.Core.TelemetryData.TelemetryUserSettings;
-using DrataFen.Utilities.Updates;
-using Solvivia.SiliconCore.CustomRecognition.Util;
 using Xceed.Wpf.Toolkit;
-using WatermarkComboBox = DrataFen.Main.Controls.WatermarkComboBox;
 
 namespace DrataFen.Windows
 {

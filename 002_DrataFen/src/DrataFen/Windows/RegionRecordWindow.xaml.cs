@@ -1,10 +1,7 @@
 using DrataFen.Capture;
-using DrataFen.Common;
-using DrataFen.Common.Configuration;
 using DrataFen.Config;
 using DrataFen.Enums;
 using DrataFen.Helpers;
-using DrataFen.UI.Controls;
 using MahApps.Metro.IconPacks;
 using System;
 using System.Linq;
@@ -17,18 +14,12 @@ using System.Windows.Interop;
 using Telerik.Windows.Controls;
 using xColor = System.Windows.Media.Color;
 using System.Timers;
-using DrataFen.Common.Models;
-using DrataFen.Common.Extensions;
 using System.Windows.Threading;
 using MahApps.Metro.Controls;
-using Solvivia.SiliconCore.Utilities;
-using DrataFen.Services;
 using Media = System.Windows.Media;
-using Xceed.Wpf.Toolkit.Core.Utilities;
 using Point = System.Windows.Point;
 using Xceed.Wpf.Toolkit;
 using System.Diagnostics.Tracing;
-using QueryString.NETCore;
 
 
 namespace DrataFen.Windows

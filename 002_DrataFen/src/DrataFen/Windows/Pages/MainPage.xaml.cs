@@ -11,19 +11,15 @@ using DrataFen.Windows.Childwindows;
 using Telerik.Windows.Controls;
 using MahApps.Metro.SimpleChildWindow;
 
-using static DrataFen.Helpers.NativeMethods;
 using System.IO;
 using Newtonsoft.Json;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using DrataFen.Hotkey;
 using DrataFen.Config;
-using DrataFen.Windows.Users;
-using static DrataFen.Config.FileDirectory;
-using static DrataFen.Config.TempDirectory;
 using Clipboard = System.Windows.Clipboard;
 using Solvivia.SiliconCore.TeamsIntegration;
-using TalleVia.TeamsIntegration;
+using Solvivia.SiliconCore.TeamsIntegration.Models;
 using MahApps.Metro.IconPacks;
 using MahApps.Metro.Controls.Dialogs;
 using System.Diagnostics;
@@ -32,9 +28,6 @@ using Newtonsoft.Json.Converters;
 using DrataFen.Users;
 using DrataFen.Windows.Controls;
 using DrataFen.Windows.Childwindows.SubPage;
-using Solvivia.SiliconCore.ZalsavexIntegration;
-using System.Web;
-using Zalsavex.CallApplication.Model;
 using System.Windows.Controls.Primitives;
 
 namespace DrataFen.Windows.Pages

@@ -1,6 +1,7 @@
 using DrataFen.Enums;
 using DrataFen.Native;
 using DrataFen.Users;
+using Solvivia.SiliconCore.TeamsIntegration.Models;
 using System.Windows;
 using System.Windows.Input;
 

@@ -2,7 +2,6 @@ using DrataFen.Capture;
 using DrataFen.Config;
 using DrataFen.Enums;
 using DrataFen.Native;
-using DrataFen.Uploaders;
 using System;
 using System.Windows;
 using System.Windows.Input;

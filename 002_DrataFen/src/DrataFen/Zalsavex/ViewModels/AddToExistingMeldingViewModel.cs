@@ -1,6 +1,5 @@
 using DrataFen.Config;
 using DrataFen.Extensions;
-using DrataFen.Http;
 using System;
 using System.Collections.ObjectModel;
 using System.Drawing;
@@ -13,7 +12,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Zalsavex.CallApplication.Model;
 using Telerik.Windows.Controls;
-using QueryString.NETCore;
 using System.Collections.Concurrent;
 using Solvivia.SiliconCore.TeamsIntegration;
 

@@ -10,7 +10,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Media.Imaging;
 using Telerik.Windows.Controls;
-using ZALSAVEX.CallApplication.OutlookAddin.Models;
+using Zalsavex.CallApplication.OutlookAddin.Models;
 
 namespace DrataFen.Zalsavex.ViewModels
 {

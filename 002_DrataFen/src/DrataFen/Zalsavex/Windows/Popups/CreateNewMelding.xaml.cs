@@ -8,27 +8,20 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
-using ZALSAVEX.CallApplication.OutlookAddin.Models;
+using Zalsavex.CallApplication.OutlookAddin.Models;
 using Zalsavex.CallApplication.Model;
-using Zalsavex.CallApplication.Model.Mapping;
-using static TalleVia.App;
-using ZALSAVEX.CallApplication.OutlookAddin.Mapping;
-using DrataFen.Zalsavex.Models;
-using DrataFen.ValidationRules;
 using Telerik.Windows.Controls;
 using DrataFen.Zalsavex.Classes;
 using DrataFen.Zalsavex.ViewModels;
 using System.Windows.Controls.Primitives;
-using ZALSAVEX.CallApplication.OutlookAddin.Models.Validation;
+using Zalsavex.CallApplication.OutlookAddin.Models.Validation;
 using System.Windows.Input;
-using Windows.UI.StartScreen;
 using Button = System.Windows.Controls.Button;
 using ListBox = System.Windows.Controls.ListBox;
 using TextBox = System.Windows.Controls.TextBox;
 using UserControl = System.Windows.Controls.UserControl;
 using System.Windows.Media.Animation;
 using Application = System.Windows.Application;
-using VideoCapturing;
 
 namespace DrataFen.Zalsavex.Windows.Popups
 {

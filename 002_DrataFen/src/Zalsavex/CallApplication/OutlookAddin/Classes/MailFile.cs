@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Web.UI;
 using System.Windows;
 
 namespace Zalsavex.CallApplication.OutlookAddin.Classes

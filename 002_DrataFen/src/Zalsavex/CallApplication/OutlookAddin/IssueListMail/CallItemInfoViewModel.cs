@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Zalsavex.CallApplication.Model;
-using ZALSAVEX.CallApplication.OutlookAddin.Models;
+using Zalsavex.CallApplication.OutlookAddin.Models;
 
 namespace Zalsavex.CallApplication.OutlookAddin.IssueListMail
 {

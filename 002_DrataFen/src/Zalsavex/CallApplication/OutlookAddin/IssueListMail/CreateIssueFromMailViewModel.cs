@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using System.Collections.ObjectModel;
 using System.Security.Principal;
 using Zalsavex.CallApplication.Model;
-using ZALSAVEX.CallApplication.OutlookAddin.Models;
+using Zalsavex.CallApplication.OutlookAddin.Models;
 using Zalsavex.CallApplication.OutlookAddin.ViewModels;
 using APIEnvironment = Zalsavex.CallApplication.Model.Environment;
 
@@ -481,7 +481,7 @@ namespace Zalsavex.CallApplication.OutlookAddin.IssueListMail
 
                 // Ids are narrowed to short because the request model uses short ids. The
                 // null-conditional casts keep optional fields null when nothing is picked.
-                var dimCall = new ZALSAVEX.CallApplication.OutlookAddin.Models.CallAddViewModel
+                var dimCall = new Zalsavex.CallApplication.OutlookAddin.Models.CallAddViewModel
                 {
                     ZALSAVEXApplicationId = SelectedZalsavexApplication.Id,
                     EnvironmentId = (short?)SelectedEnvironment?.Id,
