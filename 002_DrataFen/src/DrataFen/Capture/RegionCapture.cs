@@ -1,0 +1,9 @@
+namespace DrataFen.Capture
+{
+    /// <summary>
+    /// Lets the user drag a region over a frozen screenshot.
+    /// </summary>
+    public class RegionCapture
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace DrataFen.FFmpeg
+{
+    /// <summary>
+    /// Where ffmpeg is and how it encodes.
+    /// </summary>
+    public class FFmpegOptions
+    {
+    }
+}

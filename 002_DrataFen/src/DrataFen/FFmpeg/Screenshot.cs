@@ -1,0 +1,9 @@
+namespace DrataFen.FFmpeg
+{
+    /// <summary>
+    /// Screen grab settings of a recording.
+    /// </summary>
+    public class Screenshot
+    {
+    }
+}

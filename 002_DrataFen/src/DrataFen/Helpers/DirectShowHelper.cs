@@ -1,0 +1,9 @@
+namespace DrataFen.Helpers
+{
+    /// <summary>
+    /// DirectShow audio devices as ffmpeg sees them.
+    /// </summary>
+    public static class DirectShowHelper
+    {
+    }
+}

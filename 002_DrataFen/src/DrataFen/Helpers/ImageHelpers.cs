@@ -1,0 +1,9 @@
+namespace DrataFen.Helpers
+{
+    /// <summary>
+    /// Bitmap creation and image effects.
+    /// </summary>
+    public static class ImageHelpers
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace DrataFen
+{
+    /// <summary>
+    /// Performs the actions of clicked toasts.
+    /// </summary>
+    public class MyNotificationActivator : NotificationActivator
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace DrataFen.Updater
+{
+    /// <summary>
+    /// Checks for and installs new versions.
+    /// </summary>
+    public static class PackageUpdater
+    {
+    }
+}

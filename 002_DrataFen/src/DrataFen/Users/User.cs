@@ -1,0 +1,9 @@
+namespace DrataFen.Users
+{
+    /// <summary>
+    /// The signed-in user.
+    /// </summary>
+    public class User
+    {
+    }
+}

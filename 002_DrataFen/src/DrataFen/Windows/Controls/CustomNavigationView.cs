@@ -1,0 +1,9 @@
+namespace DrataFen.Windows.Controls
+{
+    /// <summary>
+    /// The main page navigation.
+    /// </summary>
+    public class CustomNavigationView : Telerik.Windows.Controls.RadNavigationView
+    {
+    }
+}
