@@ -1,3 +1,5 @@
+using System;
+
 namespace DrataFen
 {
     /// <summary>
@@ -5,5 +7,9 @@ namespace DrataFen
     /// </summary>
     public class MyNotificationActivator : NotificationActivator
     {
+        public override void OnActivated(string arguments, NotificationUserInput userInput, string appUserModelId)
+        {
+            throw new NotImplementedException();
+        }
     }
 }
