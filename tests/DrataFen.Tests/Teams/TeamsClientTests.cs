@@ -1,0 +1,173 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading.Tasks;
+using Microsoft.Graph.Auth;
+using Microsoft.Win32;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Solvivia.SiliconCore.TeamsIntegration;
+using Solvivia.SiliconCore.TeamsIntegration.Models;
+using Stubs;
+using Xunit;
+
+namespace DrataFen.Tests.Teams
+{
+    /// <summary>
+    /// The Teams library against the loopback Graph stand-in, joined as App.SetupTeamsIntegration does.
+    /// </summary>
+    public class TeamsClientTests : IDisposable
+    {
+        private const string ClientId = "6731de76-14a6-49ae-97bc-6eba6914391e";
+        private const string TenantId = "2f4a9838-26b7-47ee-be60-ccc1fdec5953";
+        private const string UserId = "9188040d-6c67-4c5b-b112-36a304b66dad";
+        private const string RegistryKey = "HKEY_CURRENT_USER\\Software\\DrataFen.Tests\\Teams";
+        private const string Token = "tenant-access-token";
+
+        private readonly GraphServer server = new GraphServer(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Teams", "tenant.json"));
+        private readonly string tempFile = Path.GetTempFileName();
+
+        public TeamsClientTests()
+        {
+            server.Start(0);
+        }
+
+        public void Dispose()
+        {
+            server.Stop();
+            File.Delete(tempFile);
+            Registry.CurrentUser.DeleteSubKeyTree("Software\\DrataFen.Tests", false);
+        }
+
+        [Fact]
+        public async Task GetUserWithChildrenReturnsOrganizationTeamsChannelsAndFilesFolders()
+        {
+            var user = await (await Join(Token)).GetUser(true);
+
+            Assert.Equal(("Ann de Vries", "ann@contoso.example", "Member"), (user.DisplayName, user.Email, user.Type));
+            var organization = Assert.Single(user.Organizations);
+            Assert.Equal("Contoso", organization.DisplayName);
+            Assert.Equal(new[] { "Support Desk", "Releases" }, organization.Teams.Select(t => t.DisplayName));
+            Assert.Equal(Microsoft.Graph.TeamVisibilityType.Private, organization.Teams[0].Visibility);
+            Assert.Equal(new[] { "General", "Screenshots" }, organization.Teams[0].Channels.Select(c => c.DisplayName));
+            Assert.Equal(Microsoft.Graph.ChannelMembershipType.Private, organization.Teams[0].Channels[1].MembershipType);
+            Assert.All(organization.Teams.SelectMany(t => t.Channels), c =>
+            {
+                Assert.Equal(c.DisplayName, c.FilesFolder.Name);
+                Assert.NotNull(c.FilesFolder.ParentReference.DriveId);
+                Assert.Contains(c, c.ParentTeam.Channels);
+            });
+        }
+
+        [Fact]
+        public async Task AddFileNamesByTypeIntoTheFolderCreateFolderMakesAndFindsAgain()
+        {
+            var client = await Join(Token);
+            var channel = (await client.GetUser(true)).Organizations[0].Teams[0].Channels[0];
+
+            var png = await client.AddFile(channel, new MemoryStream(new byte[] { 1, 2, 3 }), TeamFileType.Image, "shot", "Captures");
+            var txt = await client.AddFile(channel, new MemoryStream(Encoding.UTF8.GetBytes("note")), TeamFileType.PlainText, "note", "Captures");
+
+            Assert.Equal(("shot.png", 3L, "note.txt", 4L), (png.Name, png.AdditionalData["size"], txt.Name, txt.AdditionalData["size"]));
+            var folder = await client.CreateFolder(channel, "Captures");
+            var drive = client.GraphServiceClient.Drives[folder.ParentReference.DriveId];
+            Assert.Equal(new[] { "shot.png", "note.txt" }, (await drive.Items[folder.Id].Children.Request().GetAsync()).Select(i => i.Name));
+            Assert.Equal("Captures", Assert.Single(await drive.Items[channel.FilesFolder.Id].Children.Request().GetAsync()).Name);
+        }
+
+        [Fact]
+        public async Task AddLargeFileUploadsAFileOfSeveralSlices()
+        {
+            var client = await Join(Token);
+            var channel = (await client.GetUser(true)).Organizations[0].Teams[1].Channels[0];
+            var bytes = new byte[3 * 320 * 1024 - 1000];
+            new Random(7).NextBytes(bytes);
+            File.WriteAllBytes(tempFile, bytes);
+
+            var item = await client.AddLargeFile(channel, tempFile, "recording.mp4", "Recordings");
+
+            Assert.Equal(("recording.mp4", (long)bytes.Length), (item.Name, item.AdditionalData["size"]));
+            Assert.Equal(BitConverter.ToString(SHA1.Create().ComputeHash(bytes)).Replace("-", ""), (string)((JObject)item.AdditionalData["file"])["hashes"]["sha1Hash"]);
+        }
+
+        [Fact]
+        public async Task PostChatMessageWithImageAttachmentPostsTheCardAndReturnsTheMessageWebUrl()
+        {
+            var client = await Join(Token);
+            var team = (await client.GetUser(true)).Organizations[0].Teams[0];
+            var channel = team.Channels[1];
+            byte[] image = { 137, 80, 78, 71 };
+            var file = await client.AddFile(channel, new MemoryStream(image), TeamFileType.Image, "crash");
+
+            string webUrl = await client.PostChatMessageWithImageAttachment(team, channel, "Crash on save", file, image, 1, 1, "Open image");
+
+            Assert.StartsWith($"https://teams.microsoft.com/l/message/{Uri.EscapeDataString(channel.Id)}/", webUrl);
+            Assert.EndsWith($"?groupId={team.Id}", webUrl);
+        }
+
+        [Fact]
+        public async Task AFailingServiceSurfacesAsNoInternetException()
+        {
+            var client = await Join("token-the-service-refuses", fileCache: true);
+
+            await Assert.ThrowsAsync<NoInternetException>(() => client.GetUser(true));
+        }
+
+        [Fact]
+        public void TheConstructorRefusesAnUnauthenticatedClientApplication()
+        {
+            var application = new ClientApplication(ClientId, tempFile) { GraphServiceClient = new Microsoft.Graph.GraphServiceClient(null) };
+
+            Assert.Equal("NotAuthenticatedException", Assert.ThrowsAny<Exception>(() => new TeamsClient(application)).GetType().Name);
+        }
+
+        /// <summary>
+        /// Seeds the token cache (registry, or file) with a signed-in account and an unexpired access token,
+        /// signs in silently and builds the Graph client on the stand-in.
+        /// </summary>
+        private async Task<TeamsClient> Join(string accessToken, bool fileCache = false)
+        {
+            byte[] cache = ProtectedData.Protect(Encoding.UTF8.GetBytes(MsalCache(accessToken)), null, DataProtectionScope.CurrentUser);
+            ClientApplication application;
+            if (fileCache)
+            {
+                File.WriteAllBytes(tempFile, cache);
+                application = new ClientApplication(ClientId, tempFile);
+            }
+            else
+            {
+                Registry.SetValue(RegistryKey, "teams", cache, RegistryValueKind.Binary);
+                application = new ClientApplication(ClientId, RegistryKey, "teams", null);
+            }
+
+            application.TryGetSilentToken();
+            // TryGetSilentToken is async void: wait until it has marked the application authenticated.
+            for (int i = 0; i < 400 && !application.Authenticated; i++)
+            {
+                await Task.Delay(25);
+            }
+            Assert.True(application.Authenticated);
+
+            var authProvider = new InteractiveAuthenticationProvider(application.PublicClientApp, application.Scopes);
+            application.GraphServiceClient = new Microsoft.Graph.GraphServiceClient(authProvider) { BaseUrl = server.BaseUrl };
+            return new TeamsClient(application);
+        }
+
+        /// <summary>
+        /// An MSAL v3 token cache for one account of the stand-in's tenant.
+        /// </summary>
+        private static string MsalCache(string accessToken)
+        {
+            string homeAccountId = UserId + "." + TenantId, environment = "login.microsoftonline.com";
+            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            return JsonConvert.SerializeObject(new
+            {
+                Account = new { a = new { home_account_id = homeAccountId, environment, realm = TenantId, local_account_id = UserId, username = "ann@contoso.example", authority_type = "MSSTS" } },
+                AccessToken = new { t = new { home_account_id = homeAccountId, environment, client_id = ClientId, credential_type = "AccessToken", realm = TenantId, target = "user.read", secret = accessToken, cached_at = $"{now}", expires_on = $"{now + 3600}", extended_expires_on = $"{now + 3600}" } },
+                RefreshToken = new { r = new { home_account_id = homeAccountId, environment, client_id = ClientId, credential_type = "RefreshToken", secret = "refresh-token" } }
+            });
+        }
+    }
+}
