@@ -5,5 +5,14 @@ namespace DrataFen.Capture
     /// </summary>
     public class RegionCapture
     {
+        /// <summary>
+        /// Which edges a resize drag may move.
+        /// </summary>
+        public enum LimitDrag
+        {
+            None,
+            LeftRight,
+            TopBottom
+        }
     }
 }

@@ -1,4 +1,4 @@
-namespace DrataFen.Zalsavex.Classes
+namespace DrataFen.Zalsavex.ViewModels
 {
     /// <summary>
     /// A capture attached to a melding, with its file name.
