@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+
 namespace DrataFen.Helpers
 {
     /// <summary>
@@ -5,5 +8,17 @@ namespace DrataFen.Helpers
     /// </summary>
     public static class DirectShowHelper
     {
+        public static IEnumerable<string> GetAudioDevices()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// True when the system-audio device (virtual-audio-capturer) is present.
+        /// </summary>
+        public static bool CheckIfCanRecordAudio()
+        {
+            throw new NotImplementedException();
+        }
     }
 }

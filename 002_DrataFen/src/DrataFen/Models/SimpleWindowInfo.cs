@@ -5,5 +5,10 @@ namespace DrataFen.Models
     /// </summary>
     public class SimpleWindowInfo
     {
+        public WindowInfo WindowInfo { get; set; }
+        /// <summary>
+        /// Desktop coordinates in device pixels.
+        /// </summary>
+        public System.Drawing.Rectangle Rectangle { get; set; }
     }
 }

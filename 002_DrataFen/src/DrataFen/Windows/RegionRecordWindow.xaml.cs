@@ -380,7 +380,7 @@ namespace DrataFen.Windows
             Mouse.OverrideCursor = null;
             // Passes full so the preview covers the entire desktop, leaving the pen and dimension
             // displays unchanged.
-            UpdatePreview(updatePen: false, updateDims: false, full: true);
+            UpdatePreview(fullScreenInit: true);
             xDim.IsEnabled = false;
             yDim.IsEnabled = false;
             xDim.Opacity = 0.5;

@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Controls;
 
 namespace DrataFen.Windows.Popups
@@ -7,9 +8,17 @@ namespace DrataFen.Windows.Popups
     /// </summary>
     public partial class TeamsIntegrationPopup : UserControl
     {
-        public TeamsIntegrationPopup()
+        /// <summary>
+        /// The payload carries Channel, Org, Team, Message, IncludeAttachment and FileName.
+        /// </summary>
+        public event EventHandler<object> SendClicked;
+
+        public TeamsIntegrationPopup(string filename)
         {
             InitializeComponent();
+            FileName = filename;
         }
+
+        public string FileName { get; }
     }
 }
