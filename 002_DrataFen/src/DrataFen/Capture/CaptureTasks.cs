@@ -1,3 +1,10 @@
+using DrataFen.Config;
+using DrataFen.Enums;
+using DrataFen.Hotkey;
+using System;
+using System.Drawing;
+using System.Threading.Tasks;
+
 namespace DrataFen.Capture
 {
     /// <summary>
@@ -5,5 +12,82 @@ namespace DrataFen.Capture
     /// </summary>
     public static class CaptureTasks
     {
+        public static void resetLocalSavePath(bool force, string root)
+        {
+            throw new NotImplementedException();
+        }
+
+        public static void resetLocalRecordingSavePath(bool force, string root)
+        {
+            throw new NotImplementedException();
+        }
+
+        public static string getLocalRecordingSavePath()
+        {
+            return AppConfig.localRecordingsSavePath;
+        }
+
+        public static string getCaptureNameStamp()
+        {
+            throw new NotImplementedException();
+        }
+
+        public static string GetFilePath(ImageType type)
+        {
+            throw new NotImplementedException();
+        }
+
+        public static Task CaptureFullScreenAsync()
+        {
+            throw new NotImplementedException();
+        }
+
+        public static Task CaptureRegionAsync()
+        {
+            throw new NotImplementedException();
+        }
+
+        public static void CaptureScreen()
+        {
+            throw new NotImplementedException();
+        }
+
+        public static void CaptureCurrent()
+        {
+            throw new NotImplementedException();
+        }
+
+        public static void CaptureScrolling()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Opens the recording window in the mode of hotkey; first is a region chosen beforehand.
+        /// </summary>
+        public static void CaptureRecord(Rectangle? first = null, HotkeyType hotkey = HotkeyType.RegionRecording)
+        {
+            throw new NotImplementedException();
+        }
+
+        public static void SaveLocal(Image img, string path, ImageType type)
+        {
+            throw new NotImplementedException();
+        }
+
+        public static void PostActionPreClose(Image img, UserActionType action, ImageType type)
+        {
+            throw new NotImplementedException();
+        }
+
+        public static void SendEmail(Image img)
+        {
+            throw new NotImplementedException();
+        }
+
+        public static void ToClipboard(Image img)
+        {
+            System.Windows.Forms.Clipboard.SetImage(img);
+        }
     }
 }

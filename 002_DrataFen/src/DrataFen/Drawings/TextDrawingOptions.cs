@@ -1,3 +1,5 @@
+using System.Drawing;
+
 namespace DrataFen.Drawings
 {
     /// <summary>
@@ -5,5 +7,24 @@ namespace DrataFen.Drawings
     /// </summary>
     public class TextDrawingOptions
     {
+        public string Font { get; set; }
+
+        public FontStyle Style { get; set; }
+
+        public int Size { get; set; }
+
+        public Color Color { get; set; }
+
+        public StringAlignment AlignmentHorizontal { get; set; }
+
+        public StringAlignment AlignmentVertical { get; set; }
+
+        public bool ShowBorder { get; set; }
+
+        public bool ShowBackground { get; set; }
+
+        public Color BorderColor { get; set; }
+
+        public Color BackgroundColor { get; set; }
     }
 }

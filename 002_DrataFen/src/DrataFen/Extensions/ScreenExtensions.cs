@@ -26,6 +26,17 @@ namespace DrataFen.Extensions
             GetDpiForMonitor(monitor, dpiType, out dpiX, out dpiY);
         }
 
+        /// <summary>
+        /// Scale of the screen's monitor (effective DPI / 96), or scalingFactor when the DPI
+        /// cannot be read.
+        /// </summary>
+        public static double GetDpiForMonitor(this Screen screen, double scalingFactor)
+        {
+            var point = new System.Drawing.Point(screen.Bounds.Left + 1, screen.Bounds.Top + 1);
+            IntPtr monitor = MonitorFromPoint(point, MONITOR_DEFAULTTONEAREST);
+            return GetDpiForMonitor(monitor, DpiType.Effective, out uint dpiX, out _) == 0 ? dpiX / 96d : scalingFactor;
+        }
+
         private const uint MONITOR_DEFAULTTONEAREST = 2;
 
         [DllImport("User32.dll")]

@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 
 namespace DrataFen.Windows
@@ -7,9 +8,12 @@ namespace DrataFen.Windows
     /// </summary>
     public partial class EditorWindow : Window
     {
-        public EditorWindow()
+        /// <summary>
+        /// Works on a copy of image; the caller disposes it right after.
+        /// </summary>
+        public EditorWindow(System.Drawing.Image image)
         {
-            InitializeComponent();
+            throw new NotImplementedException();
         }
     }
 }

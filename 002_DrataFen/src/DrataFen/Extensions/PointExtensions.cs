@@ -1,0 +1,17 @@
+using System.Drawing;
+
+namespace DrataFen.Extensions
+{
+    public static class PointExtensions
+    {
+        public static Point Add(this Point point, Point offset)
+        {
+            return new Point(point.X + offset.X, point.Y + offset.Y);
+        }
+
+        public static Point Add(this Point point, int x, int y)
+        {
+            return new Point(point.X + x, point.Y + y);
+        }
+    }
+}
