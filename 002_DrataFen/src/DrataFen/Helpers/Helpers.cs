@@ -1,3 +1,9 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows;
+using System.Windows.Media;
+
 namespace DrataFen.Helpers
 {
     /// <summary>
@@ -5,5 +11,36 @@ namespace DrataFen.Helpers
     /// </summary>
     public static class Helpers
     {
+        public static bool CheckForInternetConnection()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Creates the folder that holds the given file path.
+        /// </summary>
+        public static void CreateDirectoryFromDirectoryPath(string path)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+        }
+
+        /// <summary>
+        /// Every visual descendant of parent that is a T, depth first.
+        /// </summary>
+        public static IEnumerable<T> FindVisualChilds<T>(DependencyObject parent) where T : DependencyObject
+        {
+            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
+            {
+                var child = VisualTreeHelper.GetChild(parent, i);
+                if (child is T found)
+                {
+                    yield return found;
+                }
+                foreach (var descendant in FindVisualChilds<T>(child))
+                {
+                    yield return descendant;
+                }
+            }
+        }
     }
 }

@@ -277,7 +277,7 @@ namespace DrataFen.Helpers
                     tempImagePath = Path.GetTempPath() + Guid.NewGuid().ToString() + "." + imageAcceptedType;
                     CaptureTasks.SaveLocal(capturedImage, tempImagePath, imageType);
                 }
-                else if (tag.Item2 == ImageType.Animated && AppConfig.output_type == MediaType.JPG && AppConfig.show_preview_on_save)
+                else if (tag.Item2 == ImageType.Animated && AppConfig.output_type == OutputType.MP4 && AppConfig.show_preview_on_save)
                 {
                     tempImagePath = App.Mp4GifLink;
                 }

@@ -1,3 +1,8 @@
+using DrataFen.Enums;
+using MahApps.Metro.Controls.Dialogs;
+using System;
+using System.Threading.Tasks;
+
 namespace DrataFen.Updater
 {
     /// <summary>
@@ -5,5 +10,14 @@ namespace DrataFen.Updater
     /// </summary>
     public static class PackageUpdater
     {
+        public static Task<(UpdateState, Version)> CheckForUpdateZalsavex()
+        {
+            throw new NotImplementedException();
+        }
+
+        public static Task ApplyUpdate(Version latest, ProgressDialogController controller)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

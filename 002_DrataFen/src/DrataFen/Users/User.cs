@@ -5,5 +5,14 @@ namespace DrataFen.Users
     /// </summary>
     public class User
     {
+        public User(string userName)
+        {
+            UserName = userName;
+        }
+
+        /// <summary>
+        /// "offline" when the tool is used without signing in.
+        /// </summary>
+        public string UserName { get; }
     }
 }

@@ -5,5 +5,20 @@ namespace DrataFen.Warnings
     /// </summary>
     public class WarningModel
     {
+        public WarningModel(WarningType type, string message, string actionText)
+        {
+            Type = type;
+            Message = message;
+            ActionText = actionText;
+        }
+
+        public WarningType Type { get; }
+
+        public string Message { get; }
+
+        /// <summary>
+        /// Caption of the button that performs the action.
+        /// </summary>
+        public string ActionText { get; }
     }
 }

@@ -1,4 +1,8 @@
+using DrataFen.Capture;
+using DrataFen.Enums;
 using MahApps.Metro.SimpleChildWindow;
+using System.Threading.Tasks;
+using System.Windows;
 
 namespace DrataFen.Windows.Childwindows
 {
@@ -10,6 +14,39 @@ namespace DrataFen.Windows.Childwindows
         public IssuesPopup()
         {
             InitializeComponent();
+            rowNoFfmpeg.Visibility = App.Issues.Contains(IssueTypes.NoFfmpeg) ? Visibility.Visible : Visibility.Collapsed;
+        }
+
+        /// <summary>
+        /// As at start-up, a failed install is swallowed and FFmpeg is checked again afterwards;
+        /// the button stays available while it is still missing.
+        /// </summary>
+        private async void btnInstallFfmpeg_Click(object sender, RoutedEventArgs e)
+        {
+            btnInstallFfmpeg.IsEnabled = false;
+            try
+            {
+                await Task.Run(() => FFMpegManager.InstallOrUpdate());
+            }
+            catch
+            {
+
+            }
+            if (FFMpegManager.FFMpegAvail)
+            {
+                FFMpegManager.ExecuteHighDpiPropertyFix();
+                App.Issues.RemoveAll(x => x == IssueTypes.NoFfmpeg);
+                rowNoFfmpeg.Visibility = Visibility.Collapsed;
+            }
+            else
+            {
+                btnInstallFfmpeg.IsEnabled = true;
+            }
+        }
+
+        private void btnClose_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
         }
     }
 }

@@ -1,4 +1,6 @@
+using DrataFen.Config;
 using MahApps.Metro.SimpleChildWindow;
+using System.Windows;
 
 namespace DrataFen.Windows.Childwindows
 {
@@ -10,6 +12,12 @@ namespace DrataFen.Windows.Childwindows
         public ReleaseNotes()
         {
             InitializeComponent();
+            tbVersion.Text = $"Version {App.VersionString}, released {AppConfig.ReleaseDate}";
+        }
+
+        private void btnClose_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
         }
     }
 }
