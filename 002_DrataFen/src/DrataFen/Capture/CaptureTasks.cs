@@ -10,7 +10,7 @@ namespace DrataFen.Capture
     /// <summary>
     /// Screenshot and recording tasks started from the tiles, menus and hotkeys.
     /// </summary>
-    public static class CaptureTasks
+    public static partial class CaptureTasks
     {
         public static void resetLocalSavePath(bool force, string root)
         {

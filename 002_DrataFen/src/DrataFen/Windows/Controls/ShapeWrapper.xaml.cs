@@ -136,6 +136,14 @@ namespace DrataFen.Windows.Controls
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// Burns the shape into img at the position it has on the canvas.
+        /// </summary>
+        public void Apply(System.Drawing.Image img)
+        {
+            throw new NotImplementedException();
+        }
+
         public void Dispose()
         {
             throw new NotImplementedException();
