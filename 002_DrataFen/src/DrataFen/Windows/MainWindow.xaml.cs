@@ -30,21 +30,6 @@ namespace DrataFen.Windows
             throw new NotImplementedException();
         }
 
-        public void EnableCaptureControls()
-        {
-            throw new NotImplementedException();
-        }
-
-        public void DisableCaptureControls()
-        {
-            throw new NotImplementedException();
-        }
-
-        public void UnregAllHKs()
-        {
-            throw new NotImplementedException();
-        }
-
         public void ShowMinimized()
         {
             throw new NotImplementedException();
