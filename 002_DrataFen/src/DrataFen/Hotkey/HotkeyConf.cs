@@ -1,3 +1,5 @@
+using Newtonsoft.Json;
+
 namespace DrataFen.Hotkey
 {
     /// <summary>
@@ -27,6 +29,7 @@ namespace DrataFen.Hotkey
         /// <summary>
         /// Result of the last attempt to register this hotkey with Windows.
         /// </summary>
+        [JsonIgnore]
         public Registration Registration { get; set; }
     }
 }
