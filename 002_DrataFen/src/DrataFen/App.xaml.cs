@@ -82,7 +82,7 @@ namespace DrataFen
         public static bool ConnectedToZalsavex { get; set; } = false;
         public static void CallResetEventHandler()
         {
-            HotKeysReset(null, null);
+            HotKeysReset?.Invoke(null, null);
         }
 
         public static void CallAudioDevicesUpdatedEventHandler()

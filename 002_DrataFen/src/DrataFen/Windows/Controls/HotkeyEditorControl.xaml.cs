@@ -254,7 +254,7 @@ namespace DrataFen.Windows.Controls
                 // that window's thread.
                 App.MainScreen.Dispatcher.Invoke(() => {
 
-                    var error = new WarningModel(WarningType.NoHotKeysConfigured, "Could not load hotkey for the \"" + HotkeyType.ToString().ToLower() + "\" action. This hotkey may be used by another app.", "Reset all hotkeys"); App.MainScreen.UpdateNotifications(error);
+                    var error = new WarningModel(WarningType.NoHotKeysConfigured, "Could not load hotkey for the \"" + item.Type.ToString().ToLower() + "\" action. This hotkey may be used by another app.", "Reset all hotkeys"); App.MainScreen.UpdateNotifications(error);
 
                 });
             }
@@ -420,7 +420,7 @@ namespace DrataFen.Windows.Controls
 
                 App.MainScreen.Dispatcher.Invoke(() => {
 
-                    var error = new WarningModel(WarningType.NoHotKeysConfigured, "Could not load hotkey for the \"" + HotkeyType.ToString().ToLower() + "\" action. This hotkey may be used by another app.", "Reset all hotkeys"); App.MainScreen.UpdateNotifications(error);
+                    var error = new WarningModel(WarningType.NoHotKeysConfigured, "Could not load hotkey for the \"" + item.Type.ToString().ToLower() + "\" action. This hotkey may be used by another app.", "Reset all hotkeys"); App.MainScreen.UpdateNotifications(error);
 
                 });
             }
@@ -438,8 +438,9 @@ namespace DrataFen.Windows.Controls
 
             // Escape is handled on key-down to cancel the edit. It restores the backups and
             // resumes hotkeys.
-            if (e.Key == Key.Escape)
+            if (listenForKeyPresses && e.Key == Key.Escape)
             {
+                listenForKeyPresses = false;
                 waswindowskeypressed = false;
                 var type = Confs.Where(x => x.Type == HotkeyType).FirstOrDefault();
 
