@@ -1,3 +1,4 @@
+using DrataFen.Helpers;
 using System.Drawing;
 
 namespace DrataFen.Drawings
@@ -16,5 +17,24 @@ namespace DrataFen.Drawings
         /// Changes bmp, the part of the image that the shape covers, in place.
         /// </summary>
         public abstract void ApplyEffect(Bitmap bmp);
+
+        /// <summary>
+        /// Applies the effect to the part of img under rect, given in img's pixels; the part of
+        /// rect outside img is left out.
+        /// </summary>
+        public void ApplyEffect(Image img, Rectangle rect)
+        {
+            rect.Intersect(new Rectangle(Point.Empty, img.Size));
+            if (rect.Width <= 0 || rect.Height <= 0)
+            {
+                return;
+            }
+            using (Bitmap part = ImageHelpers.Crop(img, rect))
+            using (Graphics g = Graphics.FromImage(img))
+            {
+                ApplyEffect(part);
+                g.DrawImage(part, rect);
+            }
+        }
     }
 }

@@ -1,5 +1,5 @@
 using DrataFen.Enums;
-using System;
+using DrataFen.Helpers;
 using System.Drawing;
 
 namespace DrataFen.Drawings
@@ -15,7 +15,7 @@ namespace DrataFen.Drawings
 
         public override void ApplyEffect(Bitmap bmp)
         {
-            throw new NotImplementedException();
+            ImageHelpers.Blur(bmp, 8);
         }
     }
 }
