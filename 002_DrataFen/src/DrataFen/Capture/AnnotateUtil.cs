@@ -53,7 +53,7 @@ namespace DrataFen.Capture
 
         /// <summary>
         /// Without options the text takes the configured defaults, in font when one is given. The
-        /// rectangle is the size of the text at the configured size.
+        /// rectangle fits the text at the configured size (FitText).
         /// </summary>
         public static TextDrawingShape genTextDrawingShape(string text, FontFamily font, TextDrawingOptions options = null)
         {
@@ -81,12 +81,12 @@ namespace DrataFen.Capture
         }
 
         /// <summary>
-        /// A previous drawing shape passes on its border colour and size; otherwise color and
-        /// width are used.
+        /// A previous shape of the same kind passes on its border colour and size; otherwise color
+        /// and width are used.
         /// </summary>
-        private static T Styled<T>(T shape, Color color, int width, BaseShape previous) where T : BaseDrawingShape
+        internal static T Styled<T>(T shape, Color color, int width, BaseShape previous) where T : BaseDrawingShape
         {
-            if (previous is BaseDrawingShape last)
+            if (previous is BaseDrawingShape last && last.GetType() == shape.GetType())
             {
                 color = last.BorderColor;
                 width = last.BorderSize;
@@ -111,14 +111,23 @@ namespace DrataFen.Capture
                 AlignmentHorizontal = StringAlignment.Near,
                 AlignmentVertical = StringAlignment.Center
             };
+            FitText(shape);
+            return shape;
+        }
 
+        /// <summary>
+        /// Sizes the rectangle to the text at the options' size, plus the 10 units the text is
+        /// drawn in from the left; the location stays.
+        /// </summary>
+        public static void FitText(TextDrawingShape shape)
+        {
             using (Bitmap bmp = new Bitmap(1, 1))
             using (Graphics g = Graphics.FromImage(bmp))
             using (Font measureFont = new Font(shape.TextOptions.Font, shape.TextOptions.Size, shape.TextOptions.Style))
             {
-                shape.Rectangle = new Rectangle(Point.Empty, Size.Ceiling(g.MeasureString(text, measureFont)));
+                Size size = Size.Ceiling(g.MeasureString(shape.Text, measureFont));
+                shape.Rectangle = new Rectangle(shape.Rectangle.Location, new Size(size.Width + 10, size.Height));
             }
-            return shape;
         }
     }
 }
