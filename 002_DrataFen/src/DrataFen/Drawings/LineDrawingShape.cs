@@ -83,6 +83,7 @@ namespace DrataFen.Drawings
                 {
                     shadowPoints[i] = Points[i].Add(ShadowOffset);
                 }
+                DrawLine(g, ShadowColor, borderSize, new ObservableCollection<Point>(shadowPoints), scalingFactor);
             }
 
             DrawLine(g, BorderColor, borderSize, Points, scalingFactor);
@@ -105,8 +106,8 @@ namespace DrataFen.Drawings
                 {
                     // Each end is scaled and then truncated toward zero. For example, X=15 at a
                     // factor of 1.5 becomes 22.
-                    Point point2 = Points[1];
-                    Point point1 = Points[0];
+                    Point point2 = points[1];
+                    Point point1 = points[0];
                     point2.X = (int)(point2.X * scalingFactor);
                     point2.Y = (int)(point2.Y * scalingFactor);
                     point1.X = (int)(point1.X * scalingFactor);

@@ -36,12 +36,11 @@ namespace DrataFen.Drawings
             {
                 if (IsBorderVisible)
                 {
-                    // This shadow uses BorderColor, not ShadowColor, with a transparent fill.
-                    DrawRectangle(g, BorderColor, BorderSize, Color.Transparent, Rectangle.LocationOffset(ShadowOffset), CornerRadius, 1);
+                    DrawRectangle(g, ShadowColor, BorderSize, Color.Transparent, Rectangle.LocationOffset(ShadowOffset), CornerRadius, scalingFactor);
                 }
                 else if (FillColor.A == 255)
                 {
-                    DrawRectangle(g, Color.Transparent, 0, ShadowColor, Rectangle.LocationOffset(ShadowOffset), CornerRadius, 1);
+                    DrawRectangle(g, Color.Transparent, 0, ShadowColor, Rectangle.LocationOffset(ShadowOffset), CornerRadius, scalingFactor);
                 }
             }
 

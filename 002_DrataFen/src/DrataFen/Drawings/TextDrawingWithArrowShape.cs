@@ -20,12 +20,6 @@ namespace DrataFen.Drawings
 
         public ArrowLine ArrowLine { get; set; }
 
-
-        public bool FromEditorWindow { get; set; }
-
-
-        public float AlternativeScalingFactor { get; set; }
-
         public override void OnDraw(Graphics g)
         {
             DrawRectangle(g);
