@@ -327,9 +327,9 @@ namespace DrataFen.Windows.Controls
             isDrag = false;
             using (var g = System.Drawing.Graphics.FromImage(img))
             {
-                // The drawing is placed in image pixels at the scaled control position plus the
-                // uberride offset.
-                g.TranslateTransform((float)(Point.X * scalingFactor + uberride.X), (float)(Point.Y * scalingFactor + uberride.Y));
+                // The drawing is placed in image pixels where Redraw shows it, 5 units inside the
+                // control position, plus the uberride offset.
+                g.TranslateTransform((float)((Point.X + 5) * scalingFactor + uberride.X), (float)((Point.Y + 5) * scalingFactor + uberride.Y));
                 Draw(g);
             }
         }
@@ -345,19 +345,19 @@ namespace DrataFen.Windows.Controls
         public bool hitdetect(MouseEventArgs e)
         {
             var mpos = e.GetPosition(this);
-            int x = (int)mpos.X;
-            int y = (int)mpos.Y;
+            int x = (int)(mpos.X * scalingFactor);
+            int y = (int)(mpos.Y * scalingFactor);
             for (int dx = -hitscanr; dx <= hitscanr; dx++)
             {
                 for (int dy = -hitscanr; dy <= hitscanr; dy++)
                 {
 
-                    // This samples a 41 x 41 window (hitscanr 20 on each side) shifted by
-                    // +hitscanr on both axes, which can mean up to 1681 GetPixel calls per move.
+                    // This samples a 41 x 41 window of Shown's pixels (hitscanr 20 on each side)
+                    // around the pointer, which can mean up to 1681 GetPixel calls per move.
                     // Positions outside Shown are skipped, and any pixel with non-zero alpha
                     // counts as a hit.
-                    int mx = x + dx + hitscanr;
-                    int my = y + dy + hitscanr;
+                    int mx = x + dx;
+                    int my = y + dy;
                     if (0 <= mx && mx < Shown.Width && 0 <= my && my < Shown.Height)
                     {
 
@@ -412,13 +412,12 @@ namespace DrataFen.Windows.Controls
                     
                     lockv = false;
                     // This compares each endpoint's X with the rectangle width (and below, Y with
-                    // the height) to decide which end is nearer that edge. The names follow the
-                    // code as written.
-                    lastStartIsTop = Math.Abs(((LineDrawingShape)Shape).Points[0].X - ((LineDrawingShape)Shape).Rectangle.Width) <
+                    // the height) to decide which end is nearer that edge.
+                    lastStartIsLeft = Math.Abs(((LineDrawingShape)Shape).Points[0].X - ((LineDrawingShape)Shape).Rectangle.Width) <
                          Math.Abs(((LineDrawingShape)Shape).Points[1].X - ((LineDrawingShape)Shape).Rectangle.Width);
 
 
-                    lastStartIsLeft = Math.Abs(((LineDrawingShape)Shape).Points[0].Y - ((LineDrawingShape)Shape).Rectangle.Height) <
+                    lastStartIsTop = Math.Abs(((LineDrawingShape)Shape).Points[0].Y - ((LineDrawingShape)Shape).Rectangle.Height) <
                         Math.Abs(((LineDrawingShape)Shape).Points[1].Y - ((LineDrawingShape)Shape).Rectangle.Height);
                     // The BR handle maps to brAct. Any other resize mode maps to brAct flipped on
                     // both axes, which is ResizeTL while brAct keeps its initial ResizeBR.
@@ -507,12 +506,10 @@ namespace DrataFen.Windows.Controls
                 {
                     case DragMode.Move:
 
-                        p = new System.Drawing.Point(Point.X + dx, Point.Y + dy);
+                        // The points move; the normalization below hands the offset to the control.
                         for (int i = 0; i < ((LineDrawingShape)Shape).Points.Count; i++)
                         {
-                            var cpoint = ((LineDrawingShape)Shape).Points[i];
-                            cpoint.X += dx;
-                            cpoint.Y += dy;
+                            ((LineDrawingShape)Shape).Points[i] = ((LineDrawingShape)Shape).Points[i].Add(dx, dy);
                         }
                         break;
                     case DragMode.ResizeBL:
@@ -556,10 +553,10 @@ namespace DrataFen.Windows.Controls
                 lockv = true;
                 Shape.Rectangle = RectangleExtensions.CreateRectangle(((LineDrawingShape)Shape).Points);
 
-                bool currentStartIsTop = Math.Abs(((LineDrawingShape)Shape).Points[0].X - ((LineDrawingShape)Shape).Rectangle.Width) <
+                bool currentStartIsLeft = Math.Abs(((LineDrawingShape)Shape).Points[0].X - ((LineDrawingShape)Shape).Rectangle.Width) <
                     Math.Abs(((LineDrawingShape)Shape).Points[1].X - ((LineDrawingShape)Shape).Rectangle.Width);
 
-                bool currentStartIsLeft = Math.Abs(((LineDrawingShape)Shape).Points[0].Y - ((LineDrawingShape)Shape).Rectangle.Height) <
+                bool currentStartIsTop = Math.Abs(((LineDrawingShape)Shape).Points[0].Y - ((LineDrawingShape)Shape).Rectangle.Height) <
                     Math.Abs(((LineDrawingShape)Shape).Points[1].Y - ((LineDrawingShape)Shape).Rectangle.Height);
 
 

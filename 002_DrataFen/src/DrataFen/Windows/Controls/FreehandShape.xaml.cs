@@ -375,7 +375,8 @@ namespace DrataFen.Windows.Controls
 
 		private void drawingCanvas_MouseMove(object sender, MouseEventArgs e)
 		{
-			if (e.LeftButton == MouseButtonState.Pressed)
+			// An eraser drag is no stroke, so only the pen records points.
+			if (e.LeftButton == MouseButtonState.Pressed && drawingCanvas.EditingMode == InkCanvasEditingMode.Ink)
 			{
 				var position = e.GetPosition(drawingCanvas);
 
