@@ -75,8 +75,7 @@ namespace DrataFen.Drawings
 
         protected void DrawStringInside(Graphics g, Rectangle rect, TextDrawingOptions options, Color textColor, string text, float scalingFactor)
         {
-            // Unlike the arrow variant, Y is scaled here too, and the text starts 10 units in,
-            // scaled.
+            // The text starts 10 units in, scaled; rect.X itself stays unscaled.
             RectangleF textRect = new RectangleF(rect.X + 10f * scalingFactor, rect.Y * scalingFactor, rect.Width * scalingFactor, rect.Height * scalingFactor);
 
             float fontSize =  30f;

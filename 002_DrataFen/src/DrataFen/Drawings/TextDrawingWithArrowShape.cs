@@ -142,7 +142,7 @@ namespace DrataFen.Drawings
 
         protected void DrawStringInside(Graphics g, Rectangle rect, TextDrawingOptions options, Color textColor, string text, float scalingFactor)
         {
-            RectangleF textRect = new RectangleF(rect.X + 5f * scalingFactor, rect.Y, rect.Width * scalingFactor, rect.Height * scalingFactor);
+            RectangleF textRect = new RectangleF((rect.X + 5f) * scalingFactor, rect.Y * scalingFactor, rect.Width * scalingFactor, rect.Height * scalingFactor);
 
             // 30 is only a measuring size, since the fit ratio works from any start. Example: a
             // 200x50 box and a 400x46 measured string give ratios 0.5 and about 1.09, so the size
