@@ -469,8 +469,9 @@ namespace DrataFen
             DesktopNotificationManagerCompat.RegisterAumidAndComServer<MyNotificationActivator>("TalleVia");
             DesktopNotificationManagerCompat.RegisterActivator<MyNotificationActivator>();
 
-            // Check if the app was activated from notification.
-            if (!e.Args.Contains("-ToastActivated"))
+            // A second start wakes the running instance and ends. A start by a toast
+            // (-ToastActivated) is a start in the tray, after which the activator acts.
+            if (!DrataFen.Windows.WakeProxy.WakeRunningInstance())
             {
                 // Forced on for every normal start before ConfigureBackgroundUpdating reads it, so
                 // only the disable-auto-update registry value can turn background updates off.
@@ -534,6 +535,9 @@ namespace DrataFen
                 // is found.
                 UpdateVersion = Config.AppConfig.last_version;
                 MainScreen = new Windows.MainWindow();
+                DoSetup();
+                InitializeHiddenWindows();
+                StartListeningForDpiChanges = true;
 
                 if (startMinimized)
                 {
@@ -546,6 +550,10 @@ namespace DrataFen
                     MainScreen.Show();
 
                 }
+            }
+            else
+            {
+                Shutdown();
             }
         }
         private async static void MainScreen_Loaded(object sender, RoutedEventArgs e)
@@ -592,6 +600,10 @@ namespace DrataFen
 
 
             await SetupTeamsIntegration();
+            if (TeamsClient != null)
+            {
+                GetTeamsData();
+            }
             await System.Threading.Tasks.Task.Run(() => SetZalsavexIntegration());
             if (!Capture.FFMpegManager.FFMpegAvail)
             {
@@ -665,6 +677,7 @@ namespace DrataFen
             MainScreen.SetTeamsStatus();
             // MainPage must be set by this point, because this call is not null-checked.
             MainPage.SetZalsavexStatus();
+            DetectIssues();
         }
 
         private static void CheckIsRestarted()
@@ -818,7 +831,7 @@ namespace DrataFen
         {
             // The order of precedence is: first run shows the window, then a restart marked by
             // CAPTURETOOL_RESTART, then the open_minimized setting, then the /StartMinimized
-            // argument written by SetStartup. The registry flag below can still minimize in every
+            // argument written by SetStartup or a toast's -ToastActivated. The registry flag below can still minimize in every
             // case, first run included.
             if (IsFirstRun)
             {
@@ -840,7 +853,7 @@ namespace DrataFen
             {
                 for (int i = 0; i != e.Args.Length; ++i)
                 {
-                    if (e.Args[i] == "/StartMinimized")
+                    if (e.Args[i] == "/StartMinimized" || e.Args[i] == "-ToastActivated")
                         startMinimized = true;
                 }
             }
@@ -1127,7 +1140,7 @@ namespace DrataFen
         /// <summary>
         /// RunWorkerAsync is called from the timer's thread-pool callback, which has no
         /// synchronization context. This handler therefore does not run on the UI thread, and the
-        /// dialog below is posted through the dispatcher.
+        /// window's visibility is read and the dialog below is posted through the dispatcher.
         /// </summary>
         private static async void UpdateWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
@@ -1146,7 +1159,7 @@ namespace DrataFen
                 {
                     return;
                 }
-                if (state == Enums.UpdateState.Available && MainScreen.Visibility != Visibility.Visible)
+                if (state == Enums.UpdateState.Available && MainScreen.Dispatcher.Invoke(() => MainScreen.Visibility) != Visibility.Visible)
                 {
                     // In the background the update is only recorded and announced by a toast, not
                     // a dialog.

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using System.Windows;
 using System.Windows.Media;
 
@@ -11,9 +12,25 @@ namespace DrataFen.Helpers
     /// </summary>
     public static class Helpers
     {
+        /// <summary>
+        /// Asks Windows' own connectivity probe. It runs on the UI thread, so it gives up after
+        /// two seconds.
+        /// </summary>
         public static bool CheckForInternetConnection()
         {
-            throw new NotImplementedException();
+            try
+            {
+                var request = WebRequest.Create("http://www.msftconnecttest.com/connecttest.txt");
+                request.Timeout = 2000;
+                using (request.GetResponse())
+                {
+                    return true;
+                }
+            }
+            catch (WebException)
+            {
+                return false;
+            }
         }
 
         /// <summary>

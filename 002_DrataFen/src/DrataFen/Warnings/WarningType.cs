@@ -5,6 +5,7 @@ namespace DrataFen.Warnings
     /// </summary>
     public enum WarningType
     {
-        NoHotKeysConfigured = 0
+        NoHotKeysConfigured = 0,
+        Issues = 1
     }
 }

@@ -1,8 +1,16 @@
 using DrataFen.Config;
+using DrataFen.Helpers;
+using DrataFen.Updater;
 using DrataFen.Warnings;
 using MahApps.Metro.Controls;
+using MahApps.Metro.Controls.Dialogs;
+using MahApps.Metro.SimpleChildWindow;
 using System;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Reflection;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -25,39 +33,97 @@ namespace DrataFen.Windows
             InitializeComponent();
         }
 
+        /// <summary>
+        /// The first page: offline, as there is no login at start. It runs once the window has its
+        /// handle, which the hotkeys need, and before Loaded, which reads HotKeysConfigReset and
+        /// App.MainPage.
+        /// </summary>
+        protected override void OnSourceInitialized(EventArgs e)
+        {
+            base.OnSourceInitialized(e);
+            new Pages.LoadingPage().Offline(null);
+        }
+
+        /// <summary>
+        /// The new instance inherits CAPTURETOOL_RESTART and so starts minimized; it must find the
+        /// wake port and the hotkeys free.
+        /// </summary>
         public void RestartApplication()
         {
-            throw new NotImplementedException();
+            Environment.SetEnvironmentVariable("CAPTURETOOL_RESTART", "1");
+            WakeProxy.Release();
+            UnregAllHKs();
+            shouldClose = true;
+            Process.Start(Assembly.GetEntryAssembly().Location);
+            Application.Current.Shutdown();
         }
 
+        /// <summary>
+        /// Loaded is raised only for a window that was shown, so the window is shown before it
+        /// goes to the tray.
+        /// </summary>
         public void ShowMinimized()
         {
-            throw new NotImplementedException();
+            Show();
+            Hide();
         }
 
-        public void ShowAfterBeingMinimized(bool showPendingUpdate = true)
+        /// <summary>
+        /// A reminder asked for from the update toast is shown unless the caller shows its own
+        /// dialog next.
+        /// </summary>
+        public async void ShowAfterBeingMinimized(bool showPendingUpdate = true)
         {
-            throw new NotImplementedException();
+            Show();
+            ShowInTaskbar = true;
+            WindowState = AppConfig.always_maximized ? WindowState.Maximized : WindowState.Normal;
+            Activate();
+            if (showPendingUpdate && App.showUpdateMessageOnNextVisible)
+            {
+                App.showUpdateMessageOnNextVisible = false;
+                if (await this.ShowMessageAsync("Update available!", "Do you want to automatically update to the latest version?", MessageDialogStyle.AffirmativeAndNegative) == MessageDialogResult.Affirmative)
+                {
+                    Update();
+                }
+            }
         }
 
+        public async void Update()
+        {
+            ProgressDialogController controller = await this.ShowProgressAsync("Please wait...", "Downloading and applying update. The application will automatically restart after the installation is complete.");
+            await Task.Run(() => PackageUpdater.ApplyUpdate(App.UpdateVersion, controller));
+        }
+
+        /// <summary>
+        /// Writes one of the captions that MainPage.btnTeamsStatus_Click switches on. A client
+        /// means connected, whatever the internet check would say.
+        /// </summary>
         public void SetTeamsStatus()
         {
-            throw new NotImplementedException();
+            App.MainPage.btnTeams.Content = App.needsPasswordOnNextTry ? "User password needed"
+                : App.TeamsClient != null ? "Disconnect from Teams"
+                : !Helpers.Helpers.CheckForInternetConnection() ? "No internet detected"
+                : "Connect to Teams";
         }
 
         public void SetIssues()
         {
-            throw new NotImplementedException();
+            UpdateNotifications(new WarningModel(WarningType.Issues, "Some issues have been detected.", "View issues"));
         }
 
+        /// <summary>
+        /// The hotkeys are held while a modal child window is open, so no capture takes the focus
+        /// from it.
+        /// </summary>
         public void PreventFocus()
         {
-            throw new NotImplementedException();
+            HotkeyConfig.Suspend(true);
         }
 
         public void GiveBackFocus()
         {
-            throw new NotImplementedException();
+            HotkeyConfig.Suspend(false);
+            Activate();
         }
 
         public void UpdateNotifications(WarningModel warning)
@@ -70,12 +136,45 @@ namespace DrataFen.Windows
             Warnings.Clear();
         }
 
+        /// <summary>
+        /// Closing keeps the tool in the tray; the first time, a toast says so.
+        /// </summary>
+        protected override void OnClosing(CancelEventArgs e)
+        {
+            base.OnClosing(e);
+            if (!shouldClose)
+            {
+                e.Cancel = true;
+                Hide();
+                if (!App.ShownInTrayMessageShown)
+                {
+                    App.ShownInTrayMessageShown = true;
+                    ToastHelper.CreateClosedToast();
+                }
+            }
+        }
+
         private void Warning_Click(object sender, RoutedEventArgs e)
         {
             if (((WarningModel)((Button)sender).DataContext).Type == WarningType.NoHotKeysConfigured)
             {
                 HotkeyConfig.RestoreDefaults();
                 ResetNotifications();
+            }
+            else if (((WarningModel)((Button)sender).DataContext).Type == WarningType.Issues)
+            {
+                ShowIssues((WarningModel)((Button)sender).DataContext);
+            }
+        }
+
+        private async void ShowIssues(WarningModel warning)
+        {
+            PreventFocus();
+            await this.ShowChildWindowAsync(new Childwindows.IssuesPopup() { IsModal = true });
+            GiveBackFocus();
+            if (App.Issues.Count == 0)
+            {
+                Warnings.Remove(warning);
             }
         }
     }

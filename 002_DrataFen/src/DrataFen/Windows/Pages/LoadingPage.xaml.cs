@@ -24,7 +24,7 @@ namespace DrataFen.Windows.Pages
             HotkeyConfig.ApplyAllHotkeys();
             this.Dispatcher.Invoke(() =>
             {
-                App.MainPage = new MainPage();
+                App.UpdateLocalTeam();
                 App.MainScreen.Content = App.MainPage;
                 App.MainScreen.EnableCaptureControls();
             });
@@ -50,7 +50,7 @@ namespace DrataFen.Windows.Pages
             HotkeyConfig.ApplyAllHotkeys();
             this.Dispatcher.Invoke(() =>
             {
-                App.MainPage = new MainPage();
+                App.UpdateLocalTeam();
                 App.MainScreen.Content = App.MainPage;
                 App.MainScreen.EnableCaptureControls();
             });
