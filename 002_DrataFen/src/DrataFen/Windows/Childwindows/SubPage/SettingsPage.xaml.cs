@@ -38,6 +38,8 @@ namespace DrataFen.Windows.Childwindows.SubPage
             tbRecordingFolder.Text = AppConfig.localRecordingsSavePath;
             Join(checkStartup, () => AppConfig.startup_withwindows, SetStartWithWindows);
             Join(cbUpdateFreq, () => AppConfig.update_freq, v => AppConfig.update_freq = v);
+            // The exclamation mark on Settings tells of a found update; it is applied from here.
+            btnUpdate.Visibility = App.RequiresUpdate ? Visibility.Visible : Visibility.Collapsed;
 
             panelHotkeys.DataContext = new CaptureButtonsViewModel(HotkeyConfig.Hotkeys);
 
@@ -122,6 +124,11 @@ namespace DrataFen.Windows.Childwindows.SubPage
             {
                 return dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK ? dialog.SelectedPath : null;
             }
+        }
+
+        private void btnUpdate_Click(object sender, RoutedEventArgs e)
+        {
+            App.MainScreen.Update();
         }
 
         private void btnTeams_Click(object sender, RoutedEventArgs e)
