@@ -71,7 +71,7 @@ namespace DrataFen.Updater
 
         private static async Task<(Version, string)> GetLatest()
         {
-            JObject latest = JObject.Parse(await client.GetStringAsync(AppConfig.zalsavex_base_url + "/api/update/latest").ConfigureAwait(false));
+            JObject latest = JObject.Parse(await client.GetStringAsync(AppConfig.zalsavex_base_url.TrimEnd('/') + "/api/update/latest").ConfigureAwait(false));
             return (Version.Parse((string)latest["version"]), (string)latest["installerUrl"]);
         }
     }
