@@ -20,7 +20,7 @@ namespace DrataFen.Helpers
         {
             try
             {
-                var bigImageSource = string.Format("file:///{0}", Path.GetFullPath("Resource/solvivialogo.png"));
+                var bigImageSource = string.Format("file:///{0}", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resource", "solvivialogo.png"));
                 ToastContent content = new()
                 {
                     Visual = new ToastVisual()
@@ -79,7 +79,7 @@ namespace DrataFen.Helpers
         {
             try
             {
-                var bigImageSource = string.Format("file:///{0}", Path.GetFullPath("Resource/solvivialogo.png"));
+                var bigImageSource = string.Format("file:///{0}", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resource", "solvivialogo.png"));
                 ToastContent content = new()
                 {
                     Visual = new ToastVisual()
@@ -160,7 +160,7 @@ namespace DrataFen.Helpers
         {
             try
             {
-                var bigImageSource = string.Format("file:///{0}", Path.GetFullPath("Resource/solvivialogo.png"));
+                var bigImageSource = string.Format("file:///{0}", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resource", "solvivialogo.png"));
                 ToastContent content = new()
                 {
                     Visual = new ToastVisual()
@@ -365,12 +365,12 @@ namespace DrataFen.Helpers
                         };
                         break;
                 }
-                iconImageSource = string.Format("file:///{0}", Path.GetFullPath("Resource/solvivialogo.png"));
+                iconImageSource = string.Format("file:///{0}", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resource", "solvivialogo.png"));
                 // Calls of this kind get their own logo. Every other action type keeps the default
                 // logo.
                 if (tag.Item3 == UserActionType.OpenZalsavexCallLink)
                 {
-                    iconImageSource = string.Format("file:///{0}", Path.GetFullPath("Resource/vnablogo.png"));
+                    iconImageSource = string.Format("file:///{0}", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resource", "vnablogo.png"));
                 }
                 ToastVisual visual = null;
                 visual = new ToastVisual()
