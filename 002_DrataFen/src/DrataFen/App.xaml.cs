@@ -831,8 +831,8 @@ namespace DrataFen
         {
             // The order of precedence is: first run shows the window, then a restart marked by
             // CAPTURETOOL_RESTART, then the open_minimized setting, then the /StartMinimized
-            // argument written by SetStartup or a toast's -ToastActivated. The registry flag below can still minimize in every
-            // case, first run included.
+            // argument written by SetStartup or a toast's -ToastActivated. The registry flag below
+            // can still minimize in every case, first run included.
             if (IsFirstRun)
             {
                 startMinimized = false;
