@@ -68,10 +68,9 @@ namespace Solvivia.SiliconCore.TeamsIntegration.Models
         /// <summary>
         /// Tries the get silent token.
         /// </summary>
-        public async void TryGetSilentToken()
+        public async Task TryGetSilentToken()
         {
-            // async void: callers cannot await this, so Authenticated may still be false right
-            // after it returns.
+            // Callers await this before they read Authenticated, which is set only at its end.
             var accounts = (await _clientApp.GetAccountsAsync()).ToList();
             // With no cached account, account is null and the silent call ends in
             // MsalUiRequiredException.

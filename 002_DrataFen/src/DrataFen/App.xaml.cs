@@ -308,7 +308,7 @@ namespace DrataFen
             }
 
             // Try silently, if that fails, try interactively or use password if possible
-            TeamsClientApplication.TryGetSilentToken();
+            await TeamsClientApplication.TryGetSilentToken();
             if (!TeamsClientApplication.Authenticated)
             {
                 // Still not connected because of internet issues or unable to give silent access

@@ -142,12 +142,7 @@ namespace DrataFen.Tests.Teams
                 application = new ClientApplication(ClientId, RegistryKey, "teams", null);
             }
 
-            application.TryGetSilentToken();
-            // TryGetSilentToken is async void: wait until it has marked the application authenticated.
-            for (int i = 0; i < 400 && !application.Authenticated; i++)
-            {
-                await Task.Delay(25);
-            }
+            await application.TryGetSilentToken();
             Assert.True(application.Authenticated);
 
             var authProvider = new InteractiveAuthenticationProvider(application.PublicClientApp, application.Scopes);
