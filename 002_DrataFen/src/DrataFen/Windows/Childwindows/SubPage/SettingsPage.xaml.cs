@@ -124,9 +124,22 @@ namespace DrataFen.Windows.Childwindows.SubPage
             }
         }
 
-        private void btnTeams_Click(object sender, RoutedEventArgs e)
+        /// <summary>
+        /// Signs in to Teams. The token cache writes the registry value "teams" itself; usedPassword 0
+        /// records the interactive sign-in that App.SetupTeamsIntegration checks at the next start.
+        /// </summary>
+        private async void btnTeams_Click(object sender, RoutedEventArgs e)
         {
-            throw new NotImplementedException();
+            await App.TeamsClientApplication.PromptForAuthentication();
+            if (App.TeamsClientApplication.Authenticated)
+            {
+                Microsoft.Win32.Registry.SetValue("HKEY_CURRENT_USER\\Software\\Belrono\\Belrono Capture Tool", "usedPassword", 0, Microsoft.Win32.RegistryValueKind.DWord);
+                var authProvider = new Microsoft.Graph.Auth.InteractiveAuthenticationProvider(App.TeamsClientApplication.PublicClientApp, App.TeamsClientApplication.Scopes);
+                App.TeamsClientApplication.GraphServiceClient = new Microsoft.Graph.GraphServiceClient(authProvider);
+                App.TeamsClient = new Solvivia.SiliconCore.TeamsIntegration.Models.TeamsClient(App.TeamsClientApplication);
+                App.GetTeamsData();
+            }
+            App.MainScreen.SetTeamsStatus();
         }
 
         private void btnZalsavex_Click(object sender, RoutedEventArgs e)
