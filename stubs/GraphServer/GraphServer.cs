@@ -68,6 +68,11 @@ namespace Stubs
         public string BaseUrl => root + "v1.0";
 
         /// <summary>
+        /// The channel messages posted so far, as sent (with their hosted contents).
+        /// </summary>
+        public List<JObject> Messages { get; } = new List<JObject>();
+
+        /// <summary>
         /// Starts listening on http://127.0.0.1:port/; port 0 takes a free one.
         /// </summary>
         public void Start(int port)
@@ -251,6 +256,7 @@ namespace Stubs
                     throw new Fault(400, "BadRequest", "An adaptive card is not valid JSON.");
                 }
             }
+            Messages.Add((JObject)message.DeepClone());
             message.Remove("hostedContents");
             message["id"] = (++messageCount).ToString();
             message["webUrl"] = $"https://teams.microsoft.com/l/message/{Uri.EscapeDataString((string)channel["id"])}/{message["id"]}?groupId={teamId}";

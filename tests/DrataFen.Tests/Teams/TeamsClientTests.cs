@@ -4,6 +4,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
+using DrataFen.Capture;
 using Microsoft.Graph.Auth;
 using Microsoft.Win32;
 using Newtonsoft.Json;
@@ -37,7 +38,10 @@ namespace DrataFen.Tests.Teams
         public void Dispose()
         {
             server.Stop();
-            File.Delete(tempFile);
+            foreach (string file in new[] { tempFile, tempFile + ".png", tempFile + ".mp4" })
+            {
+                File.Delete(file);
+            }
             Registry.CurrentUser.DeleteSubKeyTree("Software\\DrataFen.Tests", false);
         }
 
@@ -105,6 +109,50 @@ namespace DrataFen.Tests.Teams
 
             Assert.StartsWith($"https://teams.microsoft.com/l/message/{Uri.EscapeDataString(channel.Id)}/", webUrl);
             Assert.EndsWith($"?groupId={team.Id}", webUrl);
+        }
+
+        [Fact]
+        public async Task ShareToTeamsPutsAPngIntoTheChannelFolderAndPostsTheCardWithTheFileLinks()
+        {
+            var client = await Join(Token);
+            var team = (await client.GetUser(true)).Organizations[0].Teams[0];
+            var channel = team.Channels[1];
+            string png = tempFile + ".png";
+            using (var bitmap = new System.Drawing.Bitmap(3, 2))
+            {
+                bitmap.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+            }
+
+            string link = await CaptureTasks.ShareToTeams(client, png, png, team, channel, "Crash on save", true);
+
+            var file = Assert.Single(await client.GraphServiceClient.Drives[channel.FilesFolder.ParentReference.DriveId].Items[channel.FilesFolder.Id].Children.Request().GetAsync());
+            Assert.Equal((Path.GetFileName(png), new FileInfo(png).Length), (file.Name, (long)file.AdditionalData["size"]));
+            var message = Assert.Single(server.Messages);
+            var card = JObject.Parse((string)message["attachments"][0]["content"]);
+            Assert.Equal((file.Name, "Crash on save", file.WebUrl), ((string)card["body"][0]["text"], (string)card["body"][1]["text"], (string)card["body"][2]["selectAction"]["url"]));
+            Assert.EndsWith("/_layouts/download.aspx?SourceUrl=" + file.WebUrl, (string)card["body"][3]["actions"][0]["url"]);
+            using (var image = System.Drawing.Image.FromStream(new MemoryStream((byte[])message["hostedContents"][0]["contentBytes"])))
+            {
+                Assert.Equal(new System.Drawing.Size(3, 2), image.Size);
+            }
+            Assert.StartsWith($"https://teams.microsoft.com/l/message/{Uri.EscapeDataString(channel.Id)}/", link);
+        }
+
+        [Fact]
+        public async Task ShareToTeamsUploadsAnMp4InAnUploadSessionAndWithoutTheAttachmentLinksTheFile()
+        {
+            var client = await Join(Token);
+            var team = (await client.GetUser(true)).Organizations[0].Teams[1];
+            var channel = team.Channels[0];
+            var bytes = new byte[2 * 320 * 1024 + 10];
+            new Random(3).NextBytes(bytes);
+            File.WriteAllBytes(tempFile + ".mp4", bytes);
+
+            string link = await CaptureTasks.ShareToTeams(client, tempFile + ".mp4", null, team, channel, "Release run", false);
+
+            var file = Assert.Single(await client.GraphServiceClient.Drives[channel.FilesFolder.ParentReference.DriveId].Items[channel.FilesFolder.Id].Children.Request().GetAsync());
+            Assert.Equal((Path.GetFileName(tempFile) + ".mp4", (long)bytes.Length, file.WebUrl), (file.Name, (long)file.AdditionalData["size"], link));
+            Assert.Empty(server.Messages);
         }
 
         [Fact]
