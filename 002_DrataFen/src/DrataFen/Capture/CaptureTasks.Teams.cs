@@ -20,7 +20,8 @@ namespace DrataFen.Capture
         /// </summary>
         public static async Task ShareToTeams(string filePath, Organization org, Team team, Channel channel, string message, bool includeAttachment)
         {
-            bool mp4 = Path.GetExtension(filePath).Equals(".mp4", StringComparison.OrdinalIgnoreCase);
+            string extension = Path.GetExtension(filePath).ToLowerInvariant();
+            bool mp4 = extension == ".mp4";
             string link;
             try
             {
@@ -38,7 +39,7 @@ namespace DrataFen.Capture
             AppConfig.defaultTeamName = team.DisplayName;
             AppConfig.defaultChannelName = channel.DisplayName;
 
-            ImageType type = Path.GetExtension(filePath).Equals(".png", StringComparison.OrdinalIgnoreCase) ? ImageType.Static : ImageType.Animated;
+            ImageType type = mp4 || extension == ".gif" ? ImageType.Animated : ImageType.Static;
             using (Image img = mp4 ? null : Image.FromFile(filePath))
             {
                 App.Tag = new Tuple<Image, ImageType, UserActionType, string>(img, type, UserActionType.OpenTeamsLink, link);
