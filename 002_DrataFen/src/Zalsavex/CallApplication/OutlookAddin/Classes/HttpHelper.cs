@@ -139,12 +139,61 @@ namespace Zalsavex.CallApplication.OutlookAddin.Classes
         /// <summary>
         /// Null when the service does not create the melding.
         /// </summary>
-        public async Task<CallAddResultModel> CreateCallAsync(CallAddViewModel call)
+        public Task<CallAddResultModel> CreateCallAsync(CallAddViewModel call)
+        {
+            var request = Request(HttpMethod.Post, "api/calls");
+            request.Content = new StringContent(JsonConvert.SerializeObject(call), Encoding.UTF8, "application/json");
+            return SendForLinkAsync(request);
+        }
+
+        /// <summary>
+        /// Attaches the mail to the melding as a .msg document named after its subject.
+        /// </summary>
+        public async Task AddMailToCall(int callId, MailItem mail)
+        {
+            using (var response = await Upload(callId, MailFile.CreateSafeSharepointFilename(mail.Subject) + ".msg", MailFile.GetBytesFromMailItem(mail)).ConfigureAwait(false))
+            {
+                response.EnsureSuccessStatusCode();
+            }
+        }
+
+        /// <summary>
+        /// Attaches the content to the melding as a document named fileName. False when the
+        /// service does not take it.
+        /// </summary>
+        public async Task<bool> AddDocumentToCallAsync(int callId, string fileName, byte[] content)
         {
             try
             {
-                var request = Request(HttpMethod.Post, "api/calls");
-                request.Content = new StringContent(JsonConvert.SerializeObject(call), Encoding.UTF8, "application/json");
+                using (var response = await Upload(callId, fileName, content).ConfigureAwait(false))
+                {
+                    return response.IsSuccessStatusCode;
+                }
+            }
+            catch (System.Exception)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Sets the melding's status and appends the log to its remarks. Null when the service
+        /// does not update it.
+        /// </summary>
+        public Task<CallAddResultModel> UpdateCallAsync(int callId, short statusId, string log)
+        {
+            var request = Request(new HttpMethod("PATCH"), $"api/calls/{callId}");
+            request.Content = new StringContent(JsonConvert.SerializeObject(new { statusId, log }), Encoding.UTF8, "application/json");
+            return SendForLinkAsync(request);
+        }
+
+        /// <summary>
+        /// The melding the service answers with, or null when it fails.
+        /// </summary>
+        private static async Task<CallAddResultModel> SendForLinkAsync(HttpRequestMessage request)
+        {
+            try
+            {
                 using (var response = await Client.SendAsync(request).ConfigureAwait(false))
                 {
                     if (!response.IsSuccessStatusCode)
@@ -160,19 +209,13 @@ namespace Zalsavex.CallApplication.OutlookAddin.Classes
             }
         }
 
-        /// <summary>
-        /// Attaches the mail to the melding as a .msg document named after its subject.
-        /// </summary>
-        public async Task AddMailToCall(int callId, MailItem mail)
+        private Task<HttpResponseMessage> Upload(int callId, string fileName, byte[] content)
         {
-            var content = new MultipartFormDataContent();
-            content.Add(new ByteArrayContent(MailFile.GetBytesFromMailItem(mail)), "file", MailFile.CreateSafeSharepointFilename(mail.Subject) + ".msg");
+            var form = new MultipartFormDataContent();
+            form.Add(new ByteArrayContent(content), "file", fileName);
             var request = Request(HttpMethod.Post, $"api/calls/{callId}/documents");
-            request.Content = content;
-            using (var response = await Client.SendAsync(request).ConfigureAwait(false))
-            {
-                response.EnsureSuccessStatusCode();
-            }
+            request.Content = form;
+            return Client.SendAsync(request);
         }
 
         private HttpRequestMessage Request(HttpMethod method, string path)
