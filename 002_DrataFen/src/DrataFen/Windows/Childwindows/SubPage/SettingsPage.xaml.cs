@@ -129,9 +129,20 @@ namespace DrataFen.Windows.Childwindows.SubPage
             throw new NotImplementedException();
         }
 
-        private void btnZalsavex_Click(object sender, RoutedEventArgs e)
+        private async void btnZalsavex_Click(object sender, RoutedEventArgs e)
         {
-            throw new NotImplementedException();
+            var login = await MahApps.Metro.Controls.Dialogs.DialogManager.ShowLoginAsync(App.MainScreen, "Meldingensysteem", "Log in with your Meldingensysteem account.", new MahApps.Metro.Controls.Dialogs.LoginDialogSettings { NegativeButtonVisibility = Visibility.Visible });
+            if (login == null)
+            {
+                return;
+            }
+            App.SetRememberMe(login);
+            await System.Threading.Tasks.Task.Run(() => App.SetZalsavexIntegration());
+            App.MainPage.SetZalsavexStatus();
+            if (!App.ConnectedToZalsavex)
+            {
+                await MahApps.Metro.Controls.Dialogs.DialogManager.ShowMessageAsync(App.MainScreen, "Meldingensysteem", "Could not log in. Please check your user name, password and internet connection.");
+            }
         }
     }
 }
