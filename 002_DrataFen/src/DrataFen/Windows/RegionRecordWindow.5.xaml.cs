@@ -134,6 +134,7 @@ namespace DrataFen.Windows
                 else if (App.ConnectedToZalsavex)
                 {
                     App.HttpHelper = null;
+                    App.ConnectedToZalsavex = false;
                     App.MainPage.SetZalsavexStatus();
 
                     AppConfig.default_zalsavex_description = string.Empty;

@@ -47,6 +47,7 @@ namespace DrataFen.Windows
                 btnCreateNewZalsavexNotification.Visibility =
                     btnAddToExistingZalsavexNotification.Visibility = Visibility.Collapsed;
                 App.HttpHelper = null;
+                App.ConnectedToZalsavex = false;
                 CredentialUtil.RemoveCredentials("DrataFentureToolZalsavexMeldingenSysteem");
                 App.MainPage.SetZalsavexStatus();
 
@@ -97,7 +98,7 @@ namespace DrataFen.Windows
             {
                 // The new capture is named after the path that CaptureTasks gives for an animated
                 // image, with ".gif" swapped for ".mp4" when GetCapture is called.
-                var newFileName = System.IO.Path.GetFileNameWithoutExtension(DrataFen.Capture.CaptureTasks.GetFilePath(Capture.ImageType.Animated));
+                var newFileName = System.IO.Path.GetFileName(DrataFen.Capture.CaptureTasks.GetFilePath(Capture.ImageType.Animated));
 
                 RadBusyIndicator.IsBusy = true;
                 // Recording and encoding run on a worker thread so the busy indicator can render.
@@ -201,6 +202,7 @@ namespace DrataFen.Windows
                 btnCreateNewZalsavexNotification.Visibility =
                     btnAddToExistingZalsavexNotification.Visibility = Visibility.Collapsed;
                 App.HttpHelper = null;
+                App.ConnectedToZalsavex = false;
                 CredentialUtil.RemoveCredentials("DrataFentureToolZalsavexMeldingenSysteem");
                 App.MainPage.SetZalsavexStatus();
 
@@ -234,10 +236,7 @@ namespace DrataFen.Windows
                     {
                         fileStream.CopyTo(memoryStream);
                     }
-                    // When a capture is reused, this branch passes the file name with its
-                    // extension, while the freshly recorded branch below passes it without the
-                    // extension.
-                    ctx = new CreateNewMelding(memoryStream, System.IO.Path.GetFileName(capture.Item2), capture.Item2);
+                    ctx = new CreateNewMelding(memoryStream, System.IO.Path.GetFileNameWithoutExtension(capture.Item2), capture.Item2);
                 }
             }
             else
