@@ -1109,7 +1109,7 @@ namespace DrataFen.Zalsavex.ViewModels
             SelectedSource = Sources.FirstOrDefault(x => x.Title.Contains("CaptureTool"));
             if (SelectedSource == null)
             {
-                var email = Sources.FirstOrDefault(x => x.Title.Contains("Email"));
+                SelectedSource = Sources.FirstOrDefault(x => x.Title.Contains("Email"));
             }
             //Status
             SelectedStatus = Statuses.FirstOrDefault(x => x.Title.Contains("Aangemeld"));

@@ -160,10 +160,10 @@ namespace DrataFen.Zalsavex.Windows.Popups
             viewmodel.ImagesWithFilenames.Remove(viewmodel.ImagesWithFilenames.Last());
             if (ZalsavexGlobals.AddToExistingMeldingViewModel != null)
             {
-                if (ZalsavexGlobals.AddToExistingMeldingViewModel.ImagesWithFilenames.Count != 0)
+                if (ZalsavexGlobals.AddToExistingMeldingViewModel.ImagesWithFilenames.Count != 0 && ZalsavexGlobals.AddToExistingMeldingViewModel.ImagesWithFilenames != viewmodel.ImagesWithFilenames)
                 {
-                    // When the collections are shared, this removes a second item from the same
-                    // list; when they are separate, it trims the other list.
+                    // A shared collection has already lost the capture above; a separate one is
+                    // trimmed as well.
                     ZalsavexGlobals.AddToExistingMeldingViewModel.ImagesWithFilenames.Remove(ZalsavexGlobals.AddToExistingMeldingViewModel.ImagesWithFilenames.Last());
                 }
             }
