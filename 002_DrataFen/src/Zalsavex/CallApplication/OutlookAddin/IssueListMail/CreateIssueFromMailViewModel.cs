@@ -416,8 +416,6 @@ namespace Zalsavex.CallApplication.OutlookAddin.IssueListMail
             IsLoading = true;
             try
             {
-                string userName = UserPrincipal.Current.EmailAddress;
-
                 // All checks run before returning, so ErrorMessage lists every missing field at
                 // once, each on its own line.
                 bool validData = true;
@@ -508,6 +506,7 @@ namespace Zalsavex.CallApplication.OutlookAddin.IssueListMail
 
                     // CreateMailForClient uses CreatedItemLink to decide whether a ticket was
                     // created, so it is set only on success.
+                    CreatedItemId = addedCall.Id;
                     CreatedItemLink = addedCall.CallViewLink;
                     return true;
                 }
@@ -518,7 +517,10 @@ namespace Zalsavex.CallApplication.OutlookAddin.IssueListMail
                 ErrorMessage = exc.ToString();
                 createIssue = false;
             }
-            IsLoading = false;
+            finally
+            {
+                IsLoading = false;
+            }
 
             return createIssue;
         }
