@@ -254,14 +254,14 @@ namespace Stubs
         }
 
         /// <summary>
-        /// Sets the call's status and appends the log to its remarks.
+        /// Sets the call's status and appends the log, if any, to its remarks.
         /// </summary>
         private JObject Update(JObject call, JObject change, JObject user)
         {
             var status = Find("statuses", (int?)Get(change, "statusId") ?? throw new Fault(400, "An update needs statusId."));
-            string log = (string)Get(call, "remarksLog");
+            string log = (string)Get(call, "remarksLog"), added = (string)Get(change, "log");
             Set(call, "StatusId", Get(status, "id"));
-            Set(call, "RemarksLog", string.IsNullOrEmpty(log) ? (string)Get(change, "log") : log + "\r\n" + Get(change, "log"));
+            Set(call, "RemarksLog", string.IsNullOrEmpty(added) ? log : string.IsNullOrEmpty(log) ? added : log + "\r\n" + added);
             Set(call, "ModifiedOnAt", DateTime.Now);
             Set(call, "ModifiedByUserId", Get(user, "id"));
             return Link((int)Get(call, "id"));
