@@ -658,6 +658,11 @@ namespace DrataFen.Config
 		{
 			get {return getValue("zalsavex_base_url");}
 		}
+
+		public static string ffmpeg_download_url
+		{
+			get {return getValue("ffmpeg_download_url");}
+		}
 		
 		public static string default_zalsavex_application
 		{

@@ -5,5 +5,6 @@ namespace DrataFen.FFmpeg
     /// </summary>
     public class FFmpegOptions
     {
+        public string FFmpegPath { get; set; }
     }
 }

@@ -1,5 +1,8 @@
-using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Text.RegularExpressions;
+using DrataFen.Capture;
 
 namespace DrataFen.Helpers
 {
@@ -8,9 +11,45 @@ namespace DrataFen.Helpers
     /// </summary>
     public static class DirectShowHelper
     {
+        /// <summary>
+        /// None while ffmpeg is missing: the program asks before ffmpeg is installed on a first start.
+        /// </summary>
         public static IEnumerable<string> GetAudioDevices()
         {
-            throw new NotImplementedException();
+            if (!FFMpegManager.FFMpegAvail)
+                return Enumerable.Empty<string>();
+            using (Process ffmpeg = Process.Start(new ProcessStartInfo(FFMpegManager.GetFFmpegOptions().FFmpegPath, "-hide_banner -list_devices true -f dshow -i dummy")
+            {
+                UseShellExecute = false,
+                CreateNoWindow = true,
+                RedirectStandardError = true
+            }))
+            {
+                string output = ffmpeg.StandardError.ReadToEnd();
+                ffmpeg.WaitForExit();
+                return ParseAudioDevices(output);
+            }
+        }
+
+        /// <summary>
+        /// Reads the device list ffmpeg prints. Newer builds mark each device '"name" (audio)'; older ones list the
+        /// audio devices after a "DirectShow audio devices" heading.
+        /// </summary>
+        internal static List<string> ParseAudioDevices(string ffmpegOutput)
+        {
+            var devices = new List<string>();
+            bool audioSection = false;
+            foreach (string line in ffmpegOutput.Split('\n'))
+            {
+                if (line.Contains("DirectShow audio devices"))
+                    audioSection = true;
+                else if (line.Contains("DirectShow video devices"))
+                    audioSection = false;
+                Match device = Regex.Match(line, "\\]\\s+\"(.+)\"(\\s+\\((.+)\\))?\\s*$");
+                if (device.Success && (device.Groups[3].Success ? device.Groups[3].Value.Contains("audio") : audioSection))
+                    devices.Add(device.Groups[1].Value);
+            }
+            return devices;
         }
 
         /// <summary>
@@ -18,7 +57,7 @@ namespace DrataFen.Helpers
         /// </summary>
         public static bool CheckIfCanRecordAudio()
         {
-            throw new NotImplementedException();
+            return GetAudioDevices().Contains("virtual-audio-capturer");
         }
     }
 }
