@@ -69,7 +69,7 @@ namespace DrataFen.Windows
                 AppConfig.output_type = OutputType.Gif;
 
                 additionalOptions.Visibility = Visibility.Collapsed;
-                btnCopy.Visibility = Visibility.Collapsed;
+                btnCopy.Visibility = Visibility.Visible;
                     filename = filename.Replace(".mp4", ".gif");
 					recordingQuality.Visibility = Visibility.Collapsed;
                     checkScaleOutPut.Visibility = Visibility.Collapsed;
@@ -433,7 +433,7 @@ namespace DrataFen.Windows
         }
 
         /// <summary>
-        /// The first click sets the first corner and advances State by one enum step. The handler
+        /// The first click sets the first corner and moves State to Intermediate. The handler
         /// then moves from the preview (tunnelling) event to the bubbling event, so clicks on
         /// shapes can be marked handled before they reach this handler.
         /// </summary>
@@ -441,11 +441,12 @@ namespace DrataFen.Windows
         {
             if (!(e.Handled))
             {
-                if (State == RegionRecordState.None)
+                // After a Revert the region window is Ready, and a new region is drawn from there too.
+                if (State == RegionRecordState.None || (State == RegionRecordState.Ready && regionRecord))
                 {
                     e.Handled = true;
                     setP1();
-                    State = State + 1;
+                    State = RegionRecordState.Intermediate;
                     PreviewMouseLeftButtonDown -= RC_MouseLeftDown;
                     MouseLeftButtonDown += RC_MouseLeftDown;
                     return;

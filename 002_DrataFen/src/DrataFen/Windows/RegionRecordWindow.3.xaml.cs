@@ -42,7 +42,7 @@ namespace DrataFen.Windows
             // The target is always named .mp4, even when a .gif is asked for, because the segments
             // are joined or moved as mp4 and the gif is made from that file. fileName must not be
             // null here, and this line runs before the try, so a null throws to the caller.
-            string outputPath = Path.Combine(CaptureTasks.getLocalRecordingSavePath(), fileName.Replace("gif", "mp4"));
+            string outputPath = Path.Combine(CaptureTasks.getLocalRecordingSavePath(), Path.ChangeExtension(fileName, "mp4"));
 
             try
             {
@@ -59,70 +59,24 @@ namespace DrataFen.Windows
                     return lastCapture;
                 }
 
-                if (sr != null && AppConfig.allow_stop_start_recording)
+                if (sr != null)
                 {
                     // A count other than one means the recording was stopped and started again.
                     // Each kept time span is cut into its own temp file, and the files are then
                     // concatenated. A single span skips the cutting, and the one file is only
-                    // converted or moved.
-                    if (trimmingTimeStamps.Count != 1)
+                    // converted or moved, unless the recording was stopped while paused, which
+                    // leaves the pause at its end.
+                    if (trimmingTimeStamps.Count != 1 || stoppedWhilePaused)
                     {
-                        List<string> tmpFiles = new List<string>();
-                        foreach (var timeStamp in trimmingTimeStamps)
-                        {
-                            string tmpFile =
-                                Path.ChangeExtension(Path.GetTempFileName(),
-                                    "mp4");
-                            // The path goes into the list with forward slashes. Only the file name
-                            // is written to the concat list further on, so the separator style
-                            // does not matter there.
-                            tmpFiles.Add(tmpFile.Replace('\\', '/'));
-                            // -t takes a duration, so it is end minus start. Example: the span
-                            // (12, 20) becomes -ss 12 -t 8.
-                            string command = string.Format("-i \"{0}\" -ss {1} -t {2} \"{3}\"", sr.Options.OutputPath,
-                                timeStamp.Item1, timeStamp.Item2 - timeStamp.Item1, tmpFile);
-                            sr.RunCommand(command);
+                        sr.JoinSegments(trimmingTimeStamps, outputPath);
 
-                            while (!File.Exists(tmpFile)) ;
-                        }
-
-                        // The source recording is deleted only after every segment file exists.
-                        // The attribute is reset first, because File.Delete throws on a read-only
-                        // file.
-                        File.SetAttributes(sr.Options.OutputPath, FileAttributes.Normal);
-                        File.Delete(sr.Options.OutputPath);
-                        while (File.Exists(sr.Options.OutputPath)) ;
-
-                        // Each line in the concat list is "file 'name'". The segment files are
-                        // named without a directory, so ffmpeg looks for them beside the list
-                        // file, which is also created in the temp folder.
-                        var str = new StringBuilder();
-
-                        foreach (var tmpFile in tmpFiles)
-                            str.AppendLine("file '" + Path.GetFileName(tmpFile) + "'");
-
-                        string tmpFilePath = Path.ChangeExtension(Path.GetTempFileName(), "txt");
-                        File.WriteAllText(tmpFilePath,
-                            str.ToString());
-                        while (!File.Exists(tmpFilePath)) ;
-
-                        // -safe 0 lets the concat demuxer accept the list's path entries. -c copy
-                        // joins the segments without re-encoding them, so the segments must share
-                        // one codec setup, which they do because all come from the same source
-                        // file.
-                        string mergeCommand = "-f concat -safe 0 -i \"" + tmpFilePath.Replace('\\', '/') + "\" -c copy \"" +
-                                              outputPath + "\"";
-                        sr.RunCommand(mergeCommand);
-
-                        while (!File.Exists(outputPath)) ;
-
-                        // The gif path is the recording path with its last three characters
-                        // replaced, so the recording path is assumed to end in a three-letter
+                        // The gif path is the target path with its last three characters
+                        // replaced, so the target path is assumed to end in a three-letter
                         // extension such as mp4.
                         if (AppConfig.output_type == OutputType.Gif)
                         {
                             // For local recording we want to save the output as gif, if configured.
-                            string gifPath = sr.Options.OutputPath.Substring(0, sr.Options.OutputPath.Length - 3) + "gif";
+                            string gifPath = outputPath.Substring(0, outputPath.Length - 3) + "gif";
                             string mp4Path = outputPath;
 
                             CreateGif(mp4Path, gifPath, forZalsavexCapture);
@@ -140,14 +94,8 @@ namespace DrataFen.Windows
                                 File.Delete(outputPath);
                             }
 
-                            // Zalsavex wants the conversion regardless of the output type
-                            if (forZalsavexCapture)
-                            {
-                                // For Zalsavex the gif path is returned in place of the mp4 path.
-                                // The mp4 has already been deleted whenever Gif output is
-                                // configured.
-                                outputPath = gifPath;
-                            }
+                            // The gif path is returned in place of the deleted mp4 path.
+                            outputPath = gifPath;
 
                         }
 
@@ -171,7 +119,7 @@ namespace DrataFen.Windows
                         if (AppConfig.output_type == OutputType.Gif)
                         {
                             // For local recording we want to save the output as gif, if configured.
-                            string gifPath = sr.Options.OutputPath.Substring(0, sr.Options.OutputPath.Length - 3) + "gif";
+                            string gifPath = outputPath.Substring(0, outputPath.Length - 3) + "gif";
                             string mp4Path = sr.Options.OutputPath;
 
                             CreateGif(mp4Path, gifPath, forZalsavexCapture);
@@ -188,11 +136,7 @@ namespace DrataFen.Windows
                                 File.Delete(sr.Options.OutputPath);
                             }
 
-                            // Zalsavex wants the conversion regardless of the output type
-                            if (forZalsavexCapture)
-                            {
-                                outputPath = gifPath;
-                            }
+                            outputPath = gifPath;
                         }
                         else
                         {
@@ -202,6 +146,7 @@ namespace DrataFen.Windows
                             File.Move(sr.Options.OutputPath, outputPath);
                         }
 
+                        FileSizeExceeded |= new FileInfo(outputPath).Length.ToMb() > 100;
                         lastCapture = new System.Tuple<Image, string>(Image, outputPath);
                         return lastCapture;
                     }
@@ -333,8 +278,8 @@ namespace DrataFen.Windows
                     PointToScreenCorrected(Mouse.GetPosition(this));
                     return new FreehandShape(baseImage, rect, new System.Drawing.Point((int)Cut_tl.X, (int)Cut_tl.Y),
                         AnnotateUtil.genFreeHandDrawingShape(LineWidths[CurrentLineWidthIdx], fgCol,
-                            drawingColor,
-                            (int)DrawingThickness,
+                            pencilColor,
+                            pencilThickness,
                             cvsMain.Children.OfType<FreehandShape>()
                                 .LastOrDefault()), true, null, true, bigX, differentScalingFactors, scalingFactor);
                 };

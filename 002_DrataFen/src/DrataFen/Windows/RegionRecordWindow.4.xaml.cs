@@ -180,8 +180,8 @@ namespace DrataFen.Windows
                 CaptureArea = new Rectangle(
                         (int)x + 5,
                         (int)y + 5,
-                        (int)((rect.Width / 2 * 2 - 10) * scalingFactor),
-                        (int)((rect.Height / 2 * 2 - 10) * scalingFactor))
+                        (int)((rect.Width - 10) * scalingFactor) / 2 * 2,
+                        (int)((rect.Height - 10) * scalingFactor) / 2 * 2)
             };
             // This only builds the recorder. Recording starts later through sr.StartRecording.
             sr = new ScreenRecorder(ScreenRecordOutput.FFmpeg, options, new Screenshot(), options.CaptureArea);
@@ -276,9 +276,10 @@ namespace DrataFen.Windows
             {
 
                 Point mouse = GetMousePosition2();
-                // The pixel position is divided by scalingFactor to give canvas units.
-                mouse.X = mouse.X / scalingFactor;
-                mouse.Y = mouse.Y / scalingFactor;
+                // The pixel position, taken from the virtual screen's origin, is divided by
+                // scalingFactor to give canvas units.
+                mouse.X = (mouse.X - SystemInformation.VirtualScreen.Left) / scalingFactor;
+                mouse.Y = (mouse.Y - SystemInformation.VirtualScreen.Top) / scalingFactor;
 
                 System.Windows.Shapes.Path myPath = null;
 
@@ -323,7 +324,8 @@ namespace DrataFen.Windows
 
 
                 myPath.Data = myEllipseGeometry;
-                cvsMain.Children.Add(myPath);
+                // Inserted first, so that undo, which takes the last child, never meets a bubble.
+                cvsMain.Children.Insert(0, myPath);
 
                 // Both radii grow from 5 to 40 together. With the default one-second duration and
                 // a SpeedRatio of 3, the bubble lasts about a third of a second.
@@ -359,11 +361,12 @@ namespace DrataFen.Windows
                     }
                 };
 
-                // When finished, the geometry is cleared and the name released, so the next click
-                // can create a new bubble. The path itself stays in cvsMain.Children.
+                // When finished, the geometry is cleared, the path removed and the name released,
+                // so the next click can create a new bubble.
                 myStoryboard.Completed += (s, e) =>
                 {
                     myPath.Data = null;
+                    cvsMain.Children.Remove(myPath);
                     try
                     {
 
@@ -550,6 +553,7 @@ namespace DrataFen.Windows
         }
         public async void PauseRecording()
         {
+            if (State != RegionRecordState.Recording || sr == null) return;
             btncancelgoback.Visibility = Visibility.Collapsed;
             checkRecordAudio.Visibility = Visibility.Collapsed;
             checkRecordInputAudio.Visibility = Visibility.Collapsed;
@@ -582,7 +586,7 @@ namespace DrataFen.Windows
             // The segment timer stops and the wait timer measures the pause. StartRecording reads
             // that pause when it resumes.
             timer.Stop();
-            waitTimer.Start();
+            waitTimer.Restart();
             recordingTimer.Stop();
             boxDims.Visibility = Visibility.Visible;
             btnRecord.Foreground = Brushes.Orange;

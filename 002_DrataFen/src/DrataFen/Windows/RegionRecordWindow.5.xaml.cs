@@ -155,7 +155,7 @@ namespace DrataFen.Windows
 
                 await Task.Run(() =>
                 {
-                    sr.StopRecording();
+                    sr?.StopRecording();
                 });
             }
             else if (State == RegionRecordState.Paused)
@@ -192,6 +192,7 @@ namespace DrataFen.Windows
 
                 boxSave.Visibility = Visibility.Visible;
                 State = RegionRecordState.Recorded;
+                stoppedWhilePaused = true;
                 recordingTimer.Stop();
 
                 if (App.TeamsClientApplication.Authenticated && Helpers.Helpers.CheckForInternetConnection())
@@ -367,7 +368,7 @@ namespace DrataFen.Windows
             {
                 DisposeShapes();
                 baseImage?.Dispose();
-                m_GlobalHook.MouseDown += M_GlobalHook_MouseDown;
+                m_GlobalHook.MouseDown -= M_GlobalHook_MouseDown;
                 m_GlobalHook.Dispose();
 
                 sr?.StopRecording();

@@ -385,8 +385,8 @@ namespace DrataFen.Windows
                 if(State == RegionRecordState.Recording)
                 {
                     await Task.Run(() => {
-                        sr.StopRecording();
-                        sr.StopRecording();
+                        sr?.StopRecording();
+                        sr?.StopRecording();
                     });
                 }
                 Close();

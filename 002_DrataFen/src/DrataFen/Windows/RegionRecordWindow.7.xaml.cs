@@ -70,6 +70,7 @@ namespace DrataFen.Windows
                 CloseAnimationType = CalloutAnimation.ScaleFromCenter,
                 AutoClose = false
             };
+            CalloutPopupService.Show(radcallout, btnSettings, settings);
         }
         private void btnEditStopRecordHotKey_Click(object sender, RoutedEventArgs e)
         {

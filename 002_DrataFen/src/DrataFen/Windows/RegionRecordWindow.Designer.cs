@@ -195,7 +195,7 @@ namespace DrataFen.Windows {
                     toggleStack.Opacity = 1;
                     btnEditRecordHotKey.Visibility = System.Windows.Visibility.Visible;
                     btnShowHideToolsHotKey.Visibility = System.Windows.Visibility.Visible;
-                    btnFilledSquare.Visibility = System.Windows.Visibility.Collapsed;
+                    btnFilledSquare.Visibility = System.Windows.Visibility.Visible;
                     btnRecordSeperator.Visibility = System.Windows.Visibility.Visible;
                     settingsSeperator.Visibility = System.Windows.Visibility.Visible;
                     btnRevert.Visibility = System.Windows.Visibility.Visible;
@@ -365,7 +365,7 @@ namespace DrataFen.Windows {
                             App.AudioDevices = DrataFen.Helpers.DirectShowHelper.GetAudioDevices().Where(x => !x.Contains("virtual-audio-capturer")).ToList();
                             audioInputs.ItemsSource = App.AudioDevices;
                             audioInputs.SelectedItem = App.AudioDevices.FirstOrDefault();
-                            audioInputs.SelectedItem = 0;
+                            audioInputs.SelectedIndex = 0;
                             if (!(App.AudioDevices.Any())) {
                                 System.Windows.MessageBox.Show("No audio inputs found!", "Cannot enable audio input recording");
                                 checkRecordInputAudio.Checked -= btnWithInputAudio_Click;

@@ -35,7 +35,43 @@ namespace DrataFen.Windows
         public RegionRecordWindow(HotkeyType mode, bool startRightAway = false)
         {
             InitializeComponent();
-            throw new NotImplementedException();
+            using (var desktop = System.Drawing.Graphics.FromHwnd(IntPtr.Zero))
+            {
+                IntPtr hdc = desktop.GetHdc();
+                scalingFactor = GetDeviceCaps(hdc, (int)DeviceCap.DESKTOPVERTRES) / (double)GetDeviceCaps(hdc, (int)DeviceCap.VERTRES);
+                bigX = (uint)GetDeviceCaps(hdc, (int)DeviceCap.LOGPIXELSY);
+                desktop.ReleaseHdc(hdc);
+            }
+            showResizeButtons = mode == HotkeyType.RegionRecording;
+            filename = CaptureTasks.getCaptureNameStamp() + (AppConfig.output_type == OutputType.Gif ? ".gif" : ".mp4");
+
+            // The audio check boxes toggle their flags on every change, so they are set before the Init
+            // methods read the flags from AppConfig.
+            checkRecordAudio.IsChecked = AppConfig.record_audio;
+            checkRecordInputAudio.IsChecked = AppConfig.record_input_audio;
+            audioInputs.ItemsSource = App.AudioDevices;
+            checkShowClicks.IsChecked = enableBubbleOnClick = AppConfig.enableBubbleOnClick;
+            slOutputVolume.Value = AppConfig.output_audio_volume;
+            slInputVolume.Value = AppConfig.input_audio_volume;
+            lblOutputVolume.Content = AppConfig.output_audio_volume.ToString("0", System.Globalization.CultureInfo.InvariantCulture);
+            lblInputVolume.Content = AppConfig.input_audio_volume.ToString("0", System.Globalization.CultureInfo.InvariantCulture);
+            m_GlobalHook = Hook.GlobalEvents();
+            m_GlobalHook.MouseDown += M_GlobalHook_MouseDown;
+
+            if (mode == HotkeyType.RegionRecording)
+            {
+                InitializeRegionRecording();
+            }
+            else
+            {
+                // The fixed-region Init methods step State on to Selected.
+                State = RegionRecordState.Intermediate;
+                if (mode == HotkeyType.FullscreenRecording)
+                    InitializeFullscreenRecording();
+                else
+                    InitializeCurrentScreenCapture(startRightAway);
+            }
+            IsInit = true;
         }
 
         // Fields, so that the drag and size code can change X and Y in place.
@@ -68,6 +104,7 @@ namespace DrataFen.Windows
         List<Tuple<TimeSpan, TimeSpan>> trimmingTimeStamps = new List<Tuple<TimeSpan, TimeSpan>>();
         Tuple<System.Drawing.Image, string> lastCapture;
         bool FileSizeExceeded;
+        bool stoppedWhilePaused;
         DispatcherTimer t;
         DateTime start;
 
@@ -114,6 +151,9 @@ namespace DrataFen.Windows
         [DllImport("user32.dll")]
         [return: MarshalAs(UnmanagedType.Bool)]
         private static extern bool GetCursorPos(ref Win32Point pt);
+
+        [DllImport("gdi32.dll")]
+        private static extern int GetDeviceCaps(IntPtr hdc, int index);
 
         private void M_GlobalHook_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
         {

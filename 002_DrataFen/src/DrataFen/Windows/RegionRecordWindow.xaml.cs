@@ -117,7 +117,7 @@ namespace DrataFen.Windows
             // scalingFactor keeps whatever value it already has.
             if (!differentScalingFactors ) { scalingFactor = 1; }
 
-            btnCopy.Visibility = Visibility.Collapsed;
+            btnCopy.Visibility = Visibility.Visible;
             if (AppConfig.output_type != OutputType.Gif) { btnCopy.Visibility = Visibility.Collapsed; }
             
             // The virtual screen spans all monitors. Top and Left can be negative when a monitor
@@ -302,7 +302,7 @@ namespace DrataFen.Windows
             differentScalingFactors = DifferentScalingFactors();
             if (!differentScalingFactors) { scalingFactor = 1; }
 
-            btnCopy.Visibility = Visibility.Collapsed;
+            btnCopy.Visibility = Visibility.Visible;
             if (AppConfig.output_type != OutputType.Gif) { btnCopy.Visibility = Visibility.Collapsed; }
             Top = SystemParameters.VirtualScreenTop;
             Left = SystemParameters.VirtualScreenLeft;
@@ -465,7 +465,7 @@ namespace DrataFen.Windows
             differentScalingFactors = DifferentScalingFactors();
             if (!differentScalingFactors) { scalingFactor = 1; }
             
-            btnCopy.Visibility = Visibility.Collapsed;
+            btnCopy.Visibility = Visibility.Visible;
             if (AppConfig.output_type != OutputType.Gif) { btnCopy.Visibility = Visibility.Collapsed; }
 
             Top = SystemParameters.VirtualScreenTop;
