@@ -62,14 +62,6 @@ namespace DrataFen.Capture
             throw new NotImplementedException();
         }
 
-        /// <summary>
-        /// Opens the recording window in the mode of hotkey; first is a region chosen beforehand.
-        /// </summary>
-        public static void CaptureRecord(Rectangle? first = null, HotkeyType hotkey = HotkeyType.RegionRecording)
-        {
-            throw new NotImplementedException();
-        }
-
         public static void SaveLocal(Image img, string path, ImageType type)
         {
             throw new NotImplementedException();
