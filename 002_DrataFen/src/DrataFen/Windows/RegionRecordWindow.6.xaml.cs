@@ -384,8 +384,8 @@ namespace DrataFen.Windows
                 if(State == RegionRecordState.Recording)
                 {
                     await Task.Run(() => {
-                        sr.StopRecording();
-                        sr.StopRecording();
+                        sr?.StopRecording();
+                        sr?.StopRecording();
                     });
                 }
                 Close();
