@@ -6,6 +6,7 @@ namespace DrataFen.Tests.Config
     /// <summary>
     /// AppConfig against the program's shipped App.config (linked as this assembly's config).
     /// </summary>
+    [Collection("AppConfig")]
     public class AppConfigTests
     {
         [Fact]

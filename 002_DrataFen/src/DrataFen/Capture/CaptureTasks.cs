@@ -20,8 +20,8 @@ namespace DrataFen.Capture
     public static partial class CaptureTasks
     {
         /// <summary>
-        /// The folder given last (root\Images, or Pictures without a root) is what the main page
-        /// offers when the image folder has gone.
+        /// The default folder becomes the backup the main page offers when the chosen folder has
+        /// gone; the main page opens the parent of ImageBackupFolder, hence the trailing separator.
         /// </summary>
         public static void resetLocalSavePath(bool force, string root)
         {

@@ -18,7 +18,6 @@ namespace DrataFen.Windows
     public partial class EditorWindow : Window
     {
         private readonly System.Drawing.Bitmap image;
-        private ShapeWrapper placed;
         private int nextStep = 1;
 
         /// <summary>
@@ -35,14 +34,12 @@ namespace DrataFen.Windows
             cvs.Height = this.image.Height;
             cvs.Background = new ImageBrush(CapUtil.ToImageSource(this.image));
             cvs.MouseLeftButtonDown += Cvs_MouseLeftButtonDown;
-            cvs.MouseMove += (s, e) => placed?.MouseMV(null, e, true);
-            // Also when the shape handled the release itself.
-            cvs.AddHandler(MouseLeftButtonUpEvent, new MouseButtonEventHandler(Cvs_MouseLeftButtonUp), true);
             Closed += (s, e) => this.image.Dispose();
         }
 
         /// <summary>
-        /// Places a shape of the chosen tool at the click and lets the drag size it.
+        /// Places a shape of the chosen tool at the click; the shape takes the mouse and the drag
+        /// sizes it.
         /// </summary>
         private void Cvs_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
@@ -71,18 +68,8 @@ namespace DrataFen.Windows
             cvs.Children.Add(sw);
             if (sw.Resizable)
             {
-                placed = sw;
                 sw.DragStart(null, e, ShapeWrapper.DragMode.ResizeBR, true);
             }
-        }
-
-        private void Cvs_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
-        {
-            if (placed != null && !e.Handled)
-            {
-                placed.DragStop(null, e);
-            }
-            placed = null;
         }
 
         private void Shape_Deleted(object sender, EventArgs e)
