@@ -1,5 +1,6 @@
 using DrataFen.Config;
 using DrataFen.Enums;
+using DrataFen.FFmpeg;
 using DrataFen.Hotkey;
 using DrataFen.Windows;
 using Microsoft.Win32;
@@ -71,6 +72,13 @@ namespace DrataFen.Capture
 
             if (capture != null)
             {
+                // The toast and the Teams card show an MP4 recording through a GIF rendering of it.
+                if (AppConfig.output_type == OutputType.MP4)
+                {
+                    string preview = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(capture.Item2) + ".gif");
+                    var recorder = new ScreenRecorder(ScreenRecordOutput.FFmpeg, new ScreencastOptions { FFmpeg = FFMpegManager.GetFFmpegOptions() }, new Screenshot(), Rectangle.Empty);
+                    App.Mp4GifLink = await Task.Run(() => recorder.FFmpegEncodeAsGIF(capture.Item2, preview, false)) ? preview : null;
+                }
                 switch (state)
                 {
                     case RegionRecordState.Save:
