@@ -6,8 +6,6 @@ namespace CredentialManagement
 {
     public enum PersistanceType
     {
-        Session = 1,
-        LocalComputer = 2,
         Enterprise = 3
     }
 
@@ -44,12 +42,6 @@ namespace CredentialManagement
         {
             lock (Store)
                 return Store.Remove(Target);
-        }
-
-        public bool Exists()
-        {
-            lock (Store)
-                return Store.ContainsKey(Target);
         }
     }
 }

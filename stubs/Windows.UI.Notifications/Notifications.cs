@@ -18,8 +18,6 @@ namespace Windows.Data.Xml.Dom
         private readonly global::System.Xml.XmlDocument document = new global::System.Xml.XmlDocument();
 
         public void LoadXml(string xml) => document.LoadXml(xml);
-
-        public string GetXml() => document.OuterXml;
     }
 }
 
@@ -36,10 +34,8 @@ namespace Windows.UI.Notifications
     {
         public ToastNotification(XmlDocument content)
         {
-            Content = content;
         }
 
-        public XmlDocument Content { get; }
         public string Tag { get; set; }
 
         public event TypedEventHandler<ToastNotification, ToastDismissedEventArgs> Dismissed;

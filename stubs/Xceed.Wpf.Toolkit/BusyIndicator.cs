@@ -1,5 +1,5 @@
 // Stand-in for Xceed Extended WPF Toolkit: BusyIndicator shows its content and, while IsBusy, a light overlay
-// with BusyContent over it.
+// saying "Please wait..." over it.
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -13,8 +13,6 @@ namespace Xceed.Wpf.Toolkit
     public class BusyIndicator : ContentControl
     {
         public static readonly DependencyProperty IsBusyProperty = DependencyProperty.Register(nameof(IsBusy), typeof(bool), typeof(BusyIndicator));
-        public static readonly DependencyProperty BusyContentProperty = DependencyProperty.Register(nameof(BusyContent), typeof(object), typeof(BusyIndicator),
-            new PropertyMetadata("Please wait..."));
 
         private static readonly ControlTemplate BusyTemplate = CreateTemplate();
 
@@ -29,16 +27,10 @@ namespace Xceed.Wpf.Toolkit
             set => SetValue(IsBusyProperty, value);
         }
 
-        public object BusyContent
-        {
-            get => GetValue(BusyContentProperty);
-            set => SetValue(BusyContentProperty, value);
-        }
-
         private static ControlTemplate CreateTemplate()
         {
-            var busy = new FrameworkElementFactory(typeof(ContentPresenter));
-            busy.SetValue(ContentPresenter.ContentProperty, new TemplateBindingExtension(BusyContentProperty));
+            var busy = new FrameworkElementFactory(typeof(TextBlock));
+            busy.SetValue(TextBlock.TextProperty, "Please wait...");
             busy.SetValue(HorizontalAlignmentProperty, HorizontalAlignment.Center);
             busy.SetValue(VerticalAlignmentProperty, VerticalAlignment.Center);
             var overlay = new FrameworkElementFactory(typeof(Border));
