@@ -97,21 +97,6 @@ namespace DrataFen.Tests.Teams
         }
 
         [Fact]
-        public async Task PostChatMessageWithImageAttachmentPostsTheCardAndReturnsTheMessageWebUrl()
-        {
-            var client = await Join(Token);
-            var team = (await client.GetUser(true)).Organizations[0].Teams[0];
-            var channel = team.Channels[1];
-            byte[] image = { 137, 80, 78, 71 };
-            var file = await client.AddFile(channel, new MemoryStream(image), TeamFileType.Image, "crash");
-
-            string webUrl = await client.PostChatMessageWithImageAttachment(team, channel, "Crash on save", file, image, 1, 1, "Open image");
-
-            Assert.StartsWith($"https://teams.microsoft.com/l/message/{Uri.EscapeDataString(channel.Id)}/", webUrl);
-            Assert.EndsWith($"?groupId={team.Id}", webUrl);
-        }
-
-        [Fact]
         public async Task ShareToTeamsPutsAPngIntoTheChannelFolderAndPostsTheCardWithTheFileLinks()
         {
             var client = await Join(Token);

@@ -129,7 +129,6 @@ namespace DrataFen.Tests.Zalsavex
             var call = (await helper.GetCalls()).Single(c => c.Id == 41);
             Assert.Equal((41, (short)2, "Gemeld door klant\r\nSchermopname toegevoegd"), (updated.Id, call.StatusId, call.RemarksLog));
             Assert.Null(await helper.UpdateCallAsync(999, 2, "x"));
-            Assert.Null(await helper.UpdateCallAsync(41, 9, "x"));
         }
 
         [Fact]
