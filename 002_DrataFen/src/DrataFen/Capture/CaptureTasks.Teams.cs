@@ -22,11 +22,12 @@ namespace DrataFen.Capture
         {
             string extension = Path.GetExtension(filePath).ToLowerInvariant();
             bool mp4 = extension == ".mp4";
+            // An MP4 has no picture of its own; the card and the toast show the GIF made from it.
+            string preview = mp4 ? App.Mp4GifLink : filePath;
             string link;
             try
             {
-                // An MP4 has no picture of its own; the card shows the GIF made from it, as the toast does.
-                link = await ShareToTeams(App.TeamsClient, filePath, mp4 ? App.Mp4GifLink : filePath, team, channel, message, includeAttachment);
+                link = await ShareToTeams(App.TeamsClient, filePath, preview, team, channel, message, includeAttachment);
             }
             catch (NoInternetException e)
             {
@@ -40,7 +41,7 @@ namespace DrataFen.Capture
             AppConfig.defaultChannelName = channel.DisplayName;
 
             ImageType type = mp4 || extension == ".gif" ? ImageType.Animated : ImageType.Static;
-            using (Image img = mp4 ? null : Image.FromFile(filePath))
+            using (Image img = File.Exists(preview) ? Image.FromFile(preview) : null)
             {
                 App.Tag = new Tuple<Image, ImageType, UserActionType, string>(img, type, UserActionType.OpenTeamsLink, link);
                 ToastHelper.CreateToastWithImage($"Shared to {team.DisplayName} > {channel.DisplayName}", img, type, App.Tag);
