@@ -473,6 +473,11 @@ namespace DrataFen
             // (-ToastActivated) is a start in the tray, after which the activator acts.
             if (!DrataFen.Windows.WakeProxy.WakeRunningInstance())
             {
+                // This only records whether the config was invalid; the message is shown later in
+                // MainScreen_Loaded, once the window exists. It runs before the first write, which
+                // throws on a corrupt per-user config.
+                SetConfig();
+
                 // Forced on for every normal start before ConfigureBackgroundUpdating reads it, so
                 // only the disable-auto-update registry value can turn background updates off.
                 Config.AppConfig.background_updating = true;
@@ -481,10 +486,6 @@ namespace DrataFen
                 SetIsAutoUpdatingDisabled();
 
                 bool startMinimized = false;
-
-                // This only records whether the config was invalid; the message is shown later in
-                // MainScreen_Loaded, once the window exists.
-                SetConfig();
 
                 SetIsFirstRun();
                 SetAudioDevices();
