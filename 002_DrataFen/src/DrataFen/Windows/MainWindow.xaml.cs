@@ -9,6 +9,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows;
@@ -131,9 +132,15 @@ namespace DrataFen.Windows
             Warnings.Add(warning);
         }
 
+        /// <summary>
+        /// Clears the hotkey warnings; the issues warning stays until the issues are fixed.
+        /// </summary>
         public void ResetNotifications()
         {
-            Warnings.Clear();
+            foreach (var warning in Warnings.Where(x => x.Type == WarningType.NoHotKeysConfigured).ToList())
+            {
+                Warnings.Remove(warning);
+            }
         }
 
         /// <summary>
