@@ -20,6 +20,7 @@ namespace DrataFen.Windows.Pages
         /// </summary>
         public void Login(LoginPage login)
         {
+            this.Dispatcher.Invoke(() => App.User = new Users.User(login.tbUname.Text));
             HotkeyConfig.Load();
             HotkeyConfig.ApplyAllHotkeys();
             this.Dispatcher.Invoke(() =>
