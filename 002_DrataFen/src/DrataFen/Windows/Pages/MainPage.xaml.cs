@@ -276,10 +276,11 @@ namespace DrataFen.Windows.Pages
 
         /// <summary>
         /// Only the current sub-page is disposed, and only if it implements IDisposable; the page
-        /// itself holds nothing else to release.
+        /// itself only hides its tray icon, as the next MainPage brings its own.
         /// </summary>
         public void Dispose()
         {
+            icon.ShowTrayIcon = false;
             if (subPageZone.Content is IDisposable)
             {
                 (subPageZone.Content as IDisposable).Dispose();
