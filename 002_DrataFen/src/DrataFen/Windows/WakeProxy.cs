@@ -15,6 +15,11 @@ namespace DrataFen.Windows
         private static IpcChannel channel;
 
         /// <summary>
+        /// Per user, since the port is seen by every session on the machine.
+        /// </summary>
+        private static readonly string port = "DrataFen-" + Environment.UserName;
+
+        /// <summary>
         /// The first instance takes the port and serves a WakeProxy on it; a later start finds the
         /// port taken, wakes that instance and returns true.
         /// </summary>
@@ -22,12 +27,12 @@ namespace DrataFen.Windows
         {
             try
             {
-                channel = new IpcChannel("DrataFen");
+                channel = new IpcChannel(port);
             }
             catch (RemotingException)
             {
                 ChannelServices.RegisterChannel(new IpcClientChannel(), false);
-                ((WakeProxy)Activator.GetObject(typeof(WakeProxy), "ipc://DrataFen/WakeProxy")).Awake();
+                ((WakeProxy)Activator.GetObject(typeof(WakeProxy), "ipc://" + port + "/WakeProxy")).Awake();
                 return true;
             }
             ChannelServices.RegisterChannel(channel, false);
