@@ -47,10 +47,15 @@ namespace DrataFen.Windows
 
         /// <summary>
         /// The new instance inherits CAPTURETOOL_RESTART and so starts minimized; it must find the
-        /// wake port and the hotkeys free.
+        /// wake port and the hotkeys free. A further call before the shutdown (a display change
+        /// is often reported more than once) finds the restart under way.
         /// </summary>
         public void RestartApplication()
         {
+            if (shouldClose)
+            {
+                return;
+            }
             Environment.SetEnvironmentVariable("CAPTURETOOL_RESTART", "1");
             WakeProxy.Release();
             UnregAllHKs();
