@@ -9,6 +9,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows;
@@ -46,10 +47,15 @@ namespace DrataFen.Windows
 
         /// <summary>
         /// The new instance inherits CAPTURETOOL_RESTART and so starts minimized; it must find the
-        /// wake port and the hotkeys free.
+        /// wake port and the hotkeys free. A further call before the shutdown (a display change
+        /// is often reported more than once) finds the restart under way.
         /// </summary>
         public void RestartApplication()
         {
+            if (shouldClose)
+            {
+                return;
+            }
             Environment.SetEnvironmentVariable("CAPTURETOOL_RESTART", "1");
             WakeProxy.Release();
             UnregAllHKs();
@@ -131,9 +137,15 @@ namespace DrataFen.Windows
             Warnings.Add(warning);
         }
 
+        /// <summary>
+        /// Clears the hotkey warnings; the issues warning stays until the issues are fixed.
+        /// </summary>
         public void ResetNotifications()
         {
-            Warnings.Clear();
+            foreach (var warning in Warnings.Where(x => x.Type == WarningType.NoHotKeysConfigured).ToList())
+            {
+                Warnings.Remove(warning);
+            }
         }
 
         /// <summary>
