@@ -295,8 +295,8 @@ namespace DrataFen.Windows
                 {
                     await Task.Run(() =>
                     {
-                        sr.StopRecording(); 
-                        sr.StopRecording();
+                        sr?.StopRecording(); 
+                        sr?.StopRecording();
                     });
                 }
                 

@@ -169,10 +169,10 @@ namespace DrataFen.Windows.Controls
         }
 
         /// <summary>
-        /// Enter or Escape ends the typing; Escape is kept from the window, where it would revert or
-        /// close the capture.
+        /// Enter or Escape ends the typing; Escape is kept from the window, where it would close
+        /// the capture.
         /// </summary>
-        private void textBox_KeyUp(object sender, KeyEventArgs e)
+        private void textBox_KeyDown(object sender, KeyEventArgs e)
         {
             if (e.Key == Key.Enter || e.Key == Key.Escape)
             {
