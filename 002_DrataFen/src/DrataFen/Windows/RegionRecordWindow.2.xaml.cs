@@ -362,14 +362,15 @@ namespace DrataFen.Windows
 
         /// <summary>
         /// Returns the window to the Ready state. If cap_back_close is set and no override is
-        /// passed, the window closes instead.
+        /// passed, or the region is fixed (full screen, active screen) and so cannot be drawn
+        /// anew, the window closes instead.
         /// </summary>
         void Revert(bool overrideClose = false)
         {
             Mouse.OverrideCursor = null;
             sr?.StopRecording();
             
-            if (AppConfig.cap_back_close && !overrideClose)
+            if ((AppConfig.cap_back_close && !overrideClose) || !regionRecord)
             {
 
                 State = RegionRecordState.Ready;
@@ -406,6 +407,7 @@ namespace DrataFen.Windows
                 firstTime = new TimeSpan(0, 0, 0, 0);
                 secondTime = new TimeSpan(0, 0, 0, 0);
                 trimmingTimeStamps = new List<Tuple<TimeSpan, TimeSpan>>();
+                stoppedWhilePaused = false;
                 Cut_tl = new Point();
                 Cut_br = new Point();
                 resizeBL.Visibility = Visibility.Collapsed;
@@ -448,6 +450,7 @@ namespace DrataFen.Windows
                     setP1();
                     State = RegionRecordState.Intermediate;
                     PreviewMouseLeftButtonDown -= RC_MouseLeftDown;
+                    MouseLeftButtonDown -= RC_MouseLeftDown;
                     MouseLeftButtonDown += RC_MouseLeftDown;
                     return;
                 }

@@ -553,7 +553,9 @@ namespace DrataFen.Windows
         }
         public async void PauseRecording()
         {
-            if (State != RegionRecordState.Recording || sr == null) return;
+            // Without allow_stop_start_recording the segment timer does not run, so a pause (by its
+            // hotkey) would cut away all that was recorded before it.
+            if (State != RegionRecordState.Recording || sr == null || !AppConfig.allow_stop_start_recording) return;
             btncancelgoback.Visibility = Visibility.Collapsed;
             checkRecordAudio.Visibility = Visibility.Collapsed;
             checkRecordInputAudio.Visibility = Visibility.Collapsed;
@@ -702,6 +704,7 @@ namespace DrataFen.Windows
             waitTimer.Reset();
             recordingTimer.Stop();
             trimmingTimeStamps.Clear();
+            stoppedWhilePaused = false;
             SetRecordingIcon();
             dimsSeperator2.Visibility = Visibility.Visible;
 
