@@ -39,7 +39,7 @@ namespace DrataFen.Windows
 
         /// <summary>
         /// Places a shape of the chosen tool at the click; the shape takes the mouse and the drag
-        /// sizes it.
+        /// sizes it, or draws the arrow of a text with an arrow, whose text is typed after.
         /// </summary>
         private void Cvs_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
@@ -56,16 +56,28 @@ namespace DrataFen.Windows
                 arrow.DragStart(null, e, ArrowShape.DragMode.ResizeBR, true);
                 return;
             }
-            BaseShape shape = btnBox.IsChecked == true ? AnnotateUtil.genRectangleDrawingShape(width, color, cvs.Children.OfType<ShapeWrapper>().LastOrDefault(x => x.Shape is RectangleDrawingShape))
+            BaseShape shape = btnBox.IsChecked == true ? AnnotateUtil.genRectangleDrawingShape(width, color, cvs.Children.OfType<ShapeWrapper>().LastOrDefault(x => x.Shape.GetType() == typeof(RectangleDrawingShape)))
+                : btnFilledSquare.IsChecked == true ? AnnotateUtil.genSolidRectangleDrawingShape(color, cvs.Children.OfType<ShapeWrapper>().LastOrDefault(x => x.Shape is SolidRectangleDrawingShape))
                 : btnStep.IsChecked == true ? AnnotateUtil.genStepDrawingShape(nextStep++, color, Colors.White)
-                : btnPixelate.IsChecked == true ? (BaseShape)AnnotateUtil.genPixelateEffectShape() : null;
+                : btnText.IsChecked == true ? AnnotateUtil.genTextDrawingShape("Text", null)
+                : btnTextWithArrow.IsChecked == true ? AnnotateUtil.genTextDrawingWithArrowShape("Text", null)
+                : btnHighlight.IsChecked == true ? AnnotateUtil.genHighlightEffectShape()
+                : btnPixelate.IsChecked == true ? AnnotateUtil.genPixelateEffectShape()
+                : btnBlur.IsChecked == true ? (BaseShape)AnnotateUtil.getBlurEffectShape() : null;
             if (shape == null)
             {
                 return;
             }
-            var sw = new ShapeWrapper(image, point, shape, !(shape is StepDrawingShape), null, false, 96, false, 1, true);
+            var sw = new ShapeWrapper(image, point, shape, !(shape is StepDrawingShape || shape is TextDrawingShape), null, false, 96, false, 1, true);
+            // The shape's top-left at the click, not the control's.
+            var (topX, topY) = sw.getTopLeft();
+            sw.Update(new System.Drawing.Point(point.X - topX, point.Y - topY));
             sw.Deleted += Shape_Deleted;
             cvs.Children.Add(sw);
+            if (shape is TextDrawingWithArrowShape)
+            {
+                sw.DrawLineStart(null, e);
+            }
             if (sw.Resizable)
             {
                 sw.DragStart(null, e, ShapeWrapper.DragMode.ResizeBR, true);
