@@ -125,8 +125,9 @@ namespace DrataFen.Windows
         string drawingColor, pencilColor;
         int pencilThickness;
         Color bgCol = (Color)ColorConverter.ConvertFromString(AppConfig.default_drawing_color);
-        int[] LineWidths = { 1, 2, 3, 5, 8 };
-        int CurrentLineWidthIdx = 2;
+        // Nothing offers another width, so arrows and boxes take the configured one.
+        int[] LineWidths = { AppConfig.default_line_width };
+        int CurrentLineWidthIdx = 0;
         IEnumerable<System.Drawing.FontFamily> FontFamilies = System.Drawing.FontFamily.Families;
         int nextStep = 1;
         bool toggled = true;
