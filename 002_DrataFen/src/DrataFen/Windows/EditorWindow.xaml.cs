@@ -52,6 +52,7 @@ namespace DrataFen.Windows
                 var arrow = new ArrowShape(image, point, AnnotateUtil.genArrowDrawingShape(width, Colors.White, color, cvs.Children.OfType<ArrowShape>().LastOrDefault()),
                     true, null, true, 96, false, 1, true) { EditorWindowCanvas = cvs };
                 arrow.Deleted += Shape_Deleted;
+                arrow.AddTextboxBelow += Shape_AddTextboxBelow;
                 cvs.Children.Add(arrow);
                 arrow.DragStart(null, e, ArrowShape.DragMode.ResizeBR, true);
                 return;
@@ -73,6 +74,7 @@ namespace DrataFen.Windows
             var (topX, topY) = sw.getTopLeft();
             sw.Update(new System.Drawing.Point(point.X - topX, point.Y - topY));
             sw.Deleted += Shape_Deleted;
+            sw.AddTextboxBelow += Shape_AddTextboxBelow;
             cvs.Children.Add(sw);
             if (shape is TextDrawingWithArrowShape)
             {
@@ -87,6 +89,20 @@ namespace DrataFen.Windows
         private void Shape_Deleted(object sender, EventArgs e)
         {
             cvs.Children.Remove((UIElement)sender);
+        }
+
+        /// <summary>
+        /// A text under the shape, its left edge in line with the shape's, to be typed at once.
+        /// </summary>
+        private void Shape_AddTextboxBelow(object sender, EventArgs e)
+        {
+            System.Drawing.Rectangle r = sender is ShapeWrapper wrapper ? wrapper.GetShapeRect() : ((ArrowShape)sender).GetShapeRect();
+            var text = new ShapeWrapper(image, r.Location, AnnotateUtil.genTextDrawingShape("Text", null), false, null, false, 96, false, 1, true);
+            var (topX, topY) = text.getTopLeft();
+            text.Update(new System.Drawing.Point(r.X + 5 - topX, r.Bottom + 10 - topY));
+            text.Deleted += Shape_Deleted;
+            text.AddTextboxBelow += Shape_AddTextboxBelow;
+            cvs.Children.Add(text);
         }
 
         /// <summary>
