@@ -143,6 +143,8 @@ namespace DrataFen.Windows
                             // The attribute is reset so File.Move does not fail on a read-only
                             // source.
                             File.SetAttributes(sr.Options.OutputPath, FileAttributes.Normal);
+                            // A file chosen to be replaced (Save as) would make File.Move throw.
+                            File.Delete(outputPath);
                             File.Move(sr.Options.OutputPath, outputPath);
                         }
 
