@@ -819,6 +819,7 @@ namespace DrataFen.Windows
 
                         cvsMain.Children.Add(sw);
 						sw.AddTextboxBelow += Sw_AddTextboxBelow;
+						sw.ShapeClicked += Sw_ShapeClicked;
 						sw.InvokeClick();
 
 
@@ -856,6 +857,7 @@ namespace DrataFen.Windows
                     }
                     PlacedArrowShape = sw;
                     PlacedArrowShape.AddTextboxBelow += Sw_AddTextboxBelow;
+                    PlacedArrowShape.ShapeClicked += Sw_ShapeClicked;
                     PlacedArrowShape.InvokeClick();
                     PlacedArrowShape.DragStart(null, e as MouseButtonEventArgs, ArrowShape.DragMode.ResizeBR, true);
                     PlacedArrowShape.Deleted += ArrowShape_Deleted;
