@@ -278,7 +278,10 @@ namespace DrataFen.Windows
                 }
                 currentStepNumber = step.Item1.Number;
             }
-            return;
+            // The walk gets through every step only when they run 1, 2, 3, ...; otherwise the button
+            // that renumbers them is offered.
+            bool inSequence = stepinformation.Count == 0 || (stepinformation.Min(x => x.Item1.Number) == 1 && currentStepNumber == stepinformation.Count);
+            stepOptions.Visibility = inSequence ? Visibility.Collapsed : Visibility.Visible;
         }
 
         /// <summary>

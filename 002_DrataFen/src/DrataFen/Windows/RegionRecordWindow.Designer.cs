@@ -290,6 +290,7 @@ namespace DrataFen.Windows {
                 curr = item.Item1.Number;
             }
             nextStep = (curr + 1);
+            UpdateFixStepsButton();
         }
         
         private void checkShowDrawingOptions_Checked(object sender, System.Windows.RoutedEventArgs e) {
