@@ -39,7 +39,7 @@ namespace DrataFen.Windows
 
         /// <summary>
         /// Places a shape of the chosen tool at the click; the shape takes the mouse and the drag
-        /// sizes it.
+        /// sizes it, or draws the arrow of a text with an arrow, whose text is typed after.
         /// </summary>
         private void Cvs_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
@@ -52,20 +52,34 @@ namespace DrataFen.Windows
                 var arrow = new ArrowShape(image, point, AnnotateUtil.genArrowDrawingShape(width, Colors.White, color, cvs.Children.OfType<ArrowShape>().LastOrDefault()),
                     true, null, true, 96, false, 1, true) { EditorWindowCanvas = cvs };
                 arrow.Deleted += Shape_Deleted;
+                arrow.AddTextboxBelow += Shape_AddTextboxBelow;
                 cvs.Children.Add(arrow);
                 arrow.DragStart(null, e, ArrowShape.DragMode.ResizeBR, true);
                 return;
             }
-            BaseShape shape = btnBox.IsChecked == true ? AnnotateUtil.genRectangleDrawingShape(width, color, cvs.Children.OfType<ShapeWrapper>().LastOrDefault(x => x.Shape is RectangleDrawingShape))
+            BaseShape shape = btnBox.IsChecked == true ? AnnotateUtil.genRectangleDrawingShape(width, color, cvs.Children.OfType<ShapeWrapper>().LastOrDefault(x => x.Shape.GetType() == typeof(RectangleDrawingShape)))
+                : btnFilledSquare.IsChecked == true ? AnnotateUtil.genSolidRectangleDrawingShape(color, cvs.Children.OfType<ShapeWrapper>().LastOrDefault(x => x.Shape is SolidRectangleDrawingShape))
                 : btnStep.IsChecked == true ? AnnotateUtil.genStepDrawingShape(nextStep++, color, Colors.White)
-                : btnPixelate.IsChecked == true ? (BaseShape)AnnotateUtil.genPixelateEffectShape() : null;
+                : btnText.IsChecked == true ? AnnotateUtil.genTextDrawingShape("Text", null)
+                : btnTextWithArrow.IsChecked == true ? AnnotateUtil.genTextDrawingWithArrowShape("Text", null)
+                : btnHighlight.IsChecked == true ? AnnotateUtil.genHighlightEffectShape()
+                : btnPixelate.IsChecked == true ? AnnotateUtil.genPixelateEffectShape()
+                : btnBlur.IsChecked == true ? (BaseShape)AnnotateUtil.getBlurEffectShape() : null;
             if (shape == null)
             {
                 return;
             }
-            var sw = new ShapeWrapper(image, point, shape, !(shape is StepDrawingShape), null, false, 96, false, 1, true);
+            var sw = new ShapeWrapper(image, point, shape, !(shape is StepDrawingShape || shape is TextDrawingShape), null, false, 96, false, 1, true);
+            // The shape's top-left at the click, not the control's.
+            var (topX, topY) = sw.getTopLeft();
+            sw.Update(new System.Drawing.Point(point.X - topX, point.Y - topY));
             sw.Deleted += Shape_Deleted;
+            sw.AddTextboxBelow += Shape_AddTextboxBelow;
             cvs.Children.Add(sw);
+            if (shape is TextDrawingWithArrowShape)
+            {
+                sw.DrawLineStart(null, e);
+            }
             if (sw.Resizable)
             {
                 sw.DragStart(null, e, ShapeWrapper.DragMode.ResizeBR, true);
@@ -75,6 +89,20 @@ namespace DrataFen.Windows
         private void Shape_Deleted(object sender, EventArgs e)
         {
             cvs.Children.Remove((UIElement)sender);
+        }
+
+        /// <summary>
+        /// A text under the shape, its left edge in line with the shape's, to be typed at once.
+        /// </summary>
+        private void Shape_AddTextboxBelow(object sender, EventArgs e)
+        {
+            System.Drawing.Rectangle r = sender is ShapeWrapper wrapper ? wrapper.GetShapeRect() : ((ArrowShape)sender).GetShapeRect();
+            var text = new ShapeWrapper(image, r.Location, AnnotateUtil.genTextDrawingShape("Text", null), false, null, false, 96, false, 1, true);
+            var (topX, topY) = text.getTopLeft();
+            text.Update(new System.Drawing.Point(r.X + 5 - topX, r.Bottom + 10 - topY));
+            text.Deleted += Shape_Deleted;
+            text.AddTextboxBelow += Shape_AddTextboxBelow;
+            cvs.Children.Add(text);
         }
 
         /// <summary>
