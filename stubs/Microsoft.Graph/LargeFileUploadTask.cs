@@ -30,7 +30,8 @@ namespace Microsoft.Graph
         }
 
         /// <summary>
-        /// Sends each slice, trying it up to maxTries times; the last slice's reply is the uploaded item.
+        /// Sends each slice, trying it up to maxTries times; the last slice's reply is the uploaded item. The awaits
+        /// resume off the caller's context, so progress reports posted to it run before the caller's continuation.
         /// </summary>
         public async Task<UploadResult<T>> UploadAsync(IProgress<long> progress, int maxTries)
         {
@@ -41,7 +42,7 @@ namespace Microsoft.Graph
             {
                 uploadStream.Position = position;
                 int length = 0;
-                for (int read; length < slice.Length && (read = await uploadStream.ReadAsync(slice, length, slice.Length - length)) > 0;)
+                for (int read; length < slice.Length && (read = await uploadStream.ReadAsync(slice, length, slice.Length - length).ConfigureAwait(false)) > 0;)
                 {
                     length += read;
                 }
@@ -52,14 +53,14 @@ namespace Microsoft.Graph
                     {
                         var content = new ByteArrayContent(slice, 0, length);
                         content.Headers.ContentRange = new ContentRangeHeaderValue(position, position + length - 1, total);
-                        var response = await GraphServiceClient.HttpClient.PutAsync(uploadSession.UploadUrl, content);
+                        var response = await GraphServiceClient.HttpClient.PutAsync(uploadSession.UploadUrl, content).ConfigureAwait(false);
                         if (response.StatusCode == HttpStatusCode.Accepted)
                         {
                             response.Dispose();
                         }
                         else
                         {
-                            result.ItemResponse = await Json.ReadAsync<T>(response);
+                            result.ItemResponse = await Json.ReadAsync<T>(response).ConfigureAwait(false);
                         }
                         break;
                     }

@@ -30,7 +30,9 @@ namespace Microsoft.Graph
     public enum TeamVisibilityType
     {
         Private,
-        Public
+        Public,
+        HiddenMembership,
+        UnknownFutureValue
     }
 
     public class Team : Entity
@@ -49,7 +51,9 @@ namespace Microsoft.Graph
     public enum ChannelMembershipType
     {
         Standard,
-        Private
+        Private,
+        Shared,
+        UnknownFutureValue
     }
 
     public class Channel : Entity

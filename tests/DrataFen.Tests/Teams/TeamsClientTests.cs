@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using DrataFen.Capture;
 using Microsoft.Graph.Auth;
@@ -57,6 +59,8 @@ namespace DrataFen.Tests.Teams
             Assert.Equal(Microsoft.Graph.TeamVisibilityType.Private, organization.Teams[0].Visibility);
             Assert.Equal(new[] { "General", "Screenshots" }, organization.Teams[0].Channels.Select(c => c.DisplayName));
             Assert.Equal(Microsoft.Graph.ChannelMembershipType.Private, organization.Teams[0].Channels[1].MembershipType);
+            Assert.Equal(Microsoft.Graph.TeamVisibilityType.HiddenMembership, organization.Teams[1].Visibility);
+            Assert.Equal(Microsoft.Graph.ChannelMembershipType.Shared, organization.Teams[1].Channels[1].MembershipType);
             Assert.All(organization.Teams.SelectMany(t => t.Channels), c =>
             {
                 Assert.Equal(c.DisplayName, c.FilesFolder.Name);
@@ -108,13 +112,13 @@ namespace DrataFen.Tests.Teams
                 bitmap.Save(png, System.Drawing.Imaging.ImageFormat.Png);
             }
 
-            string link = await CaptureTasks.ShareToTeams(client, png, png, team, channel, "Crash on save", true);
+            string link = await CaptureTasks.ShareToTeams(client, png, png, team, channel, "Klik op \"Opslaan\" in C:\\temp", true);
 
             var file = Assert.Single(await client.GraphServiceClient.Drives[channel.FilesFolder.ParentReference.DriveId].Items[channel.FilesFolder.Id].Children.Request().GetAsync());
             Assert.Equal((Path.GetFileName(png), new FileInfo(png).Length), (file.Name, (long)file.AdditionalData["size"]));
             var message = Assert.Single(server.Messages);
             var card = JObject.Parse((string)message["attachments"][0]["content"]);
-            Assert.Equal((file.Name, "Crash on save", file.WebUrl), ((string)card["body"][0]["text"], (string)card["body"][1]["text"], (string)card["body"][2]["selectAction"]["url"]));
+            Assert.Equal((file.Name, "Klik op \"Opslaan\" in C:\\temp", file.WebUrl), ((string)card["body"][0]["text"], (string)card["body"][1]["text"], (string)card["body"][2]["selectAction"]["url"]));
             Assert.EndsWith("/_layouts/download.aspx?SourceUrl=" + file.WebUrl, (string)card["body"][3]["actions"][0]["url"]);
             using (var image = System.Drawing.Image.FromStream(new MemoryStream((byte[])message["hostedContents"][0]["contentBytes"])))
             {
@@ -124,7 +128,7 @@ namespace DrataFen.Tests.Teams
         }
 
         [Fact]
-        public async Task ShareToTeamsUploadsAnMp4InAnUploadSessionAndWithoutTheAttachmentLinksTheFile()
+        public async Task ShareToTeamsOnTheUiThreadUploadsAnMp4InAnUploadSessionAndWithoutTheAttachmentLinksTheFile()
         {
             var client = await Join(Token);
             var team = (await client.GetUser(true)).Organizations[0].Teams[1];
@@ -133,7 +137,7 @@ namespace DrataFen.Tests.Teams
             new Random(3).NextBytes(bytes);
             File.WriteAllBytes(tempFile + ".mp4", bytes);
 
-            string link = await CaptureTasks.ShareToTeams(client, tempFile + ".mp4", null, team, channel, "Release run", false);
+            string link = OnUiThread(() => CaptureTasks.ShareToTeams(client, tempFile + ".mp4", null, team, channel, "Release run", false));
 
             var file = Assert.Single(await client.GraphServiceClient.Drives[channel.FilesFolder.ParentReference.DriveId].Items[channel.FilesFolder.Id].Children.Request().GetAsync());
             Assert.Equal((Path.GetFileName(tempFile) + ".mp4", (long)bytes.Length, file.WebUrl), (file.Name, (long)file.AdditionalData["size"], link));
@@ -154,6 +158,38 @@ namespace DrataFen.Tests.Teams
             var application = new ClientApplication(ClientId, tempFile) { GraphServiceClient = new Microsoft.Graph.GraphServiceClient(null) };
 
             Assert.Equal("NotAuthenticatedException", Assert.ThrowsAny<Exception>(() => new TeamsClient(application)).GetType().Name);
+        }
+
+        /// <summary>
+        /// Runs the task on this thread with a one-thread synchronization context, as the program's UI thread has,
+        /// until it and every callback posted before it ended have run; an exception in any of them is thrown here.
+        /// </summary>
+        private static T OnUiThread<T>(Func<Task<T>> start)
+        {
+            var context = new OneThreadContext();
+            var previous = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(context);
+            try
+            {
+                var task = start();
+                task.ContinueWith(_ => context.Queue.CompleteAdding(), TaskScheduler.Default);
+                foreach (var (callback, state) in context.Queue.GetConsumingEnumerable())
+                {
+                    callback(state);
+                }
+                return task.GetAwaiter().GetResult();
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+            }
+        }
+
+        private sealed class OneThreadContext : SynchronizationContext
+        {
+            public BlockingCollection<(SendOrPostCallback, object)> Queue { get; } = new BlockingCollection<(SendOrPostCallback, object)>();
+
+            public override void Post(SendOrPostCallback d, object state) => Queue.Add((d, state));
         }
 
         /// <summary>
