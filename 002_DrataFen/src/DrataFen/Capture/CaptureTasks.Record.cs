@@ -75,9 +75,7 @@ namespace DrataFen.Capture
                 // The toast and the Teams card show an MP4 recording through a GIF rendering of it.
                 if (AppConfig.output_type == OutputType.MP4)
                 {
-                    string preview = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(capture.Item2) + ".gif");
-                    var recorder = new ScreenRecorder(ScreenRecordOutput.FFmpeg, new ScreencastOptions { FFmpeg = FFMpegManager.GetFFmpegOptions() }, new Screenshot(), Rectangle.Empty);
-                    App.Mp4GifLink = await Task.Run(() => recorder.FFmpegEncodeAsGIF(capture.Item2, preview, false)) ? preview : null;
+                    App.Mp4GifLink = await RenderGif(capture.Item2);
                 }
                 switch (state)
                 {
@@ -101,6 +99,16 @@ namespace DrataFen.Capture
                 capture.Item1?.Dispose();
             }
             wnd.Dispose();
+        }
+
+        /// <summary>
+        /// A GIF of the MP4 recording in the temp folder, for the toast and the Teams card; null when ffmpeg fails.
+        /// </summary>
+        private static async Task<string> RenderGif(string mp4)
+        {
+            string preview = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(mp4) + ".gif");
+            var recorder = new ScreenRecorder(ScreenRecordOutput.FFmpeg, new ScreencastOptions { FFmpeg = FFMpegManager.GetFFmpegOptions() }, new Screenshot(), Rectangle.Empty);
+            return await Task.Run(() => recorder.FFmpegEncodeAsGIF(mp4, preview, false)) ? preview : null;
         }
 
         /// <summary>

@@ -5,6 +5,7 @@ using DrataFen.Zalsavex.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media.Imaging;
@@ -63,7 +64,14 @@ namespace DrataFen.Capture
             {
                 MessageBox.Show($"Melding #{call.Id} was {done}, but these captures could not be uploaded: {string.Join(", ", failed)}", "Error", MessageBoxButton.OK);
             }
-            ToastHelper.CreateToastWithImage($"Melding #{call.Id} {done} in the Meldingensysteem", null, ImageType.Animated, new Tuple<System.Drawing.Image, ImageType, UserActionType, string>(null, ImageType.Animated, UserActionType.OpenZalsavexCallLink, call.CallViewLink));
+            // The toast shows the melding's first capture: its image, or a GIF of the recording.
+            var first = captures.FirstOrDefault();
+            string gif = first?.FileType == FileType.Mp4 ? await RenderGif(first.FilePath) : null;
+            var type = first?.FileType == FileType.Image ? ImageType.Static : ImageType.Animated;
+            using (var img = gif != null ? System.Drawing.Image.FromFile(gif) : first != null && first.FileType != FileType.Mp4 ? System.Drawing.Image.FromStream(new MemoryStream(GetZalsavexBytes(first))) : null)
+            {
+                ToastHelper.CreateToastWithImage($"Melding #{call.Id} {done} in the Meldingensysteem", img, type, new Tuple<System.Drawing.Image, ImageType, UserActionType, string>(null, type, UserActionType.OpenZalsavexCallLink, call.CallViewLink));
+            }
         }
 
         /// <summary>

@@ -268,11 +268,11 @@ namespace DrataFen.Helpers
                         break;
                 }
                 var tempImagePath = "";
-                // Copied and Teams-shared captures have no file on disk of their own, so they are
-                // written to a fresh file in the temp folder. The Guid name keeps two captures
-                // from overwriting each other's preview.
+                // Copied, Teams-shared and melding captures have no file on disk of their own, so
+                // they are written to a fresh file in the temp folder. The Guid name keeps two
+                // captures from overwriting each other's preview.
                 if (capturedImage != null &&
-                    (tag.Item3 == UserActionType.ClipboardCopy || tag.Item3 == UserActionType.OpenTeamsLink))
+                    (tag.Item3 == UserActionType.ClipboardCopy || tag.Item3 == UserActionType.OpenTeamsLink || tag.Item3 == UserActionType.OpenZalsavexCallLink))
                 {
                     tempImagePath = Path.GetTempPath() + Guid.NewGuid().ToString() + "." + imageAcceptedType;
                     CaptureTasks.SaveLocal(capturedImage, tempImagePath, imageType);
