@@ -14,6 +14,7 @@ namespace DrataFen.Tests.Recording
     /// <summary>
     /// The recorder against the real ffmpeg (found on PATH); lavfi test sources stand in for gdigrab and dshow.
     /// </summary>
+    [Collection("FFmpeg")]
     public class ScreenRecorderTests : IDisposable
     {
         private readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using System.Text;
 using System.Text.RegularExpressions;
 using DrataFen.Capture;
 
@@ -22,7 +23,9 @@ namespace DrataFen.Helpers
             {
                 UseShellExecute = false,
                 CreateNoWindow = true,
-                RedirectStandardError = true
+                RedirectStandardError = true,
+                // ffmpeg writes the device names in UTF-8.
+                StandardErrorEncoding = Encoding.UTF8
             }))
             {
                 string output = ffmpeg.StandardError.ReadToEnd();

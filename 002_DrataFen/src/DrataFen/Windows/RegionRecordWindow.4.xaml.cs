@@ -189,7 +189,8 @@ namespace DrataFen.Windows
 
         /// <summary>
         /// Returns false if the state went back to Selected during the countdown, which happens
-        /// when Restart is pressed. A rec_delay of 0 skips the loop and returns true at once.
+        /// when Restart is pressed, or the window was closed. A rec_delay of 0 skips the loop and
+        /// returns true at once.
         /// </summary>
         private async Task<bool> AwaitCountDown()
         {
@@ -220,7 +221,7 @@ namespace DrataFen.Windows
             // takes effect within a second.
             for (var i = delay; i > 0; i--)
             {
-                if (State == RegionRecordState.Selected) return false;
+                if (State == RegionRecordState.Selected || closed) return false;
                 countDownText.Content = i.ToString();
                 await Task.Delay(1000);
             }
@@ -442,8 +443,9 @@ namespace DrataFen.Windows
                     await AwaitCountDown();
                 }
 
-                // Restart was pressed during the countdown, so recording must not start.
-                if (State == RegionRecordState.Selected) return;
+                // Restart was pressed or the window closed during the countdown, so recording
+                // must not start.
+                if (State == RegionRecordState.Selected || closed) return;
 
                 // An existing recorder is reused. Restart sets sr to null, so a new one is built
                 // after each restart.
@@ -500,7 +502,7 @@ namespace DrataFen.Windows
                     await AwaitCountDown();
                 }
 
-                if (State == RegionRecordState.Selected) return;
+                if (State == RegionRecordState.Selected || closed) return;
 
                 waitTimer.Stop();
 
@@ -698,12 +700,14 @@ namespace DrataFen.Windows
             boxSave.Visibility = Visibility.Hidden;
             checkShowCursor.Visibility = Visibility.Visible;
             dimsSeperator.Visibility = Visibility.Visible;
-            // Timers and trim pairs are cleared so the next recording's timestamps start from
-            // zero.
+            // Timers, span times and trim pairs are cleared so the next recording's timestamps
+            // start from zero.
             timer.Reset();
             waitTimer.Reset();
             recordingTimer.Stop();
             trimmingTimeStamps.Clear();
+            firstTime = new TimeSpan(0, 0, 0, 0);
+            secondTime = new TimeSpan(0, 0, 0, 0);
             stoppedWhilePaused = false;
             SetRecordingIcon();
             dimsSeperator2.Visibility = Visibility.Visible;

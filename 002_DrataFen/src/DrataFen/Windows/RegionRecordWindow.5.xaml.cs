@@ -365,6 +365,7 @@ namespace DrataFen.Windows
 
         private void PreClose(object s, EventArgs e)
         {
+            closed = true;
             try
             {
                 DisposeShapes();

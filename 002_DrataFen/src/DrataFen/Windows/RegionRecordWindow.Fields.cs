@@ -105,6 +105,8 @@ namespace DrataFen.Windows
         Tuple<System.Drawing.Image, string> lastCapture;
         bool FileSizeExceeded;
         bool stoppedWhilePaused;
+        // Set when the window closes; a countdown still running then starts no recorder.
+        bool closed;
         DispatcherTimer t;
         DateTime start;
 
