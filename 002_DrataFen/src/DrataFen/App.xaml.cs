@@ -708,14 +708,18 @@ namespace DrataFen
             try
             {
                 // A CurVer key under Outlook.Application means an Outlook COM server is
-                // registered. When the key is absent nothing is changed; only an exception marks
-                // Outlook as disabled.
+                // registered. Without the key, or when reading it throws, Outlook is marked
+                // disabled.
                 var s = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(@"Outlook.Application\CurVer");
 
                 if (s != null)
                 {
                     Config.AppConfig.email_mode = 1;
                     Config.AppConfig.outlookdisabled = false;
+                }
+                else
+                {
+                    Config.AppConfig.outlookdisabled = true;
                 }
             }
             catch (Exception ex)

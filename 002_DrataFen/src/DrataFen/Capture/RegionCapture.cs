@@ -76,7 +76,7 @@ namespace DrataFen.Capture
                 Point p = pixel(e);
                 if (start == null)
                 {
-                    hovered = Rectangle.Intersect(windows.Where(w => w.Contains(p)).OrderBy(w => w.Width * w.Height).FirstOrDefault(), bounds);
+                    hovered = Rectangle.Intersect(windows.FirstOrDefault(w => w.Contains(p)), bounds);
                     show(hovered);
                 }
                 else

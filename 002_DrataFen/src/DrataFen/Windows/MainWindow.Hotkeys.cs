@@ -75,7 +75,7 @@ namespace DrataFen.Windows
             {
                 case HotkeyType.Fullscreen: CaptureTasks.CaptureFullScreenAsync(); break;
                 case HotkeyType.Region: CaptureTasks.CaptureRegionAsync(); break;
-                case HotkeyType.SelectWindow: App.ActiveWindowListWindow.Show(); break;
+                case HotkeyType.SelectWindow: if (!App.ActiveWindowListWindow.IsVisible) App.ActiveWindowListWindow.ShowDialog(); break;
                 case HotkeyType.ActiveScreen: CaptureTasks.CaptureScreen(); break;
                 case HotkeyType.ActiveWindow: CaptureTasks.CaptureCurrent(); break;
                 case HotkeyType.RegionRecording:

@@ -533,17 +533,17 @@ namespace DrataFen.Windows.Controls
                         Shape.Resize(+dx, -dy, true);
                         break;
                 }
-                // When the rectangle collapses below 1 unit, the drag flips to the opposite corner
-                // so the shape keeps growing past the other endpoint. The XOR test applies only on
-                // the first processed move, because lockv is set right after. The fractional error
-                // is cleared so it is not applied in the new direction.
-                if(Shape.Rectangle.Height < 1 || (lastStartIsLeft^lastStartIsTop) && !lockv)
+                // The dragged end moves past the other one on its own, so a collapsed rectangle
+                // flips nothing. The XOR test applies only on the first processed move, because
+                // lockv is set right after. The fractional error is cleared so it is not applied
+                // in the new direction.
+                if((lastStartIsLeft^lastStartIsTop) && !lockv)
                 {
                     errY = 0;
                     errX = 0;
                     dragMode = flipDragModeVertical(dragMode);
                 }
-                if(Shape.Rectangle.Width < 1 ||( lastStartIsLeft ^ lastStartIsTop) && !lockv)
+                if(( lastStartIsLeft ^ lastStartIsTop) && !lockv)
                 {
                     errY = 0;
                     errX = 0;

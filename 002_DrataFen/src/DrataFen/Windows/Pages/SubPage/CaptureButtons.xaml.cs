@@ -37,7 +37,7 @@ namespace DrataFen.Windows.Pages.SubPage
             // Nothing is awaited, so the async modifier has no effect here.
             btnLastWnd.Click += async (a, b) =>
             {
-                App.ActiveWindowListWindow.Show();
+                App.ActiveWindowListWindow.ShowDialog();
             };
             btnCurrentActiveScreen.Click += (a, b) => { CaptureTasks.CaptureScreen(); };
             btnActiveWindow.Click += (a, b) => { CaptureTasks.CaptureCurrent(); };
