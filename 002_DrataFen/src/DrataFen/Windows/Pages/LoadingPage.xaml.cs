@@ -28,6 +28,8 @@ namespace DrataFen.Windows.Pages
                 App.UpdateLocalTeam();
                 App.MainScreen.Content = App.MainPage;
                 App.MainScreen.EnableCaptureControls();
+                App.MainScreen.SetTeamsStatus();
+                App.MainPage.SetZalsavexStatus();
             });
         }
 
@@ -54,6 +56,12 @@ namespace DrataFen.Windows.Pages
                 App.UpdateLocalTeam();
                 App.MainScreen.Content = App.MainPage;
                 App.MainScreen.EnableCaptureControls();
+                // At the start the status is shown once Teams and the Meldingensysteem are set up.
+                if (login != null)
+                {
+                    App.MainScreen.SetTeamsStatus();
+                    App.MainPage.SetZalsavexStatus();
+                }
             });
         }
 

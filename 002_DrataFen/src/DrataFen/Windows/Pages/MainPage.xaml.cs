@@ -445,6 +445,14 @@ namespace DrataFen.Windows.Pages
             CaptureFullScreenAsync();
         }
 
+        private void contextLogout_Click(object sender, Telerik.Windows.RadRoutedEventArgs e)
+        {
+            contextMenu.IsOpen = false;
+            // The login page replaces this page and its tray icon, so the window is shown.
+            App.MainScreen.ShowAfterBeingMinimized();
+            App.Logout();
+        }
+
         private void contextRestart_Click(object sender, Telerik.Windows.RadRoutedEventArgs e)
         {
             contextMenu.IsOpen = false;

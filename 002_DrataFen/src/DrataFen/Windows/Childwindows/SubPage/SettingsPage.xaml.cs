@@ -2,8 +2,10 @@ using DrataFen.Config;
 using DrataFen.Enums;
 using DrataFen.Windows.Pages.SubPage;
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
 
 namespace DrataFen.Windows.Childwindows.SubPage
 {
@@ -54,6 +56,36 @@ namespace DrataFen.Windows.Childwindows.SubPage
             Join(checkScale, () => AppConfig.scale_recordings, v => AppConfig.scale_recordings = v);
             Join(tbScaleX, () => AppConfig.recording_scalex, v => AppConfig.recording_scalex = v);
             Join(tbScaleY, () => AppConfig.recording_scaley, v => AppConfig.recording_scaley = v);
+
+            Join(cbImageFormat, () => (int)AppConfig.img_fmt, v => AppConfig.img_fmt = (EImageFormat)v);
+            sliderJpegQuality.Value = AppConfig.jpeg_qual;
+            sliderJpegQuality.ValueChanged += (s, e) => AppConfig.jpeg_qual = (uint)e.NewValue;
+            Join(checkPreview, () => AppConfig.show_preview_on_save, v => AppConfig.show_preview_on_save = v);
+            Join(checkOpenAfterSaving, () => AppConfig.open_after_saving, v => AppConfig.open_after_saving = v);
+            Join(checkAlwaysClipboard, () => AppConfig.always_clipboard, v => AppConfig.always_clipboard = v);
+            Join(checkAutosaveRegion, () => AppConfig.autosave_region_capture, v => AppConfig.autosave_region_capture = v);
+            sliderCaptureDelay.Value = AppConfig.cap_delay;
+            sliderCaptureDelay.ValueChanged += (s, e) => AppConfig.cap_delay = (float)e.NewValue;
+            sliderWindowDelay.Value = AppConfig.cap_window_delay;
+            sliderWindowDelay.ValueChanged += (s, e) => AppConfig.cap_window_delay = (float)e.NewValue;
+            Join(checkWindowHighlight, () => AppConfig.cap_window_highlight, v => AppConfig.cap_window_highlight = v);
+            Join(checkBackClose, () => AppConfig.cap_back_close, v => AppConfig.cap_back_close = v);
+            Join(checkOpenMinimized, () => AppConfig.open_minimized, v => AppConfig.open_minimized = v);
+            Join(checkAlwaysMaximized, () => AppConfig.always_maximized, v => AppConfig.always_maximized = v);
+
+            // The text tools look the font up by its System.Drawing family name.
+            string[] fonts = System.Drawing.FontFamily.Families.Select(f => f.Name).ToArray();
+            cbFont.ItemsSource = fonts;
+            Join(cbFont, () => Array.IndexOf(fonts, AppConfig.defaultFontName), v => AppConfig.defaultFontName = fonts[v]);
+            Join(colorDrawing, () => AppConfig.default_drawing_color, v => AppConfig.default_drawing_color = v);
+            Join(colorLine, () => AppConfig.default_line_color, v => AppConfig.default_line_color = v);
+            Join(tbLineWidth, () => AppConfig.default_line_width, v => AppConfig.default_line_width = v);
+            Join(colorPencil, () => AppConfig.default_pencil_color, v => AppConfig.default_pencil_color = v);
+            Join(tbPencilWidth, () => AppConfig.default_pencil_width, v => AppConfig.default_pencil_width = v);
+            Join(colorText, () => AppConfig.default_text_color, v => AppConfig.default_text_color = v);
+            Join(checkTextBackground, () => AppConfig.default_text_background, v => AppConfig.default_text_background = v);
+            Join(checkTextBorder, () => AppConfig.default_text_border, v => AppConfig.default_text_border = v);
+            Join(colorTextBackground, () => AppConfig.default_textbackground_color, v => AppConfig.default_textbackground_color = v);
         }
 
         private static void Join(CheckBox box, Func<bool> get, Action<bool> set)
@@ -67,6 +99,21 @@ namespace DrataFen.Windows.Childwindows.SubPage
         {
             box.SelectedIndex = get();
             box.SelectionChanged += (s, e) => set(box.SelectedIndex);
+        }
+
+        /// <summary>
+        /// The colour is written as #RRGGBB, the form the settings hold.
+        /// </summary>
+        private static void Join(Xceed.Wpf.Toolkit.ColorPicker picker, Func<string> get, Action<string> set)
+        {
+            picker.SelectedColor = (Color)ColorConverter.ConvertFromString(get());
+            picker.SelectedColorChanged += (s, e) =>
+            {
+                if (e.NewValue is Color color)
+                {
+                    set($"#{color.R:X2}{color.G:X2}{color.B:X2}");
+                }
+            };
         }
 
         /// <summary>
