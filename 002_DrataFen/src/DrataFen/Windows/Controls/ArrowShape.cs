@@ -533,23 +533,8 @@ namespace DrataFen.Windows.Controls
                         Shape.Resize(+dx, -dy, true);
                         break;
                 }
-                // The dragged end moves past the other one on its own, so a collapsed rectangle
-                // flips nothing. The XOR test applies only on the first processed move, because
-                // lockv is set right after. The fractional error is cleared so it is not applied
-                // in the new direction.
-                if((lastStartIsLeft^lastStartIsTop) && !lockv)
-                {
-                    errY = 0;
-                    errX = 0;
-                    dragMode = flipDragModeVertical(dragMode);
-                }
-                if(( lastStartIsLeft ^ lastStartIsTop) && !lockv)
-                {
-                    errY = 0;
-                    errX = 0;
-                    dragMode = flipDragModeHorisontal(dragMode);
-
-                }
+                // No drag mode flips: ResizeBR moves the tip and ResizeTL the tail for an arrow in
+                // any direction, and the dragged end moves past the other one on its own.
                 lockv = true;
                 Shape.Rectangle = RectangleExtensions.CreateRectangle(((LineDrawingShape)Shape).Points);
 
