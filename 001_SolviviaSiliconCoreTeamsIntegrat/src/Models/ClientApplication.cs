@@ -118,8 +118,7 @@ namespace Solvivia.SiliconCore.TeamsIntegration.Models
                 Authenticated = true;
             }
 
-            // Returns true on success and on failure; only Authenticated tells the outcome.
-            return true;
+            return authResult != null;
         }
 
         /// <summary>
@@ -154,6 +153,7 @@ namespace Solvivia.SiliconCore.TeamsIntegration.Models
                 {
                     registryKey.DeleteValue("usedPassword");
                 }
+                registryKey?.Dispose();
             }
             else
             {

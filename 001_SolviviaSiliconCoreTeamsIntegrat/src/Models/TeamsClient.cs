@@ -58,8 +58,7 @@ namespace Solvivia.SiliconCore.TeamsIntegration.Models
             {
                 foreach (var team in organization.Teams)
                 {
-                    // Channels are appended, so calling this twice on the same user duplicates
-                    // each team's channels.
+                    // Replaces each team's channels, so calling this twice gives the same list.
                     await UpdateChannelsForTeam(team);
                 }
             }
@@ -121,8 +120,17 @@ namespace Solvivia.SiliconCore.TeamsIntegration.Models
                    })
                    .GetAsync();
 
+                team.Channels.Clear();
                 foreach (var channel in channels)
                 {
+                    var folder = await this.GraphServiceClient.Teams[team.Id].Channels[channel.Id].FilesFolder
+                        .Request().Select(m => new
+                        {
+                            m.Id,
+                            m.ParentReference,
+                            m.Name
+                        }).GetAsync();
+
                     team.Channels.Add(new Channel()
                     {
                         Id = channel.Id,
@@ -131,6 +139,7 @@ namespace Solvivia.SiliconCore.TeamsIntegration.Models
                         Description = channel.Description,
                         Email = channel.Email,
                         WebUrl = channel.WebUrl,
+                        FilesFolder = folder,
                         MembershipType = channel.MembershipType
                     });
                 }
@@ -477,6 +486,11 @@ namespace Solvivia.SiliconCore.TeamsIntegration.Models
                           .Request()
                           .GetAsync();
                     folderDriveItem = driveItems.FirstOrDefault(x => x.Name == folderName);
+                    if (folderDriveItem == null)
+                    {
+                        // Not there, so the creation failed for another reason.
+                        throw;
+                    }
                 }
 
                 return folderDriveItem;

@@ -86,6 +86,30 @@ namespace DrataFen.Tests.Teams
         }
 
         [Fact]
+        public async Task UpdateChannelsForTeamReplacesTheChannelsWithOnesThatTakeAFileWithoutAFolder()
+        {
+            var client = await Join(Token);
+            var team = (await client.GetUser(true)).Organizations[0].Teams[0];
+
+            await client.UpdateChannelsForTeam(team);
+
+            Assert.Equal(new[] { "General", "Screenshots" }, team.Channels.Select(c => c.DisplayName));
+            var file = await client.AddFile(team.Channels[0], new MemoryStream(new byte[] { 1, 2 }), TeamFileType.Image, "shot");
+            var drive = client.GraphServiceClient.Drives[team.Channels[0].FilesFolder.ParentReference.DriveId];
+            Assert.Equal(file.Id, Assert.Single(await drive.Items[team.Channels[0].FilesFolder.Id].Children.Request().GetAsync()).Id);
+        }
+
+        [Fact]
+        public async Task PromptForAuthenticationReportsAFailedSignIn()
+        {
+            File.Delete(tempFile);
+            var application = new ClientApplication(ClientId, tempFile);
+
+            Assert.False(await application.PromptForAuthentication());
+            Assert.False(application.Authenticated);
+        }
+
+        [Fact]
         public async Task AddLargeFileUploadsAFileOfSeveralSlices()
         {
             var client = await Join(Token);
