@@ -1,3 +1,4 @@
+using System.Configuration;
 using DrataFen.Config;
 using Xunit;
 
@@ -24,6 +25,13 @@ namespace DrataFen.Tests.Config
                 AppConfig.defaultOrgName = "Contoso";
                 Assert.Equal(75u, AppConfig.jpeg_qual);
                 Assert.Equal("Contoso", AppConfig.defaultOrgName);
+
+                // A key the per-user file does not hold yet takes the written value.
+                var user = ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap { ExeConfigFilename = AppConfig.ExtConfigPoint }, ConfigurationUserLevel.None);
+                user.AppSettings.Settings.Remove("jpeg_qual");
+                user.Save();
+                AppConfig.jpeg_qual = 60;
+                Assert.Equal(60u, AppConfig.jpeg_qual);
             }
             finally
             {

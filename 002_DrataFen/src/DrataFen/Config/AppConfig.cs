@@ -124,8 +124,7 @@ namespace DrataFen.Config
 				KeyValueConfigurationElement val =
 					config.AppSettings.Settings[key];
 				if (val == null || val.Value == null) {
-					var v = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).AppSettings.Settings[key].Value;
-					config.AppSettings.Settings.Add(key, v);
+					config.AppSettings.Settings.Add(key, value);
 					config.Save();
 				}
 				else {
@@ -137,8 +136,7 @@ namespace DrataFen.Config
 				}
 			}
 			catch (System.Exception) {
-				var v = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).AppSettings.Settings[key].Value;
-				config.AppSettings.Settings.Add(key, v);
+				config.AppSettings.Settings.Add(key, value);
 				config.Save();
 				return;
 			}
