@@ -340,6 +340,7 @@ namespace DrataFen
                     TeamsClientApplication.SignOut();
                     return Enums.TeamsStatus.NotConnected; // reset login if previously used interactive elevation
                 }
+                return Enums.TeamsStatus.NotConnected;
             }
             else
             {
@@ -819,6 +820,9 @@ namespace DrataFen
                 s2.CreateSubKey("Belrono Capture Tool");
                 Microsoft.Win32.RegistryKey s3 = s2.OpenSubKey("Belrono Capture Tool", true);
                 s3.SetValue("first-run", 0);
+                s3.Dispose();
+                s2.Dispose();
+                s.Dispose();
 
                 IsFirstRun = true;
             }
@@ -1007,6 +1011,7 @@ namespace DrataFen
                 catch
                 { }
             }
+            rk.Dispose();
         }
 
         private static void DisableDefaultMicrosoftSnippingToolPrintScreen()

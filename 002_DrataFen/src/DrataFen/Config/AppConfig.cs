@@ -228,7 +228,7 @@ namespace DrataFen.Config
 			{
 				// Start with Windows is on exactly when the value exists under the current user's
 				// Run key. No per-user config key is involved.
-				RegistryKey regKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
+				using (RegistryKey regKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true))
 				return regKey.GetValue("DrataFentureTool") != null;
 			}
 			set
@@ -245,6 +245,7 @@ namespace DrataFen.Config
 					// Passing false means removing an absent value does not throw.
 					regKey.DeleteValue("DrataFentureTool", false);
 				}
+				regKey.Dispose();
 			}
 		}
 
