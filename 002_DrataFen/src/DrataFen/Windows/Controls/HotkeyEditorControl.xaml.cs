@@ -124,12 +124,11 @@ namespace DrataFen.Windows.Controls
             {
                 var mods = Keyboard.Modifiers;
                 // Windows can already be released by the time this key-up arrives, so
-                // Keyboard.Modifiers may lack it. The flag set on key-down adds it back, and it is
-                // cleared so it applies to one capture only.
+                // Keyboard.Modifiers may lack it. The flag set on key-down adds it back; it is
+                // cleared when the capture completes, so a lone Windows key-up does not consume it.
                 if (waswindowskeypressed)
                 {
                     mods = mods | ModifierKeys.Windows;
-                    waswindowskeypressed = false;
                 }
 
                 var key = e.Key;
@@ -189,6 +188,7 @@ namespace DrataFen.Windows.Controls
                 }
 
 
+                waswindowskeypressed = false;
                 CompleteAquire();
             }
 
@@ -276,24 +276,21 @@ namespace DrataFen.Windows.Controls
         {
             uint realmods = 0;
 
-            switch (modifierKeys)
+            if (modifierKeys.Has(ModifierKeys.Alt))
             {
-                case ModifierKeys.Alt:
-                    realmods |= 1u;
-                    break;
-                case ModifierKeys.Control:
-                    realmods |= 2u;
-                    break;
-                case ModifierKeys.Shift:
-                    realmods |= 4u;
-                    break;
-                case ModifierKeys.Windows:
-                    realmods |= 8u;
-                    break;
-                case ModifierKeys.Alt | ModifierKeys.Control:
-                    break;
-                default:
-                    break;
+                realmods |= 1u;
+            }
+            if (modifierKeys.Has(ModifierKeys.Control))
+            {
+                realmods |= 2u;
+            }
+            if (modifierKeys.Has(ModifierKeys.Shift))
+            {
+                realmods |= 4u;
+            }
+            if (modifierKeys.Has(ModifierKeys.Windows))
+            {
+                realmods |= 8u;
             }
 
             return realmods;
@@ -454,14 +451,32 @@ namespace DrataFen.Windows.Controls
 
                 HotkeyConfig.Suspend(false);
             }
-            else
+            else if (!e.IsRepeat)
             {
-                // Whether Windows is held is recorded at key-down, because it may be released
-                // before the key-up handler reads the modifiers.
-                if (Keyboard.IsKeyDown(Key.LWin) || Keyboard.IsKeyDown(Key.RWin))
-                {
-                    waswindowskeypressed = true;
-                }
+                // Whether Windows is held is recorded at each new key-down, because it may be
+                // released before the key-up handler reads the modifiers.
+                waswindowskeypressed = Keyboard.IsKeyDown(Key.LWin) || Keyboard.IsKeyDown(Key.RWin);
+            }
+        }
+
+        private void HotkeyTextBox_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
+        {
+            // Leaving the box while recording cancels the edit as Escape does, so the hotkeys
+            // suspended in StartEdit are registered again.
+            if (listenForKeyPresses)
+            {
+                listenForKeyPresses = false;
+                waswindowskeypressed = false;
+                var type = Confs.Where(x => x.Type == HotkeyType).FirstOrDefault();
+
+                Vkc = vkcbackup;
+                Mods = modsbackup;
+
+                var deft = HotkeyConfig.IsDefault(Mods, Vkc, HotkeyType);
+
+                Hotkey = new HotkeyModel(KeyInterop.KeyFromVirtualKey((int)Vkc), ConvertModsToModifierKeys(Mods), type.Registration == Registration.Registered, deft);
+
+                HotkeyConfig.Suspend(false);
             }
         }
 
