@@ -26,9 +26,10 @@ namespace DrataFen.Windows.Pages.SubPage
             InitializeComponent();
             DataContext = new CaptureButtonsViewModel(Confs);
 
-            // This subscribes to a static event, so the App keeps this page alive and the handler
-            // runs for every page instance ever created.
-            App.HotKeysReset += App_HotKeysReset;
+            // The static event is held only while the page is shown, so the App does not keep
+            // pages that were navigated away from alive.
+            Loaded += (a, b) => { App.HotKeysReset += App_HotKeysReset; };
+            Unloaded += (a, b) => { App.HotKeysReset -= App_HotKeysReset; };
             btnFullScreeen.Click += (a, b) => { CaptureTasks.CaptureFullScreenAsync(); };
             btnRegion.Click += (a, b) => { CaptureTasks.CaptureRegionAsync(); };
             btnRecord.Click += (a, b) => { CaptureTasks.CaptureRecord(null, HotkeyType.RegionRecording); };

@@ -260,11 +260,11 @@ namespace DrataFen.Windows.Pages.SubPage
                 case VirtualKeyCode.CLEAR: return Key.Clear;
                 case VirtualKeyCode.RETURN: return Key.Return;
                 // The generic SHIFT code and the left-side LSHIFT code both give Key.LeftShift,
-                // and CONTROL and LCONTROL both give Key.LeftCtrl. A displayed left modifier
-                // therefore cannot tell which stored code it came from.
+                // CONTROL and LCONTROL both give Key.LeftCtrl, and MENU and LMENU Key.LeftAlt. A
+                // displayed left modifier therefore cannot tell which stored code it came from.
                 case VirtualKeyCode.SHIFT: return Key.LeftShift;
                 case VirtualKeyCode.CONTROL: return Key.LeftCtrl;
-                case VirtualKeyCode.MENU: return Key.Home;
+                case VirtualKeyCode.MENU: return Key.LeftAlt;
                 case VirtualKeyCode.PAUSE: return Key.Pause;
                 case VirtualKeyCode.CAPITAL: return Key.Capital;
                 case VirtualKeyCode.KANA: return Key.KanaMode;
@@ -378,9 +378,8 @@ namespace DrataFen.Windows.Pages.SubPage
                 case VirtualKeyCode.RSHIFT: return Key.RightShift;
                 case VirtualKeyCode.LCONTROL: return Key.LeftCtrl;
                 case VirtualKeyCode.RCONTROL: return Key.RightCtrl;
-                // LMENU and RMENU both map to Key.Apps, so the two codes show the same key.
-                case VirtualKeyCode.LMENU: return Key.Apps;
-                case VirtualKeyCode.RMENU: return Key.Apps;
+                case VirtualKeyCode.LMENU: return Key.LeftAlt;
+                case VirtualKeyCode.RMENU: return Key.RightAlt;
                 case VirtualKeyCode.BROWSER_BACK: return Key.BrowserBack;
                 case VirtualKeyCode.BROWSER_FORWARD: return Key.BrowserForward;
                 case VirtualKeyCode.BROWSER_REFRESH: return Key.BrowserRefresh;
