@@ -100,6 +100,20 @@ namespace DrataFen.Tests.Drawings
         }
 
         [Fact]
+        public void TextSitsInItsBoxAtScale()
+        {
+            var text = AnnotateUtil.genTextDrawingShape("Hello", null);
+            text.TextOptions.ShowBorder = text.TextOptions.ShowBackground = false;
+            text.Move(20, 10);
+            using (var bmp = Draw(text, g => text.DrawThingy(g, 2, 1, false)))
+            {
+                // At factor 2 the box starts at X 40, and the text 10 units (20 px) further in.
+                Assert.NotEmpty(Pixels(bmp, c => !Near(c, Color.White)));
+                Assert.All(Pixels(bmp, c => !Near(c, Color.White)), p => Assert.True(p.X >= 57, p + " left of the text start"));
+            }
+        }
+
+        [Fact]
         public void ShadowsAreDrawnInShadowColour()
         {
             var box = new RectangleDrawingShape { BorderColor = Color.Red, BorderSize = 2, Shadow = true, ShadowColor = Color.Green, ShadowOffset = new Point(0, 6), Rectangle = new Rectangle(20, 20, 40, 30) };

@@ -75,14 +75,15 @@ namespace DrataFen.Drawings
 
         protected void DrawStringInside(Graphics g, Rectangle rect, TextDrawingOptions options, Color textColor, string text, float scalingFactor)
         {
-            // The text starts 10 units in, scaled; rect.X itself stays unscaled.
-            RectangleF textRect = new RectangleF(rect.X + 10f * scalingFactor, rect.Y * scalingFactor, rect.Width * scalingFactor, rect.Height * scalingFactor);
+            // The text starts 10 units in; the whole box is scaled like the frame.
+            RectangleF textRect = new RectangleF((rect.X + 10f) * scalingFactor, rect.Y * scalingFactor, rect.Width * scalingFactor, rect.Height * scalingFactor);
 
             float fontSize =  30f;
             Font font = new Font(options.Font, fontSize, options.Style);
 
             // Measure the size of the string with this font size
             SizeF size = g.MeasureString(text, font);
+            font.Dispose();
 
             // Calculate the proportion of the rectangle's dimensions to the string's dimensions
             float widthProportion = rect.Width / size.Width;
