@@ -136,16 +136,18 @@ namespace DrataFen.Drawings
                 lineCapPath.AddCurve(new Point[] { new Point(-barbWidth, -barbHeight), new Point(0, -barbHeight + fillInset), new Point(barbWidth, -barbHeight) });
                 lineCapPath.CloseFigure();
 
-                CustomLineCap arrowPointLineCap = new CustomLineCap(lineCapPath, null)
+                // The pen keeps its own copy of the cap, so this one is disposed here.
+                using (CustomLineCap arrowPointLineCap = new CustomLineCap(lineCapPath, null)
                 {
                     BaseInset = barbHeight - fillInset
-                };
-
-                return new Pen(borderColor, borderSize)
+                })
                 {
-                    CustomEndCap = arrowPointLineCap,
-                    LineJoin = LineJoin.Round
-                };
+                    return new Pen(borderColor, borderSize)
+                    {
+                        CustomEndCap = arrowPointLineCap,
+                        LineJoin = LineJoin.Round
+                    };
+                }
             }
         }
 

@@ -152,6 +152,7 @@ namespace DrataFen.Drawings
 
             // Measure the size of the string with this font size
             SizeF size = g.MeasureString(text, font);
+            font.Dispose();
 
             // Calculate the proportion of the rectangle's dimensions to the string's dimensions
             float widthProportion = rect.Width / size.Width;
@@ -300,12 +301,15 @@ namespace DrataFen.Drawings
                 gp.CloseFigure();
                 // BaseInset pulls the line end back 5 units so the stroke stops inside the head
                 // instead of showing through its tip.
-                var cap = new CustomLineCap(gp, null) { BaseInset = height - offset };
-                return new Pen(borderColor, borderSize)
+                // The pen keeps its own copy of the cap, so this one is disposed here.
+                using (var cap = new CustomLineCap(gp, null) { BaseInset = height - offset })
                 {
-                    CustomEndCap = cap,
-                    LineJoin = LineJoin.Round
-                };
+                    return new Pen(borderColor, borderSize)
+                    {
+                        CustomEndCap = cap,
+                        LineJoin = LineJoin.Round
+                    };
+                }
 
             }
         }

@@ -228,6 +228,7 @@ namespace DrataFen.Windows.Controls
                 g.DrawImage(Shown, 0, 0, (int)(Shown.Width / scalingFactor), (int)(Shown.Height / scalingFactor));
             }
             img.Source = CapUtil.ToImageSource(copy);
+            copy.Dispose();
         }
         #endregion
 

@@ -237,8 +237,9 @@ namespace DrataFen.Windows.Controls
 		public void Update(bool applyImage = false)
 		{
 			Redraw();
-			using (var finalImageGfx = Graphics.FromImage(new Bitmap((int)(Shown.Width / scalingFactor),
-				(int)(Shown.Height / scalingFactor))))
+			using (var finalImage = new Bitmap((int)(Shown.Width / scalingFactor),
+				(int)(Shown.Height / scalingFactor)))
+			using (var finalImageGfx = Graphics.FromImage(finalImage))
 			{
 				finalImageGfx.InterpolationMode =
 					System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
