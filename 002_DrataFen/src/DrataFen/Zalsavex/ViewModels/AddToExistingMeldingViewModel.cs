@@ -204,10 +204,9 @@ namespace DrataFen.Zalsavex.ViewModels
             get => hasImageTextError;
             set
             {
-                // This setter does not call SetCanSend, so the stored canSend only picks up the
-                // error on the next selection change; the CanSend notification here re-reads that
-                // stored value.
+                // Same order as for the selections: recompute CanSend first, then notify.
                 hasImageTextError = value;
+                SetCanSend();
                 OnPropertyChanged(nameof(HasImageTextError));
                 OnPropertyChanged(nameof(CanSend));
                 OnPropertyChanged(nameof(SendOpacity));

@@ -547,6 +547,7 @@ namespace DrataFen.Zalsavex.ViewModels
 			set
 			{
 				hasImageTextError = value;
+				SetCanSend();
 				OnPropertyChanged(nameof(HasImageTextError));
 				OnPropertyChanged(nameof(CanSend));
 			}
@@ -875,20 +876,17 @@ namespace DrataFen.Zalsavex.ViewModels
 							}
 						}
 					}
-					else
+					if (DetectedInVersion != null)
 					{
-						if (DetectedInVersion != null)
-						{
-							return true;
-						}
-						if (SelectedPriority != null)
-						{
-							return true;
-						}
-						if (!string.IsNullOrEmpty(Description) && Description != AppConfig.default_zalsavex_description)
-						{
-							return true;
-						}
+						return true;
+					}
+					if (SelectedPriority != null)
+					{
+						return true;
+					}
+					if (!string.IsNullOrEmpty(Description) && Description != AppConfig.default_zalsavex_description)
+					{
+						return true;
 					}
 				}
 				return false;
@@ -1109,7 +1107,7 @@ namespace DrataFen.Zalsavex.ViewModels
             SelectedSource = Sources.FirstOrDefault(x => x.Title.Contains("CaptureTool"));
             if (SelectedSource == null)
             {
-                SelectedSource = Sources.FirstOrDefault(x => x.Title.Contains("Email"));
+                SelectedSource = Sources.FirstOrDefault(x => x.Title.Contains("E-mail"));
             }
             //Status
             SelectedStatus = Statuses.FirstOrDefault(x => x.Title.Contains("Aangemeld"));

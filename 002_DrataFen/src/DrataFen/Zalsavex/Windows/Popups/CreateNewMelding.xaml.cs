@@ -663,12 +663,16 @@ namespace DrataFen.Zalsavex.Windows.Popups
         {
             viewmodel.HasImageTextError = false;
             // Walks every generated item container, but only realized containers exist; with a
-            // virtualizing panel an off-screen index returns null and the visual search then has
-            // nothing to walk. Each pass starts by clearing the flag and every mark, so one pass
-            // reflects only the current filenames.
+            // virtualizing panel an off-screen index returns null and is skipped. Each pass starts
+            // by clearing the flag and every mark, so one pass reflects only the current filenames.
             for (int i = 0; i < imagesListBox.Items.Count; i++)
             {
-                var textbox = FindVisualChild<TextBox>(imagesListBox.ItemContainerGenerator.ContainerFromIndex(i));
+                var container = imagesListBox.ItemContainerGenerator.ContainerFromIndex(i);
+                if (container == null)
+                {
+                    continue;
+                }
+                var textbox = FindVisualChild<TextBox>(container);
                 RadComboboxValidation.ValidationClear(textbox);
                 ImageWithFileName zalsavexFile = (ImageWithFileName)textbox.Tag;
                 if (string.IsNullOrWhiteSpace(zalsavexFile.Filename))
@@ -857,9 +861,8 @@ namespace DrataFen.Zalsavex.Windows.Popups
             // The file is opened exclusively and closed on return. A copy of the bitmap is made
             // inside the using block so the result does not depend on the closed stream.
             using (Stream bmpStream = System.IO.File.Open(fileName, System.IO.FileMode.Open))
+            using (System.Drawing.Image image = System.Drawing.Image.FromStream(bmpStream))
             {
-                System.Drawing.Image image = System.Drawing.Image.FromStream(bmpStream);
-
                 bitmap = new System.Drawing.Bitmap(image);
             }
             return bitmap;
