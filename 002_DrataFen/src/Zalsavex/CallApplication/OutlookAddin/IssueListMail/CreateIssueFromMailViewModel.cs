@@ -450,6 +450,11 @@ namespace Zalsavex.CallApplication.OutlookAddin.IssueListMail
                     ErrorMessage += "\nPrioriteit is niet ingevuld.";
                     validData = false;
                 }             
+                if (SelectedSource == null)
+                {
+                    ErrorMessage += "\nBron is niet ingevuld.";
+                    validData = false;
+                }
                 if(string.IsNullOrEmpty(Description))
                 {
                     ErrorMessage += "\nOmschrijving is niet ingevuld.";
@@ -607,26 +612,34 @@ namespace Zalsavex.CallApplication.OutlookAddin.IssueListMail
         }
 
         /// <summary>
-        /// async void: the caller cannot await it and exceptions are not caught here. The list is
-        /// refilled once the service answers, after the call has returned.
+        /// async void: the caller cannot await it, so a failing service call is caught here and
+        /// shown in ErrorMessage. The list is refilled once the service answers, after the call
+        /// has returned.
         /// </summary>
         public async void GetEnvironments()
         {
-            if(SelectedZalsavexApplication != null)
+            try
             {
-                IEnumerable<APIEnvironment> environments = await DrataFen.App.HttpHelper.GetEnvironmentsAsync(SelectedZalsavexApplication.Id);
-
-                // Cleared after the await, so the old choices stay visible until the new ones
-                // arrive.
-                EnvironmentLookupChoices.Clear();
-                foreach(APIEnvironment environment in environments)
+                if(SelectedZalsavexApplication != null)
                 {
-                    EnvironmentLookupChoices.Add(new CallItemInfoLookupItem
+                    IEnumerable<APIEnvironment> environments = await DrataFen.App.HttpHelper.GetEnvironmentsAsync(SelectedZalsavexApplication.Id);
+
+                    // Cleared after the await, so the old choices stay visible until the new ones
+                    // arrive.
+                    EnvironmentLookupChoices.Clear();
+                    foreach(APIEnvironment environment in environments)
                     {
-                        Id = environment.Id,
-                        Title = environment.Name
-                    });
+                        EnvironmentLookupChoices.Add(new CallItemInfoLookupItem
+                        {
+                            Id = environment.Id,
+                            Title = environment.Name
+                        });
+                    }
                 }
+            }
+            catch(System.Exception exc)
+            {
+                ErrorMessage = exc.ToString();
             }
         }
 
@@ -636,91 +649,112 @@ namespace Zalsavex.CallApplication.OutlookAddin.IssueListMail
         /// </summary>
         public async void GetPriorities()
         {
-            if (SelectedCategory != null)
+            try
             {
-                int categoryId = SelectedCategory.Id;
-                IEnumerable<Priority> prioritiesBetweenCategory = await DrataFen.App.HttpHelper.GetPrioritiesAsync(categoryId);
-
-                // Walks backwards so RemoveAt does not shift the indexes still to be visited.
-                for (int i = (PriorityLookupChoices.Count - 1); i >= 0; i--)
+                if (SelectedCategory != null)
                 {
-                    CallItemInfoLookupItem priority = PriorityLookupChoices[i];
+                    int categoryId = SelectedCategory.Id;
+                    IEnumerable<Priority> prioritiesBetweenCategory = await DrataFen.App.HttpHelper.GetPrioritiesAsync(categoryId);
 
-                    if (!prioritiesBetweenCategory.Any(p => p.Id == priority.Id))
+                    // Walks backwards so RemoveAt does not shift the indexes still to be visited.
+                    for (int i = (PriorityLookupChoices.Count - 1); i >= 0; i--)
                     {
-                        PriorityLookupChoices.RemoveAt(i);
-                    }
-                }
+                        CallItemInfoLookupItem priority = PriorityLookupChoices[i];
 
-                // New priorities are inserted before the first item with a higher id, keeping the
-                // list in ascending id order. Example: with ids 1 and 3 present, id 2 goes to
-                // index 1; id 5 has no higher neighbour and is appended.
-                foreach (Priority priority in prioritiesBetweenCategory)
-                {                    
-                    if(!PriorityLookupChoices.Any(p => p.Id == priority.Id))
-                    {
-                        CallItemInfoLookupItem smallerPriority = PriorityLookupChoices.FirstOrDefault(p => p.Id > priority.Id);
-                        int prioritiesIndex = PriorityLookupChoices.IndexOf(smallerPriority);
-
-                        if (prioritiesIndex >= 0)
+                        if (!prioritiesBetweenCategory.Any(p => p.Id == priority.Id))
                         {
-                            PriorityLookupChoices.Insert(prioritiesIndex, new CallItemInfoLookupItem
-                            {
-                                Id = priority.Id,
-                                Title = priority.Title
-                            });
+                            PriorityLookupChoices.RemoveAt(i);
                         }
-                        else
+                    }
+
+                    // New priorities are inserted before the first item with a higher id, keeping the
+                    // list in ascending id order. Example: with ids 1 and 3 present, id 2 goes to
+                    // index 1; id 5 has no higher neighbour and is appended.
+                    foreach (Priority priority in prioritiesBetweenCategory)
+                    {                    
+                        if(!PriorityLookupChoices.Any(p => p.Id == priority.Id))
                         {
-                            PriorityLookupChoices.Add(new CallItemInfoLookupItem
+                            CallItemInfoLookupItem smallerPriority = PriorityLookupChoices.FirstOrDefault(p => p.Id > priority.Id);
+                            int prioritiesIndex = PriorityLookupChoices.IndexOf(smallerPriority);
+
+                            if (prioritiesIndex >= 0)
                             {
-                                Id = priority.Id,
-                                Title = priority.Title
-                            });
+                                PriorityLookupChoices.Insert(prioritiesIndex, new CallItemInfoLookupItem
+                                {
+                                    Id = priority.Id,
+                                    Title = priority.Title
+                                });
+                            }
+                            else
+                            {
+                                PriorityLookupChoices.Add(new CallItemInfoLookupItem
+                                {
+                                    Id = priority.Id,
+                                    Title = priority.Title
+                                });
+                            }
                         }
                     }
                 }
             }
+            catch(System.Exception exc)
+            {
+                ErrorMessage = exc.ToString();
+            }
         }
 
         /// <summary>
-        /// Clears before the await, so the list is empty while loading. Null application or
-        /// environment ids are passed through, which FillCollections also does to request all
-        /// versions.
+        /// Clears after the await, so two calls in quick succession do not both append to one
+        /// cleared list. Null application or environment ids are passed through, which
+        /// FillCollections also does to request all versions.
         /// </summary>
         public async void GetVersions()
         {
-            int? applicationId = SelectedZalsavexApplication?.Id;
-            int? environmentId = SelectedEnvironment?.Id;
-            VersionLookupChoices.Clear();
-
-            IEnumerable<Model.Version> versions = await DrataFen.App.HttpHelper.GetVersionsAsync(applicationId, environmentId);
-
-            foreach(Model.Version version in versions)
+            try
             {
-                VersionLookupChoices.Add(new CallItemInfoLookupItem
+                int? applicationId = SelectedZalsavexApplication?.Id;
+                int? environmentId = SelectedEnvironment?.Id;
+
+                IEnumerable<Model.Version> versions = await DrataFen.App.HttpHelper.GetVersionsAsync(applicationId, environmentId);
+                VersionLookupChoices.Clear();
+
+                foreach(Model.Version version in versions)
                 {
-                    Id = version.Id,
-                    Title = version.Description
-                });
+                    VersionLookupChoices.Add(new CallItemInfoLookupItem
+                    {
+                        Id = version.Id,
+                        Title = version.Description
+                    });
+                }
+            }
+            catch(System.Exception exc)
+            {
+                ErrorMessage = exc.ToString();
             }
         }
 
         /// <summary>
-        /// Loads all subcategories, not filtered by category. The list is cleared before the await.
+        /// Loads all subcategories, not filtered by category. The list is cleared after the await.
         /// </summary>
         public async void GetSubCategories()
         {
-            SubCategoryLookupChoices.Clear();
-            IEnumerable<Subcategory> subCategories = await DrataFen.App.HttpHelper.GetSubCategoriesAsync();
-
-            foreach(Subcategory subCategory in subCategories)
+            try
             {
-                SubCategoryLookupChoices.Add(new CallItemInfoLookupItem
+                IEnumerable<Subcategory> subCategories = await DrataFen.App.HttpHelper.GetSubCategoriesAsync();
+                SubCategoryLookupChoices.Clear();
+
+                foreach(Subcategory subCategory in subCategories)
                 {
-                    Id = subCategory.Id,
-                    Title = subCategory.Title,
-                });
+                    SubCategoryLookupChoices.Add(new CallItemInfoLookupItem
+                    {
+                        Id = subCategory.Id,
+                        Title = subCategory.Title,
+                    });
+                }
+            }
+            catch(System.Exception exc)
+            {
+                ErrorMessage = exc.ToString();
             }
         }
 
