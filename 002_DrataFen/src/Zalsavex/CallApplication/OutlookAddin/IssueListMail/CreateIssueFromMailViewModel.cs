@@ -612,34 +612,36 @@ namespace Zalsavex.CallApplication.OutlookAddin.IssueListMail
         }
 
         /// <summary>
-        /// async void: the caller cannot await it, so a failing service call is caught here and
-        /// shown in ErrorMessage. The list is refilled once the service answers, after the call
-        /// has returned.
+        /// async void: the caller cannot await it, so a failing service call is shown in
+        /// ErrorMessage here. The list is refilled once the service answers, after the call has
+        /// returned.
         /// </summary>
         public async void GetEnvironments()
         {
-            try
+            if(SelectedZalsavexApplication != null)
             {
-                if(SelectedZalsavexApplication != null)
+                IEnumerable<APIEnvironment> environments;
+                try
                 {
-                    IEnumerable<APIEnvironment> environments = await DrataFen.App.HttpHelper.GetEnvironmentsAsync(SelectedZalsavexApplication.Id);
-
-                    // Cleared after the await, so the old choices stay visible until the new ones
-                    // arrive.
-                    EnvironmentLookupChoices.Clear();
-                    foreach(APIEnvironment environment in environments)
-                    {
-                        EnvironmentLookupChoices.Add(new CallItemInfoLookupItem
-                        {
-                            Id = environment.Id,
-                            Title = environment.Name
-                        });
-                    }
+                    environments = await DrataFen.App.HttpHelper.GetEnvironmentsAsync(SelectedZalsavexApplication.Id);
                 }
-            }
-            catch(System.Exception exc)
-            {
-                ErrorMessage = exc.ToString();
+                catch(System.Exception exc)
+                {
+                    ErrorMessage = exc.ToString();
+                    return;
+                }
+
+                // Cleared after the await, so the old choices stay visible until the new ones
+                // arrive.
+                EnvironmentLookupChoices.Clear();
+                foreach(APIEnvironment environment in environments)
+                {
+                    EnvironmentLookupChoices.Add(new CallItemInfoLookupItem
+                    {
+                        Id = environment.Id,
+                        Title = environment.Name
+                    });
+                }
             }
         }
 
@@ -649,87 +651,91 @@ namespace Zalsavex.CallApplication.OutlookAddin.IssueListMail
         /// </summary>
         public async void GetPriorities()
         {
-            try
+            if (SelectedCategory != null)
             {
-                if (SelectedCategory != null)
+                int categoryId = SelectedCategory.Id;
+                IEnumerable<Priority> prioritiesBetweenCategory;
+                try
                 {
-                    int categoryId = SelectedCategory.Id;
-                    IEnumerable<Priority> prioritiesBetweenCategory = await DrataFen.App.HttpHelper.GetPrioritiesAsync(categoryId);
+                    prioritiesBetweenCategory = await DrataFen.App.HttpHelper.GetPrioritiesAsync(categoryId);
+                }
+                catch(System.Exception exc)
+                {
+                    ErrorMessage = exc.ToString();
+                    return;
+                }
 
-                    // Walks backwards so RemoveAt does not shift the indexes still to be visited.
-                    for (int i = (PriorityLookupChoices.Count - 1); i >= 0; i--)
+                // Walks backwards so RemoveAt does not shift the indexes still to be visited.
+                for (int i = (PriorityLookupChoices.Count - 1); i >= 0; i--)
+                {
+                    CallItemInfoLookupItem priority = PriorityLookupChoices[i];
+
+                    if (!prioritiesBetweenCategory.Any(p => p.Id == priority.Id))
                     {
-                        CallItemInfoLookupItem priority = PriorityLookupChoices[i];
-
-                        if (!prioritiesBetweenCategory.Any(p => p.Id == priority.Id))
-                        {
-                            PriorityLookupChoices.RemoveAt(i);
-                        }
+                        PriorityLookupChoices.RemoveAt(i);
                     }
+                }
 
-                    // New priorities are inserted before the first item with a higher id, keeping the
-                    // list in ascending id order. Example: with ids 1 and 3 present, id 2 goes to
-                    // index 1; id 5 has no higher neighbour and is appended.
-                    foreach (Priority priority in prioritiesBetweenCategory)
-                    {                    
-                        if(!PriorityLookupChoices.Any(p => p.Id == priority.Id))
+                // New priorities are inserted before the first item with a higher id, keeping the
+                // list in ascending id order. Example: with ids 1 and 3 present, id 2 goes to
+                // index 1; id 5 has no higher neighbour and is appended.
+                foreach (Priority priority in prioritiesBetweenCategory)
+                {                    
+                    if(!PriorityLookupChoices.Any(p => p.Id == priority.Id))
+                    {
+                        CallItemInfoLookupItem smallerPriority = PriorityLookupChoices.FirstOrDefault(p => p.Id > priority.Id);
+                        int prioritiesIndex = PriorityLookupChoices.IndexOf(smallerPriority);
+
+                        if (prioritiesIndex >= 0)
                         {
-                            CallItemInfoLookupItem smallerPriority = PriorityLookupChoices.FirstOrDefault(p => p.Id > priority.Id);
-                            int prioritiesIndex = PriorityLookupChoices.IndexOf(smallerPriority);
-
-                            if (prioritiesIndex >= 0)
+                            PriorityLookupChoices.Insert(prioritiesIndex, new CallItemInfoLookupItem
                             {
-                                PriorityLookupChoices.Insert(prioritiesIndex, new CallItemInfoLookupItem
-                                {
-                                    Id = priority.Id,
-                                    Title = priority.Title
-                                });
-                            }
-                            else
+                                Id = priority.Id,
+                                Title = priority.Title
+                            });
+                        }
+                        else
+                        {
+                            PriorityLookupChoices.Add(new CallItemInfoLookupItem
                             {
-                                PriorityLookupChoices.Add(new CallItemInfoLookupItem
-                                {
-                                    Id = priority.Id,
-                                    Title = priority.Title
-                                });
-                            }
+                                Id = priority.Id,
+                                Title = priority.Title
+                            });
                         }
                     }
                 }
             }
-            catch(System.Exception exc)
-            {
-                ErrorMessage = exc.ToString();
-            }
         }
 
         /// <summary>
-        /// Clears after the await, so two calls in quick succession do not both append to one
+        /// Clears after the await, so two calls in quick succession do not both append to the
         /// cleared list. Null application or environment ids are passed through, which
         /// FillCollections also does to request all versions.
         /// </summary>
         public async void GetVersions()
         {
+            int? applicationId = SelectedZalsavexApplication?.Id;
+            int? environmentId = SelectedEnvironment?.Id;
+
+            IEnumerable<Model.Version> versions;
             try
             {
-                int? applicationId = SelectedZalsavexApplication?.Id;
-                int? environmentId = SelectedEnvironment?.Id;
-
-                IEnumerable<Model.Version> versions = await DrataFen.App.HttpHelper.GetVersionsAsync(applicationId, environmentId);
-                VersionLookupChoices.Clear();
-
-                foreach(Model.Version version in versions)
-                {
-                    VersionLookupChoices.Add(new CallItemInfoLookupItem
-                    {
-                        Id = version.Id,
-                        Title = version.Description
-                    });
-                }
+                versions = await DrataFen.App.HttpHelper.GetVersionsAsync(applicationId, environmentId);
             }
             catch(System.Exception exc)
             {
                 ErrorMessage = exc.ToString();
+                return;
+            }
+            VersionLookupChoices.Clear();
+
+            foreach(Model.Version version in versions)
+            {
+                VersionLookupChoices.Add(new CallItemInfoLookupItem
+                {
+                    Id = version.Id,
+                    Title = version.Description
+                });
             }
         }
 
@@ -738,23 +744,25 @@ namespace Zalsavex.CallApplication.OutlookAddin.IssueListMail
         /// </summary>
         public async void GetSubCategories()
         {
+            IEnumerable<Subcategory> subCategories;
             try
             {
-                IEnumerable<Subcategory> subCategories = await DrataFen.App.HttpHelper.GetSubCategoriesAsync();
-                SubCategoryLookupChoices.Clear();
-
-                foreach(Subcategory subCategory in subCategories)
-                {
-                    SubCategoryLookupChoices.Add(new CallItemInfoLookupItem
-                    {
-                        Id = subCategory.Id,
-                        Title = subCategory.Title,
-                    });
-                }
+                subCategories = await DrataFen.App.HttpHelper.GetSubCategoriesAsync();
             }
             catch(System.Exception exc)
             {
                 ErrorMessage = exc.ToString();
+                return;
+            }
+            SubCategoryLookupChoices.Clear();
+
+            foreach(Subcategory subCategory in subCategories)
+            {
+                SubCategoryLookupChoices.Add(new CallItemInfoLookupItem
+                {
+                    Id = subCategory.Id,
+                    Title = subCategory.Title,
+                });
             }
         }
 
