@@ -827,7 +827,7 @@ namespace DrataFen.Windows
 
                     // Text with an arrow begins by drawing its line, not by resizing. Resizable
                     // shapes begin with a bottom-right resize drag.
-                    if (sw.Shape is TextDrawingWithArrowShape)
+                    if (sw != null && sw.Shape is TextDrawingWithArrowShape)
                     {
                         Placed = sw;
                          sw.DrawLineStart(null, e as MouseButtonEventArgs);
@@ -856,11 +856,14 @@ namespace DrataFen.Windows
                         cvsMain.Children.Add(sw);
                     }
                     PlacedArrowShape = sw;
-                    PlacedArrowShape.AddTextboxBelow += Sw_AddTextboxBelow;
-                    PlacedArrowShape.ShapeClicked += Sw_ShapeClicked;
-                    PlacedArrowShape.InvokeClick();
-                    PlacedArrowShape.DragStart(null, e as MouseButtonEventArgs, ArrowShape.DragMode.ResizeBR, true);
-                    PlacedArrowShape.Deleted += ArrowShape_Deleted;
+                    if (PlacedArrowShape != null)
+                    {
+                        PlacedArrowShape.AddTextboxBelow += Sw_AddTextboxBelow;
+                        PlacedArrowShape.ShapeClicked += Sw_ShapeClicked;
+                        PlacedArrowShape.InvokeClick();
+                        PlacedArrowShape.DragStart(null, e as MouseButtonEventArgs, ArrowShape.DragMode.ResizeBR, true);
+                        PlacedArrowShape.Deleted += ArrowShape_Deleted;
+                    }
                 }
             }
             else

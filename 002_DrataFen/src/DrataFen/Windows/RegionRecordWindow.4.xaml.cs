@@ -82,14 +82,14 @@ namespace DrataFen.Windows
                             // the point, and the catch below handles that.
                             SimpleWindowInfo selectedWindow = rectSet
                                                                 .Where(i => i.WindowInfo.IsVisible && !i.WindowInfo.IsMinimized && !i.WindowInfo.IsCloaked)
-                                                                .Where(i => i.Rectangle.Contains(new System.Drawing.Point((int)mousePoint.X + SystemInformation.VirtualScreen.Left, (int)mousePoint.Y + SystemInformation.VirtualScreen.Top)))
+                                                                .Where(i => i.Rectangle.Contains(new System.Drawing.Point((int)mousePoint.X, (int)mousePoint.Y)))
                                                                 .OrderBy(i => i.Rectangle.Width * i.Rectangle.Height)
                                                                 .First();
 
                             // Convert the window rectangle back to coordinates relative to the
-                            // virtual screen origin, which is the space Cut_tl and Cut_br use.
-                            Cut_tl = new Point(selectedWindow.Rectangle.X - SystemParameters.VirtualScreenLeft, selectedWindow.Rectangle.Y - SystemParameters.VirtualScreenTop);
-                            Cut_br = new Point(selectedWindow.Rectangle.X + selectedWindow.Rectangle.Width - SystemParameters.VirtualScreenLeft, selectedWindow.Rectangle.Y + selectedWindow.Rectangle.Height - SystemParameters.VirtualScreenTop);
+                            // virtual screen origin, in the WPF units that Cut_tl and Cut_br use.
+                            Cut_tl = new Point((selectedWindow.Rectangle.X - SystemInformation.VirtualScreen.Left) / scalingFactor, (selectedWindow.Rectangle.Y - SystemInformation.VirtualScreen.Top) / scalingFactor);
+                            Cut_br = new Point((selectedWindow.Rectangle.X + selectedWindow.Rectangle.Width - SystemInformation.VirtualScreen.Left) / scalingFactor, (selectedWindow.Rectangle.Y + selectedWindow.Rectangle.Height - SystemInformation.VirtualScreen.Top) / scalingFactor);
 
                             UpdatePreview(false, false, false, false);
                         }
@@ -204,8 +204,8 @@ namespace DrataFen.Windows
                 // Screen bounds are in pixels, so dividing by scalingFactor places the overlay in
                 // WPF canvas units.
                 Point p = new Point(currentScreenBounds.X / scalingFactor, currentScreenBounds.Y / scalingFactor);
-                countDownText.Width = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width;
-                countDownText.Height = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height;
+                countDownText.Width = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width / scalingFactor;
+                countDownText.Height = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height / scalingFactor;
                 System.Windows.Controls.Canvas.SetLeft(countDownText, p.X);
                 System.Windows.Controls.Canvas.SetTop(countDownText, p.Y);
             }

@@ -330,8 +330,9 @@ namespace DrataFen.Windows
         {
             System.Drawing.Bitmap bitmap;
             using (Stream bmpStream = System.IO.File.Open(fileName, System.IO.FileMode.Open))
+            using (System.Drawing.Image image = System.Drawing.Image.FromStream(bmpStream))
             {
-                bitmap = new System.Drawing.Bitmap(System.Drawing.Image.FromStream(bmpStream));
+                bitmap = new System.Drawing.Bitmap(image);
             }
 
             return bitmap;

@@ -243,6 +243,7 @@ namespace DrataFen.Windows {
         private bool CheckIfAllowedPlacement() {
             this.baseImage.Dispose();
             this.baseImage = DrataFen.Capture.CapUtil.TakeFullScreen();
+            bool allowed = true;
             foreach (var item in cvsMain.Children) {
                 if (item is DrataFen.Windows.Controls.ShapeWrapper sw) {
                     if (sw.Shape is DrataFen.Drawings.BaseEffectShape bas) {
@@ -252,7 +253,7 @@ namespace DrataFen.Windows {
                                 && !sw.disposeButton.IsMouseDirectlyOver 
                                 && !sw.disposeButton.IsMouseOver 
                                 && (sw.rectangleLineColor2.IsOpen == false))) {
-                        return false;
+                        allowed = false;
                     }
                     continue;
                 }
@@ -261,12 +262,12 @@ namespace DrataFen.Windows {
                                 || (!ars.ArrowActions.IsMouseDirectlyOver 
                                 && !ars.ArrowActions.IsMouseOver 
                                 && (ars.ArrowActions.lineColor.IsOpen == false)))) {
-                        return false;
+                        allowed = false;
                     }
                     continue;
                 }
             }
-            return true;
+            return allowed;
         }
 
         private void fixCounterButtons_Click(object sender, RoutedEventArgs e) {
@@ -420,6 +421,7 @@ namespace DrataFen.Windows {
                         checkRecordAudio.Unchecked += btnWithAudio_Click;
                         return;
                     }
+                    string error = "Please reinstall the capture tool and try again.";
                     try {
                         var proc = new ProcessStartInfo();
                         proc.UseShellExecute = true;
@@ -427,12 +429,13 @@ namespace DrataFen.Windows {
                         proc.FileName = "regsvr32.exe";
                         proc.Arguments = "/s \"" + ap + "\"";
                         proc.Verb = "runas";
-                        Process process = new Process() { StartInfo = proc };
-                        process.Start();
-                        process.WaitForExit();
+                        using (Process process = new Process() { StartInfo = proc }) {
+                            process.Start();
+                            process.WaitForExit();
+                        }
                     }
                     catch (Exception ex) {
-                        
+                        error = ex.Message;
                     }
                     App.CanRecordAudio = DrataFen.Helpers.DirectShowHelper.CheckIfCanRecordAudio();
                     if (App.CanRecordAudio) {
@@ -442,7 +445,7 @@ namespace DrataFen.Windows {
                         return;
                     }
                     else {
-                        System.Windows.MessageBox.Show("Please reinstall the capture tool and try again.", "Cannot enable audio output recording!");
+                        System.Windows.MessageBox.Show(error, "Cannot enable audio output recording!");
                         checkRecordAudio.Checked -= btnWithAudio_Click;
                         checkRecordAudio.Unchecked -= btnWithAudio_Click;
                         checkRecordAudio.IsChecked = false;

@@ -52,7 +52,6 @@ namespace DrataFen.Windows
             // Casts the enum straight to an index, so the enum order must match the order of the
             // combo box items.
             recordingQuality.SelectedIndex = (int)recordingQualityOption;
-            SetRecordingIcon();
 
             checkScaleOutPut.IsChecked = scaleRecording;
             scaleX.Value = recordingScaleX;
@@ -85,6 +84,7 @@ namespace DrataFen.Windows
                 checkRecordAudio.Visibility = Visibility.Visible;
                 additionalOptions.Visibility = Visibility.Visible;
             }
+            SetRecordingIcon();
 
             // The handler is attached after SelectedIndex is set above, so the first assignment
             // does not fire it.
@@ -242,7 +242,6 @@ namespace DrataFen.Windows
             recordAudio = App.CanRecordAudio && AppConfig.record_audio;
             recordInputAudio = AppConfig.record_input_audio;
             recordingQuality.SelectedIndex = (int)recordingQualityOption;
-            SetRecordingIcon();
 
             checkScaleOutPut.IsChecked = scaleRecording;
             scaleX.Value = recordingScaleX;
@@ -276,6 +275,7 @@ namespace DrataFen.Windows
                 btnWithInputAudio.Visibility = Visibility.Visible;
                 checkRecordInputAudio.Visibility = Visibility.Visible;
             }
+            SetRecordingIcon();
 
             recordingType.SelectionChanged += RecordingType_SelectionChanged;
 
@@ -411,7 +411,6 @@ namespace DrataFen.Windows
             recordAudio = App.CanRecordAudio && AppConfig.record_audio;
             recordInputAudio = AppConfig.record_input_audio;
             recordingQuality.SelectedIndex = (int)recordingQualityOption;
-            SetRecordingIcon();
 
             checkScaleOutPut.IsChecked = scaleRecording;
             scaleX.Value = recordingScaleX;
@@ -441,6 +440,7 @@ namespace DrataFen.Windows
                 btnWithAudio.Visibility = Visibility.Visible;
                 additionalOptions.Visibility = Visibility.Visible;
             }
+            SetRecordingIcon();
 
 
             recordingType.SelectionChanged += RecordingType_SelectionChanged;
