@@ -229,7 +229,9 @@ namespace DrataFen.Config
 				// Start with Windows is on exactly when the value exists under the current user's
 				// Run key. No per-user config key is involved.
 				using (RegistryKey regKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true))
-				return regKey.GetValue("DrataFentureTool") != null;
+				{
+					return regKey.GetValue("DrataFentureTool") != null;
+				}
 			}
 			set
 			{
