@@ -207,10 +207,9 @@ namespace Solvivia.SiliconCore.TeamsIntegration.Models
             };
             hostedContentsCollectionPage.Add(chatmessageContent);
 
-            string imageSrcLink;
             // The image url points to the hosted content by its temporary id, so the two must stay
             // equal.
-            imageSrcLink = imageSrcLink = $"../hostedContents/{attachmentGuid}/$value";
+            string imageSrcLink = $"../hostedContents/{attachmentGuid}/$value";
 
             var uriAttachment = new UriBuilder(attachment.WebUrl).Uri;
             // Keeps the first two path segments of the file's url, for example "sites/" and
@@ -224,10 +223,9 @@ namespace Solvivia.SiliconCore.TeamsIntegration.Models
             // "Download image".
             string downloadImageText = clickImageToolTip.Replace("Open", "Download");
 
-            string attachmentContent = "";
             // The message text is written as a JSON string value; the file name, tooltip and urls
             // are inserted as they are.
-            attachmentContent = "{\r\n    \"$schema\": \"http://adaptivecards.io/schemas/adaptive-card.json\",\r\n    \"type\": \"AdaptiveCard\",\r\n    \"version\": \"1.2\",\r\n    \"body\": [\r\n        {\r\n            \"type\": \"TextBlock\",\r\n            \"text\": \"" + attachment.Name + "\",\r\n            \"size\": \"Large\",\r\n            \"weight\": \"Bolder\",\r\n            \"separator\": false,\r\n            \"isSubtle\": true\r\n        },\r\n        {\r\n            \"type\": \"TextBlock\",\r\n            \"text\": \"" + System.Web.HttpUtility.JavaScriptStringEncode(text) + "\",\r\n            \"isSubtle\": true,\r\n            \"spacing\": \"Small\",\r\n            \"wrap\": true,\r\n            \"fontType\": \"Default\",\r\n            \"separator\": false\r\n        },\r\n        {\r\n            \"type\": \"Image\",\r\n            \"url\": \"" + imageSrcLink + "\",\r\n            \"selectAction\": {\r\n                \"type\": \"Action.OpenUrl\",\r\n     \"title\": \"" + clickImageToolTip + "\",\r\n  \"url\": \"" + attachment.WebUrl + "\"\r\n  },\r\n            \"spacing\": \"Medium\"\r\n        },\r\n  {\r\n            \"type\": \"ActionSet\",\r\n            \"actions\": [\r\n                {\r\n                    \"type\": \"Action.OpenUrl\",\r\n                    \"title\": \"" + downloadImageText + "\",\r\n    \"url\": \"" + downloadLinkUrl + "\",\r\n  \"spacing\": \"Medium\"\r\n  }\r\n            ],\r\n            \"separator\": false,\r\n            \"spacing\": \"Large\"\r\n        }, \r\n      {\r\n            \"type\": \"TextBlock\",\r\n            \"text\": \"Powered by [Capture Tool](https://capturetool.example/) \",\r\n            \"wrap\": true,\r\n            \"separator\": false,\r\n            \"spacing\": \"Large\",\r\n            \"size\": \"Small\",\r\n            \"isSubtle\": true,\r\n            \"style\": \"\"\r\n        }\r\n            ]\r\n}";
+            string attachmentContent = "{\r\n    \"$schema\": \"http://adaptivecards.io/schemas/adaptive-card.json\",\r\n    \"type\": \"AdaptiveCard\",\r\n    \"version\": \"1.2\",\r\n    \"body\": [\r\n        {\r\n            \"type\": \"TextBlock\",\r\n            \"text\": \"" + attachment.Name + "\",\r\n            \"size\": \"Large\",\r\n            \"weight\": \"Bolder\",\r\n            \"separator\": false,\r\n            \"isSubtle\": true\r\n        },\r\n        {\r\n            \"type\": \"TextBlock\",\r\n            \"text\": \"" + System.Web.HttpUtility.JavaScriptStringEncode(text) + "\",\r\n            \"isSubtle\": true,\r\n            \"spacing\": \"Small\",\r\n            \"wrap\": true,\r\n            \"fontType\": \"Default\",\r\n            \"separator\": false\r\n        },\r\n        {\r\n            \"type\": \"Image\",\r\n            \"url\": \"" + imageSrcLink + "\",\r\n            \"selectAction\": {\r\n                \"type\": \"Action.OpenUrl\",\r\n     \"title\": \"" + clickImageToolTip + "\",\r\n  \"url\": \"" + attachment.WebUrl + "\"\r\n  },\r\n            \"spacing\": \"Medium\"\r\n        },\r\n  {\r\n            \"type\": \"ActionSet\",\r\n            \"actions\": [\r\n                {\r\n                    \"type\": \"Action.OpenUrl\",\r\n                    \"title\": \"" + downloadImageText + "\",\r\n    \"url\": \"" + downloadLinkUrl + "\",\r\n  \"spacing\": \"Medium\"\r\n  }\r\n            ],\r\n            \"separator\": false,\r\n            \"spacing\": \"Large\"\r\n        }, \r\n      {\r\n            \"type\": \"TextBlock\",\r\n            \"text\": \"Powered by [Capture Tool](https://capturetool.example/) \",\r\n            \"wrap\": true,\r\n            \"separator\": false,\r\n            \"spacing\": \"Large\",\r\n            \"size\": \"Small\",\r\n            \"isSubtle\": true,\r\n            \"style\": \"\"\r\n        }\r\n            ]\r\n}";
             var message = new ChatMessage
             {
                 Subject = null,
@@ -244,7 +242,7 @@ namespace Solvivia.SiliconCore.TeamsIntegration.Models
                        Id = $"{contentGuid}",
                        ContentType = "application/vnd.microsoft.card.adaptive",
                        ContentUrl = null,
-                       Content = attachmentContent ?? "",
+                       Content = attachmentContent,
                        Name = null,
                        ThumbnailUrl = null
                    }
@@ -409,11 +407,6 @@ namespace Solvivia.SiliconCore.TeamsIntegration.Models
 
                     await stream.CopyToAsync(ms);
                     ms.Seek(0, SeekOrigin.Begin);
-                    byte[] buf = new byte[ms.Length];  //declare arraysize
-                    ms.Read(buf, 0, buf.Length); // read from file to byte array
-                    // The position is reset because the byte-array read moved it to the end, which
-                    // would upload nothing.
-                    ms.Position = 0;
 
                     if (folderDriveItem != null)
                     {
@@ -425,8 +418,6 @@ namespace Solvivia.SiliconCore.TeamsIntegration.Models
                         driveItem = await GraphServiceClient.Drives[channel.FilesFolder.ParentReference.DriveId].Items[channel.FilesFolder.Id].ItemWithPath(fileName)
                         .Content.Request().PutAsync<DriveItem>(ms); // upload file to specified Folder
                     }
-
-                    ms.Dispose();
                 }
 
                 return driveItem;
