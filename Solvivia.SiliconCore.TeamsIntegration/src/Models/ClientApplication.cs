@@ -140,8 +140,8 @@ namespace Solvivia.SiliconCore.TeamsIntegration.Models
             {
                 // Registry.SetValue takes the full hive path, while OpenSubKey on CurrentUser
                 // needs the path without the hive prefix.
-                var keyV = _registryKey.Replace("HKEY_CURRENT_USER\\", string.Empty);
-                var registryKey = Registry.CurrentUser.OpenSubKey(keyV, true);
+                var subKeyPath = _registryKey.Replace("HKEY_CURRENT_USER\\", string.Empty);
+                var registryKey = Registry.CurrentUser.OpenSubKey(subKeyPath, true);
 
                 // Only the value names "teams" and "usedPassword" are deleted, whatever
                 // tokenUniqueName was used.
