@@ -327,7 +327,7 @@ namespace DrataFen.Zalsavex.ViewModels
             // in both.
             AdditionalFiles = addToExistingMeldingViewModel.AdditionalFiles;
         }
-        public AddToExistingMeldingViewModel(AddToExistingMeldingViewModel addToExistingMeldingViewModel, MemoryStream mp4,  string filepath, string actualSavedPath)
+        public AddToExistingMeldingViewModel(AddToExistingMeldingViewModel addToExistingMeldingViewModel, MemoryStream mp4,  string filename, string actualSavedPath)
         {
             Applications = addToExistingMeldingViewModel.Applications;
             Statuses = addToExistingMeldingViewModel.Statuses;
@@ -341,13 +341,13 @@ namespace DrataFen.Zalsavex.ViewModels
             ImagesWithFilenames = addToExistingMeldingViewModel.ImagesWithFilenames;
             // Recordings use the stream-based ImageWithFileName constructor instead of a bitmap
             // conversion.
-            ImagesWithFilenames.Add(new ImageWithFileName(mp4, filepath, actualSavedPath));
+            ImagesWithFilenames.Add(new ImageWithFileName(mp4, filename, actualSavedPath));
             AdditionalFiles = addToExistingMeldingViewModel.AdditionalFiles;
         }
 
-        public AddToExistingMeldingViewModel(MemoryStream mp4, string filepath, string actualSavedPath)
+        public AddToExistingMeldingViewModel(MemoryStream mp4, string filename, string actualSavedPath)
         {
-            ImagesWithFilenames.Add(new ImageWithFileName(mp4, filepath, actualSavedPath));
+            ImagesWithFilenames.Add(new ImageWithFileName(mp4, filename, actualSavedPath));
         }
         public void SetCanSend()
         {

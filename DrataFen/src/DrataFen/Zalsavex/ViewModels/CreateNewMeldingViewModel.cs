@@ -664,7 +664,7 @@ namespace DrataFen.Zalsavex.ViewModels
         }
 
 
-        public CreateNewMeldingViewModel(CreateNewMeldingViewModel createNewMeldingViewModel, MemoryStream mp4,string filepath,string actualSavedPath)
+        public CreateNewMeldingViewModel(CreateNewMeldingViewModel createNewMeldingViewModel, MemoryStream mp4,string filename,string actualSavedPath)
         {
             Applications = createNewMeldingViewModel.Applications;
             Enviroments = createNewMeldingViewModel.Enviroments;
@@ -696,7 +696,7 @@ namespace DrataFen.Zalsavex.ViewModels
             ImagesWithFilenames = createNewMeldingViewModel.ImagesWithFilenames;
             // The video is appended to the shared collection, so it also appears in the list of
             // the view model passed in.
-            ImagesWithFilenames.Add(new ImageWithFileName(mp4, filepath,actualSavedPath));
+            ImagesWithFilenames.Add(new ImageWithFileName(mp4, filename,actualSavedPath));
             AdditionalFiles = createNewMeldingViewModel.AdditionalFiles;
             IsEnvironmentRequired = createNewMeldingViewModel.IsEnvironmentRequired;
             IsSubCategoryRequired = createNewMeldingViewModel.IsSubCategoryRequired;
@@ -707,9 +707,9 @@ namespace DrataFen.Zalsavex.ViewModels
         /// Starts a form holding a single video capture. The lists stay null until
         /// RefreshObservableCollections runs.
         /// </summary>
-        public CreateNewMeldingViewModel(MemoryStream mp4, string filepath,string actualSavedPath)
+        public CreateNewMeldingViewModel(MemoryStream mp4, string filename,string actualSavedPath)
         {
-            ImagesWithFilenames.Add(new ImageWithFileName(mp4, filepath, actualSavedPath));
+            ImagesWithFilenames.Add(new ImageWithFileName(mp4, filename, actualSavedPath));
         }
 
 

@@ -45,16 +45,16 @@ namespace DrataFen.Zalsavex.Windows.Popups
             DataContext = viewmodel;
         }
 
-        public AddToExistingMelding(MemoryStream mp4, string filepath, string actualSavedPath)
+        public AddToExistingMelding(MemoryStream mp4, string filename, string actualSavedPath)
         {
             InitializeComponent();
             if (ZalsavexGlobals.AddToExistingMeldingViewModel != null)
             {
-                viewmodel = new AddToExistingMeldingViewModel(ZalsavexGlobals.AddToExistingMeldingViewModel, mp4, filepath, actualSavedPath);
+                viewmodel = new AddToExistingMeldingViewModel(ZalsavexGlobals.AddToExistingMeldingViewModel, mp4, filename, actualSavedPath);
             }
             else
             {
-                viewmodel = new AddToExistingMeldingViewModel(mp4, filepath, actualSavedPath);
+                viewmodel = new AddToExistingMeldingViewModel(mp4, filename, actualSavedPath);
                 if (ZalsavexGlobals.CreateNewMeldingViewModel != null)
                 {
                     ZalsavexGlobals.CreateNewMeldingViewModel.ImagesWithFilenames.Add(viewmodel.ImagesWithFilenames.Last());

@@ -71,17 +71,17 @@ namespace DrataFen.Zalsavex.Windows.Popups
             DataContext = viewmodel;
         }
 
-        public CreateNewMelding(MemoryStream mp4, string filepath, string actualSavedPath)
+        public CreateNewMelding(MemoryStream mp4, string filename, string actualSavedPath)
         {
             InitializeComponent();
             FixStyling();
             if (ZalsavexGlobals.CreateNewMeldingViewModel != null)
             {
-                viewmodel = new CreateNewMeldingViewModel(ZalsavexGlobals.CreateNewMeldingViewModel, mp4, filepath, actualSavedPath);
+                viewmodel = new CreateNewMeldingViewModel(ZalsavexGlobals.CreateNewMeldingViewModel, mp4, filename, actualSavedPath);
             }
             else
             {
-                viewmodel = new CreateNewMeldingViewModel(mp4, filepath, actualSavedPath);
+                viewmodel = new CreateNewMeldingViewModel(mp4, filename, actualSavedPath);
                 viewmodel.IsVersionRequired = false;
                 viewmodel.IsSubCategoryRequired = false;
                 viewmodel.IsEnvironmentRequired = false;
@@ -89,7 +89,7 @@ namespace DrataFen.Zalsavex.Windows.Popups
                 {
                     // Same as the image constructor: the video is added to the shared collection,
                     // and both view models point to it.
-                    ZalsavexGlobals.AddToExistingMeldingViewModel.ImagesWithFilenames.Add(new ImageWithFileName(mp4, filepath, actualSavedPath));
+                    ZalsavexGlobals.AddToExistingMeldingViewModel.ImagesWithFilenames.Add(new ImageWithFileName(mp4, filename, actualSavedPath));
                     viewmodel.ImagesWithFilenames = ZalsavexGlobals.AddToExistingMeldingViewModel.ImagesWithFilenames;
                 }
                 LoadData();
