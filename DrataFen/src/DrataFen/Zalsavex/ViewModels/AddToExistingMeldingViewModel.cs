@@ -251,8 +251,7 @@ namespace DrataFen.Zalsavex.ViewModels
         {
             get
             {
-                var canSend = CanSend;
-                if (!canSend)
+                if (!CanSend)
                 {
                     return (System.Windows.Media.Brush)System.Windows.Application.Current.Resources["SolviviaBlue"];
                 }

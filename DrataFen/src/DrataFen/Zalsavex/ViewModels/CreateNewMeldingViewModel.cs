@@ -897,7 +897,6 @@ namespace DrataFen.Zalsavex.ViewModels
 		{
 			get
 			{
-				bool localCanSend = CanSend;
 				return (System.Windows.Media.Brush)System.Windows.Application.Current.Resources["SolviviaBlue"];
 			}
 		}

@@ -120,7 +120,7 @@ namespace DrataFen.Zalsavex.Windows.Popups
             {
                 // Runs on a worker thread and blocks on .Result. The view model fills its lists
                 // here, and the steps below read those lists, so they must come after this call.
-                var getDefault = viewmodel.RefreshObservableCollections().Result;
+                _ = viewmodel.RefreshObservableCollections().Result;
                 viewmodel.TrySetDefaults();
                 if (ZalsavexGlobals.CurrentUser == null)
                 {
@@ -129,8 +129,7 @@ namespace DrataFen.Zalsavex.Windows.Popups
                     ZalsavexGlobals.CurrentUserId = App.HttpHelper.GetUserIdByToken().Result;
                     ZalsavexGlobals.CurrentUserHasSupplierOrZalsavexSupportRight = App.HttpHelper.GetUserRoles().Result;
                 }
-                UserLookupModel user = viewmodel.CallApplicationUsers.FirstOrDefault(x => x.Id == ZalsavexGlobals.CurrentUserId.Value);
-                viewmodel.ReportedBy = user;
+                viewmodel.ReportedBy = viewmodel.CallApplicationUsers.FirstOrDefault(x => x.Id == ZalsavexGlobals.CurrentUserId.Value);
                 var zalsavexFbId = Config.AppConfig.vnabcallapplication_vnabfbuserid;
                 // Picks the first category whose title contains "standaard", ignoring case. If
                 // none matches, the category is null.
