@@ -364,9 +364,9 @@ namespace DrataFen.Zalsavex.ViewModels
             // throws when the list is empty, because a count of 0 also passes this check.
             if (ImagesWithFilenames?.Count != 1)
             {
-                var lastChecked = ImagesWithFilenames.Last();
+                var lastImage = ImagesWithFilenames.Last();
                 ImagesWithFilenames?.Clear();
-                ImagesWithFilenames?.Add(lastChecked);
+                ImagesWithFilenames?.Add(lastImage);
             }
 
             // Clearing the three selections leaves CanSend false through SetCanSend.

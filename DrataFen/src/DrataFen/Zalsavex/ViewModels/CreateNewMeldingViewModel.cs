@@ -1036,10 +1036,10 @@ namespace DrataFen.Zalsavex.ViewModels
             {
                 // Matches on Name in the freshly fetched list, not in Applications. With no match,
                 // Enviroments keeps whatever it held before.
-                var applicaitonmodel = applications.FirstOrDefault(x => x.Name == AppConfig.default_zalsavex_application);
-                if(applicaitonmodel!=null)
+                var applicationmodel = applications.FirstOrDefault(x => x.Name == AppConfig.default_zalsavex_application);
+                if(applicationmodel!=null)
                 {
-                    var enviroments = await App.HttpHelper.GetEnvironmentsAsync(applicaitonmodel.Id);
+                    var enviroments = await App.HttpHelper.GetEnvironmentsAsync(applicationmodel.Id);
                     Enviroments = enviroments.ToObservableCollection();
                 }
             }
@@ -1051,8 +1051,8 @@ namespace DrataFen.Zalsavex.ViewModels
                 var categorymodel = categories.FirstOrDefault(x => x.Title == AppConfig.default_zalsavex_category);
                 if (categorymodel != null)
                 {
-                    var p = await App.HttpHelper.GetPrioritiesAsync(categorymodel.Id);
-                    Priorities = p.ToObservableCollection();
+                    var priorities = await App.HttpHelper.GetPrioritiesAsync(categorymodel.Id);
+                    Priorities = priorities.ToObservableCollection();
                 }
             }
 
@@ -1091,10 +1091,10 @@ namespace DrataFen.Zalsavex.ViewModels
             //CATEOGRY
             if (!string.IsNullOrEmpty(AppConfig.default_zalsavex_category))
             {
-                var categorty = Categories.FirstOrDefault(x => x.Title == AppConfig.default_zalsavex_category);
-                if (categorty != null)
+                var category = Categories.FirstOrDefault(x => x.Title == AppConfig.default_zalsavex_category);
+                if (category != null)
                 {
-                    SelectedCategory = categorty;
+                    SelectedCategory = category;
                 }
             }
 
