@@ -813,8 +813,8 @@ namespace Zalsavex.CallApplication.OutlookAddin.IssueListMail
 
             // Strips a "DOMAIN\" prefix, so "CORP\jdoe" gives "jdoe". A name without a backslash
             // is kept whole because IndexOf returns -1.
-            string parsedUserWindows = WindowsIdentity.GetCurrent().Name;
-            string userName = parsedUserWindows.Substring(parsedUserWindows.IndexOf("\\") + 1);
+            string windowsAccountName = WindowsIdentity.GetCurrent().Name;
+            string userName = windowsAccountName.Substring(windowsAccountName.IndexOf("\\") + 1);
 
             // Compared case-sensitively. If no user matches, the reporter stays unselected and
             // validation will ask for it.
