@@ -93,8 +93,8 @@ namespace DrataFen.Tests.Zalsavex
             Assert.Equal(("adevries", "Piet Jansen"), (users[0].WindowsName, users[1].ToString()));
             Assert.Contains(await helper.GetCalls(), c => c.FullTitle == "41 - Inloggen mislukt");
             Assert.Equal(7, await helper.GetUserIdByToken());
-            Assert.True(await helper.GetUserRoles());
-            Assert.False(await new HttpHelper(AuthorisationHelper.GetAccessToken("piet", "Piet-2")).GetUserRoles());
+            Assert.True(await helper.HasSupplierOrZalsavexSupportRole());
+            Assert.False(await new HttpHelper(AuthorisationHelper.GetAccessToken("piet", "Piet-2")).HasSupplierOrZalsavexSupportRole());
         }
 
         [Fact]

@@ -127,7 +127,7 @@ namespace DrataFen.Zalsavex.Windows.Popups
                     // The user id and roles are fetched only when no current user is set. The next
                     // line uses CurrentUserId.Value, which throws if the id is still null.
                     ZalsavexGlobals.CurrentUserId = App.HttpHelper.GetUserIdByToken().Result;
-                    ZalsavexGlobals.CurrentUserHasSupplierOrZalsavexSupportRight = App.HttpHelper.GetUserRoles().Result;
+                    ZalsavexGlobals.CurrentUserHasSupplierOrZalsavexSupportRight = App.HttpHelper.HasSupplierOrZalsavexSupportRole().Result;
                 }
                 viewmodel.ReportedBy = viewmodel.CallApplicationUsers.FirstOrDefault(x => x.Id == ZalsavexGlobals.CurrentUserId.Value);
                 var zalsavexFbId = Config.AppConfig.vnabcallapplication_vnabfbuserid;

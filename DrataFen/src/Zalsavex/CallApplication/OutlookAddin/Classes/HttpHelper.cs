@@ -122,7 +122,7 @@ namespace Zalsavex.CallApplication.OutlookAddin.Classes
         /// <summary>
         /// True when the token's owner holds the supplier role or the Zalsavex-support role.
         /// </summary>
-        public async Task<bool> GetUserRoles()
+        public async Task<bool> HasSupplierOrZalsavexSupportRole()
         {
             var user = await GetAsync<CurrentUser>("api/users/me").ConfigureAwait(false);
             return user.RoleIds.Contains(AppConfig.vnabcallapplication_solviviasupplierroleid) || user.RoleIds.Contains(AppConfig.vnabcallapplication_vnabsupportroleid);
