@@ -901,7 +901,7 @@ namespace DrataFen.Zalsavex.Windows.Popups
             }
         }
 
-        private void Mp4PauseButton_Click(object sender, RoutedEventArgs e)
+        private void Mp4StopButton_Click(object sender, RoutedEventArgs e)
         {
             try
             {
