@@ -251,8 +251,7 @@ namespace DrataFen.Zalsavex.ViewModels
         {
             get
             {
-                var canSend = CanSend;
-                if (!canSend)
+                if (!CanSend)
                 {
                     return (System.Windows.Media.Brush)System.Windows.Application.Current.Resources["SolviviaBlue"];
                 }
@@ -327,7 +326,7 @@ namespace DrataFen.Zalsavex.ViewModels
             // in both.
             AdditionalFiles = addToExistingMeldingViewModel.AdditionalFiles;
         }
-        public AddToExistingMeldingViewModel(AddToExistingMeldingViewModel addToExistingMeldingViewModel, MemoryStream mp4,  string filepath, string actualSavedPath)
+        public AddToExistingMeldingViewModel(AddToExistingMeldingViewModel addToExistingMeldingViewModel, MemoryStream mp4,  string filename, string actualSavedPath)
         {
             Applications = addToExistingMeldingViewModel.Applications;
             Statuses = addToExistingMeldingViewModel.Statuses;
@@ -341,13 +340,13 @@ namespace DrataFen.Zalsavex.ViewModels
             ImagesWithFilenames = addToExistingMeldingViewModel.ImagesWithFilenames;
             // Recordings use the stream-based ImageWithFileName constructor instead of a bitmap
             // conversion.
-            ImagesWithFilenames.Add(new ImageWithFileName(mp4, filepath, actualSavedPath));
+            ImagesWithFilenames.Add(new ImageWithFileName(mp4, filename, actualSavedPath));
             AdditionalFiles = addToExistingMeldingViewModel.AdditionalFiles;
         }
 
-        public AddToExistingMeldingViewModel(MemoryStream mp4, string filepath, string actualSavedPath)
+        public AddToExistingMeldingViewModel(MemoryStream mp4, string filename, string actualSavedPath)
         {
-            ImagesWithFilenames.Add(new ImageWithFileName(mp4, filepath, actualSavedPath));
+            ImagesWithFilenames.Add(new ImageWithFileName(mp4, filename, actualSavedPath));
         }
         public void SetCanSend()
         {
@@ -365,9 +364,9 @@ namespace DrataFen.Zalsavex.ViewModels
             // throws when the list is empty, because a count of 0 also passes this check.
             if (ImagesWithFilenames?.Count != 1)
             {
-                var lastChecked = ImagesWithFilenames.Last();
+                var lastImage = ImagesWithFilenames.Last();
                 ImagesWithFilenames?.Clear();
-                ImagesWithFilenames?.Add(lastChecked);
+                ImagesWithFilenames?.Add(lastImage);
             }
 
             // Clearing the three selections leaves CanSend false through SetCanSend.

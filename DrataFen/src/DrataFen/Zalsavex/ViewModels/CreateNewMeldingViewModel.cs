@@ -664,7 +664,7 @@ namespace DrataFen.Zalsavex.ViewModels
         }
 
 
-        public CreateNewMeldingViewModel(CreateNewMeldingViewModel createNewMeldingViewModel, MemoryStream mp4,string filepath,string actualSavedPath)
+        public CreateNewMeldingViewModel(CreateNewMeldingViewModel createNewMeldingViewModel, MemoryStream mp4,string filename,string actualSavedPath)
         {
             Applications = createNewMeldingViewModel.Applications;
             Enviroments = createNewMeldingViewModel.Enviroments;
@@ -696,7 +696,7 @@ namespace DrataFen.Zalsavex.ViewModels
             ImagesWithFilenames = createNewMeldingViewModel.ImagesWithFilenames;
             // The video is appended to the shared collection, so it also appears in the list of
             // the view model passed in.
-            ImagesWithFilenames.Add(new ImageWithFileName(mp4, filepath,actualSavedPath));
+            ImagesWithFilenames.Add(new ImageWithFileName(mp4, filename,actualSavedPath));
             AdditionalFiles = createNewMeldingViewModel.AdditionalFiles;
             IsEnvironmentRequired = createNewMeldingViewModel.IsEnvironmentRequired;
             IsSubCategoryRequired = createNewMeldingViewModel.IsSubCategoryRequired;
@@ -707,9 +707,9 @@ namespace DrataFen.Zalsavex.ViewModels
         /// Starts a form holding a single video capture. The lists stay null until
         /// RefreshObservableCollections runs.
         /// </summary>
-        public CreateNewMeldingViewModel(MemoryStream mp4, string filepath,string actualSavedPath)
+        public CreateNewMeldingViewModel(MemoryStream mp4, string filename,string actualSavedPath)
         {
-            ImagesWithFilenames.Add(new ImageWithFileName(mp4, filepath, actualSavedPath));
+            ImagesWithFilenames.Add(new ImageWithFileName(mp4, filename, actualSavedPath));
         }
 
 
@@ -897,7 +897,6 @@ namespace DrataFen.Zalsavex.ViewModels
 		{
 			get
 			{
-				bool localCanSend = CanSend;
 				return (System.Windows.Media.Brush)System.Windows.Application.Current.Resources["SolviviaBlue"];
 			}
 		}
@@ -1037,10 +1036,10 @@ namespace DrataFen.Zalsavex.ViewModels
             {
                 // Matches on Name in the freshly fetched list, not in Applications. With no match,
                 // Enviroments keeps whatever it held before.
-                var applicaitonmodel = applications.FirstOrDefault(x => x.Name == AppConfig.default_zalsavex_application);
-                if(applicaitonmodel!=null)
+                var applicationmodel = applications.FirstOrDefault(x => x.Name == AppConfig.default_zalsavex_application);
+                if(applicationmodel!=null)
                 {
-                    var enviroments = await App.HttpHelper.GetEnvironmentsAsync(applicaitonmodel.Id);
+                    var enviroments = await App.HttpHelper.GetEnvironmentsAsync(applicationmodel.Id);
                     Enviroments = enviroments.ToObservableCollection();
                 }
             }
@@ -1052,8 +1051,8 @@ namespace DrataFen.Zalsavex.ViewModels
                 var categorymodel = categories.FirstOrDefault(x => x.Title == AppConfig.default_zalsavex_category);
                 if (categorymodel != null)
                 {
-                    var p = await App.HttpHelper.GetPrioritiesAsync(categorymodel.Id);
-                    Priorities = p.ToObservableCollection();
+                    var priorities = await App.HttpHelper.GetPrioritiesAsync(categorymodel.Id);
+                    Priorities = priorities.ToObservableCollection();
                 }
             }
 
@@ -1092,10 +1091,10 @@ namespace DrataFen.Zalsavex.ViewModels
             //CATEOGRY
             if (!string.IsNullOrEmpty(AppConfig.default_zalsavex_category))
             {
-                var categorty = Categories.FirstOrDefault(x => x.Title == AppConfig.default_zalsavex_category);
-                if (categorty != null)
+                var category = Categories.FirstOrDefault(x => x.Title == AppConfig.default_zalsavex_category);
+                if (category != null)
                 {
-                    SelectedCategory = categorty;
+                    SelectedCategory = category;
                 }
             }
 

@@ -71,17 +71,17 @@ namespace DrataFen.Zalsavex.Windows.Popups
             DataContext = viewmodel;
         }
 
-        public CreateNewMelding(MemoryStream mp4, string filepath, string actualSavedPath)
+        public CreateNewMelding(MemoryStream mp4, string filename, string actualSavedPath)
         {
             InitializeComponent();
             FixStyling();
             if (ZalsavexGlobals.CreateNewMeldingViewModel != null)
             {
-                viewmodel = new CreateNewMeldingViewModel(ZalsavexGlobals.CreateNewMeldingViewModel, mp4, filepath, actualSavedPath);
+                viewmodel = new CreateNewMeldingViewModel(ZalsavexGlobals.CreateNewMeldingViewModel, mp4, filename, actualSavedPath);
             }
             else
             {
-                viewmodel = new CreateNewMeldingViewModel(mp4, filepath, actualSavedPath);
+                viewmodel = new CreateNewMeldingViewModel(mp4, filename, actualSavedPath);
                 viewmodel.IsVersionRequired = false;
                 viewmodel.IsSubCategoryRequired = false;
                 viewmodel.IsEnvironmentRequired = false;
@@ -89,7 +89,7 @@ namespace DrataFen.Zalsavex.Windows.Popups
                 {
                     // Same as the image constructor: the video is added to the shared collection,
                     // and both view models point to it.
-                    ZalsavexGlobals.AddToExistingMeldingViewModel.ImagesWithFilenames.Add(new ImageWithFileName(mp4, filepath, actualSavedPath));
+                    ZalsavexGlobals.AddToExistingMeldingViewModel.ImagesWithFilenames.Add(new ImageWithFileName(mp4, filename, actualSavedPath));
                     viewmodel.ImagesWithFilenames = ZalsavexGlobals.AddToExistingMeldingViewModel.ImagesWithFilenames;
                 }
                 LoadData();
@@ -120,17 +120,16 @@ namespace DrataFen.Zalsavex.Windows.Popups
             {
                 // Runs on a worker thread and blocks on .Result. The view model fills its lists
                 // here, and the steps below read those lists, so they must come after this call.
-                var getDefault = viewmodel.RefreshObservableCollections().Result;
+                _ = viewmodel.RefreshObservableCollections().Result;
                 viewmodel.TrySetDefaults();
                 if (ZalsavexGlobals.CurrentUser == null)
                 {
                     // The user id and roles are fetched only when no current user is set. The next
                     // line uses CurrentUserId.Value, which throws if the id is still null.
                     ZalsavexGlobals.CurrentUserId = App.HttpHelper.GetUserIdByToken().Result;
-                    ZalsavexGlobals.CurrentUserHasSupplierOrZalsavexSupportRight = App.HttpHelper.GetUserRoles().Result;
+                    ZalsavexGlobals.CurrentUserHasSupplierOrZalsavexSupportRight = App.HttpHelper.HasSupplierOrZalsavexSupportRole().Result;
                 }
-                UserLookupModel user = viewmodel.CallApplicationUsers.FirstOrDefault(x => x.Id == ZalsavexGlobals.CurrentUserId.Value);
-                viewmodel.ReportedBy = user;
+                viewmodel.ReportedBy = viewmodel.CallApplicationUsers.FirstOrDefault(x => x.Id == ZalsavexGlobals.CurrentUserId.Value);
                 var zalsavexFbId = Config.AppConfig.vnabcallapplication_vnabfbuserid;
                 // Picks the first category whose title contains "standaard", ignoring case. If
                 // none matches, the category is null.
@@ -902,7 +901,7 @@ namespace DrataFen.Zalsavex.Windows.Popups
             }
         }
 
-        private void Mp4PauseButton_Click(object sender, RoutedEventArgs e)
+        private void Mp4StopButton_Click(object sender, RoutedEventArgs e)
         {
             try
             {
