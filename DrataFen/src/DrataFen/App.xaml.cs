@@ -130,7 +130,7 @@ namespace DrataFen
             MainScreen.Content = new Windows.Pages.LoginPage();
         }
 
-        public static void UpdateLocalTeam()
+        public static void CreateMainPageAndWindowList()
         {
             MainPage = new Windows.Pages.MainPage();
             ActiveWindowListWindow = new Windows.Childwindows.ActiveWindowListChildWindow();

@@ -25,7 +25,7 @@ namespace DrataFen.Windows.Pages
             HotkeyConfig.ApplyAllHotkeys();
             this.Dispatcher.Invoke(() =>
             {
-                App.UpdateLocalTeam();
+                App.CreateMainPageAndWindowList();
                 App.MainScreen.Content = App.MainPage;
                 App.MainScreen.EnableCaptureControls();
                 App.MainScreen.SetTeamsStatus();
@@ -53,7 +53,7 @@ namespace DrataFen.Windows.Pages
             HotkeyConfig.ApplyAllHotkeys();
             this.Dispatcher.Invoke(() =>
             {
-                App.UpdateLocalTeam();
+                App.CreateMainPageAndWindowList();
                 App.MainScreen.Content = App.MainPage;
                 App.MainScreen.EnableCaptureControls();
                 // At the start the status is shown once Teams and the Meldingensysteem are set up.
