@@ -207,27 +207,27 @@ namespace DrataFen.Windows.Controls
 
             listenForKeyPresses = false;
 
-            var type = Confs.Where(x => x.Type == HotkeyType).FirstOrDefault();
+            var conf = Confs.Where(x => x.Type == HotkeyType).FirstOrDefault();
 
 
 
-            if (HotkeyConfig.IsKeyComboFree(Mods, Vkc, type))
+            if (HotkeyConfig.IsKeyComboFree(Mods, Vkc, conf))
             {
 
                 // IsDefault is computed from the new Mods/Vkc before they are written into the
                 // config entry.
-                var deft = HotkeyConfig.IsDefault(Mods, Vkc, HotkeyType);
+                var isDefault = HotkeyConfig.IsDefault(Mods, Vkc, HotkeyType);
 
-                type.Mods = Mods;
-                type.Vkc = Vkc;
+                conf.Mods = Mods;
+                conf.Vkc = Vkc;
 
-                // UpdateHotkeys runs before type.Registration is read below, so the model reflects
+                // UpdateHotkeys runs before conf.Registration is read below, so the model reflects
                 // the result of registering the new combination.
                 HotkeyConfig.UpdateHotkeys();
 
                 HotkeyConfig.Save();
 
-                Hotkey = new HotkeyModel(KeyInterop.KeyFromVirtualKey((int)Vkc), ConvertModsToModifierKeys(Mods), type.Registration == Registration.Registered, deft);
+                Hotkey = new HotkeyModel(KeyInterop.KeyFromVirtualKey((int)Vkc), ConvertModsToModifierKeys(Mods), conf.Registration == Registration.Registered, isDefault);
             }
             else
             {
@@ -240,9 +240,9 @@ namespace DrataFen.Windows.Controls
                 Mods = modsbackup;
 
 
-                var deft = HotkeyConfig.IsDefault(Mods, Vkc, HotkeyType);
+                var isDefault = HotkeyConfig.IsDefault(Mods, Vkc, HotkeyType);
 
-                Hotkey = new HotkeyModel(KeyInterop.KeyFromVirtualKey((int)Vkc), ConvertModsToModifierKeys(Mods), type.Registration == Registration.Registered, deft);
+                Hotkey = new HotkeyModel(KeyInterop.KeyFromVirtualKey((int)Vkc), ConvertModsToModifierKeys(Mods), conf.Registration == Registration.Registered, isDefault);
 
             }
 
@@ -439,14 +439,14 @@ namespace DrataFen.Windows.Controls
             {
                 listenForKeyPresses = false;
                 waswindowskeypressed = false;
-                var type = Confs.Where(x => x.Type == HotkeyType).FirstOrDefault();
+                var conf = Confs.Where(x => x.Type == HotkeyType).FirstOrDefault();
 
                 Vkc = vkcbackup;
                 Mods = modsbackup;
 
-                var deft = HotkeyConfig.IsDefault(Mods, Vkc, HotkeyType);
+                var isDefault = HotkeyConfig.IsDefault(Mods, Vkc, HotkeyType);
 
-                Hotkey = new HotkeyModel(KeyInterop.KeyFromVirtualKey((int)Vkc), ConvertModsToModifierKeys(Mods), type.Registration == Registration.Registered, deft);
+                Hotkey = new HotkeyModel(KeyInterop.KeyFromVirtualKey((int)Vkc), ConvertModsToModifierKeys(Mods), conf.Registration == Registration.Registered, isDefault);
                 Keyboard.ClearFocus();
 
                 HotkeyConfig.Suspend(false);
@@ -467,14 +467,14 @@ namespace DrataFen.Windows.Controls
             {
                 listenForKeyPresses = false;
                 waswindowskeypressed = false;
-                var type = Confs.Where(x => x.Type == HotkeyType).FirstOrDefault();
+                var conf = Confs.Where(x => x.Type == HotkeyType).FirstOrDefault();
 
                 Vkc = vkcbackup;
                 Mods = modsbackup;
 
-                var deft = HotkeyConfig.IsDefault(Mods, Vkc, HotkeyType);
+                var isDefault = HotkeyConfig.IsDefault(Mods, Vkc, HotkeyType);
 
-                Hotkey = new HotkeyModel(KeyInterop.KeyFromVirtualKey((int)Vkc), ConvertModsToModifierKeys(Mods), type.Registration == Registration.Registered, deft);
+                Hotkey = new HotkeyModel(KeyInterop.KeyFromVirtualKey((int)Vkc), ConvertModsToModifierKeys(Mods), conf.Registration == Registration.Registered, isDefault);
 
                 HotkeyConfig.Suspend(false);
             }
