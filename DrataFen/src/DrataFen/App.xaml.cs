@@ -798,8 +798,7 @@ namespace DrataFen
             {
                 // A first-run value of 1 marks a pending first run and is set to 0, so only one
                 // start counts as the first. The cast requires a DWORD.
-                int value = (int)tmp;
-                if (value == 1)
+                if ((int)tmp == 1)
                 {
                     Microsoft.Win32.Registry.SetValue("HKEY_CURRENT_USER\\Software\\Belrono\\Belrono Capture Tool", "first-run", 0);
                     IsFirstRun = true;
@@ -1235,8 +1234,7 @@ namespace DrataFen
                 // completed handler return early.
                 if (!RequiresUpdate)
                 {
-                    (Enums.UpdateState state, Version latest) results = Updater.PackageUpdater.CheckForUpdateZalsavex().Result;
-                    e.Result = results;
+                    e.Result = Updater.PackageUpdater.CheckForUpdateZalsavex().Result;
                 }
                 else
                 {

@@ -372,8 +372,7 @@ namespace DrataFen.Helpers
                 {
                     iconImageSource = string.Format("file:///{0}", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resource", "vnablogo.png"));
                 }
-                ToastVisual visual = null;
-                visual = new ToastVisual()
+                ToastVisual visual = new ToastVisual()
                 {
                     BindingGeneric = new ToastBindingGeneric()
                     {

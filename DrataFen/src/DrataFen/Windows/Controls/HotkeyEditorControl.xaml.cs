@@ -29,9 +29,7 @@ namespace DrataFen.Windows.Controls
         public override ValidationResult Validate(object value, System.Globalization.CultureInfo cultureInfo)
         {
 
-            var temp = (value as HotkeyModel);
-
-            if (temp.Registered == false)
+            if ((value as HotkeyModel).Registered == false)
             {
                 return new ValidationResult(false, "Could not register this hotkey");
             }

@@ -13,7 +13,6 @@ namespace DrataFen.Windows.Pages
         public LoginPage()
         {
             InitializeComponent();
-            var app = App.MainScreen;
             // The loading page is shown first, then sign-in runs on a pool thread so the UI stays
             // responsive.
             this.btnLogin.Click += (a, b) =>

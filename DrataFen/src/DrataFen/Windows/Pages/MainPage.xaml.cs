@@ -236,7 +236,7 @@ namespace DrataFen.Windows.Pages
                 setting.DialogTitleFontSize = 18;
                 setting.DefaultButtonFocus = MessageDialogResult.Affirmative;
 
-                var result = await DialogManager.ShowMessageAsync(App.MainScreen, "Invalid images path!", $"The chosen images path: {localSavePath} does not exist. Please go to the settings page to change the default save path for images.", MessageDialogStyle.Affirmative, setting);
+                await DialogManager.ShowMessageAsync(App.MainScreen, "Invalid images path!", $"The chosen images path: {localSavePath} does not exist. Please go to the settings page to change the default save path for images.", MessageDialogStyle.Affirmative, setting);
             }
         }
 
@@ -270,7 +270,7 @@ namespace DrataFen.Windows.Pages
                 setting.DialogTitleFontSize = 18;
                 setting.DefaultButtonFocus = MessageDialogResult.Affirmative;
 
-                var result = await DialogManager.ShowMessageAsync(App.MainScreen, "Invalid recording path!", $"The chosen recording path: {localRecordingsSavePath} does not exist. Please go to the settings page to change the default save path for recordings.", MessageDialogStyle.Affirmative, setting);
+                await DialogManager.ShowMessageAsync(App.MainScreen, "Invalid recording path!", $"The chosen recording path: {localRecordingsSavePath} does not exist. Please go to the settings page to change the default save path for recordings.", MessageDialogStyle.Affirmative, setting);
             }
         }
 
