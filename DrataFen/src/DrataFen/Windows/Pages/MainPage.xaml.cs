@@ -38,7 +38,7 @@ namespace DrataFen.Windows.Pages
     public partial class MainPage : Page, IDisposable
     {
         /// <summary>
-        /// Declared but never read or assigned in this class; kept as shown.
+        /// Declared but never read or assigned in this class.
         /// </summary>
         private TextBlock selectedTB;
 
