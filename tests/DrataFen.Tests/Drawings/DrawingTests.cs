@@ -19,7 +19,7 @@ namespace DrataFen.Tests.Drawings
             using (var g = Graphics.FromImage(bmp))
             {
                 g.Clear(Color.White);
-                (draw ?? (x => shape.DrawThingy(x, 1, 1, false)))(g);
+                (draw ?? (x => shape.Draw(x, 1, 1, false)))(g);
             }
             return bmp;
         }
@@ -49,7 +49,7 @@ namespace DrataFen.Tests.Drawings
             var arrow = AnnotateUtil.Styled(new LineDrawingShape(), Color.Blue, 3, null);
             arrow.Points[0] = new Point(10, 50);
             arrow.Points[1] = new Point(90, 50);
-            using (var bmp = Draw(arrow, g => arrow.DrawThingy(g, 1)))
+            using (var bmp = Draw(arrow, g => arrow.Draw(g, 1)))
             {
                 AssertInked(bmp, new Rectangle(8, 42, 85, 17), Color.Blue);
                 Assert.True(Near(bmp.GetPixel(50, 50), Color.Blue));
@@ -105,7 +105,7 @@ namespace DrataFen.Tests.Drawings
             var text = AnnotateUtil.genTextDrawingShape("Hello", null);
             text.TextOptions.ShowBorder = text.TextOptions.ShowBackground = false;
             text.Move(20, 10);
-            using (var bmp = Draw(text, g => text.DrawThingy(g, 2, 1, false)))
+            using (var bmp = Draw(text, g => text.Draw(g, 2, 1, false)))
             {
                 // At factor 2 the box starts at X 40, and the text 10 units (20 px) further in.
                 Assert.NotEmpty(Pixels(bmp, c => !Near(c, Color.White)));

@@ -3,7 +3,7 @@ using System.Drawing;
 namespace DrataFen.Drawings
 {
     /// <summary>
-    /// Base of shapes that draw with a border, a fill and an optional shadow. DrawThingy draws the
+    /// Base of shapes that draw with a border, a fill and an optional shadow. Draw paints the
     /// shape at scalingFactor times its image coordinates.
     /// </summary>
     public abstract class BaseDrawingShape : BaseShape
@@ -24,8 +24,8 @@ namespace DrataFen.Drawings
 
         public abstract void OnDraw(Graphics g);
 
-        public abstract void DrawThingy(Graphics g, float scalingFactor);
+        public abstract void Draw(Graphics g, float scalingFactor);
 
-        public abstract void DrawThingy(Graphics g, float scalingFactor, float alternativeScalingFactor = 1, bool fromEditorWindow = false);
+        public abstract void Draw(Graphics g, float scalingFactor, float alternativeScalingFactor = 1, bool fromEditorWindow = false);
     }
 }

@@ -17,10 +17,10 @@ namespace DrataFen.Drawings
 
         public override void OnDraw(Graphics g)
         {
-            DrawThingy(g, 1);
+            Draw(g, 1);
         }
 
-        public override void DrawThingy(Graphics g, float scalingFactor)
+        public override void Draw(Graphics g, float scalingFactor)
         {
             g.SmoothingMode = SmoothingMode.HighQuality;
             foreach (var stroke in positions)
@@ -37,9 +37,9 @@ namespace DrataFen.Drawings
             g.SmoothingMode = SmoothingMode.None;
         }
 
-        public override void DrawThingy(Graphics g, float scalingFactor, float alternativeScalingFactor = 1, bool fromEditorWindow = false)
+        public override void Draw(Graphics g, float scalingFactor, float alternativeScalingFactor = 1, bool fromEditorWindow = false)
         {
-            DrawThingy(g, scalingFactor);
+            Draw(g, scalingFactor);
         }
     }
 }

@@ -60,12 +60,12 @@ namespace DrataFen.Drawings
             }
         }
 
-        public override void DrawThingy(Graphics g, float scalingFactor)
+        public override void Draw(Graphics g, float scalingFactor)
         {
             DrawLine(g, scalingFactor);
         }
 
-        public override void DrawThingy(Graphics g, float scalingFactor, float alternativeScalingFactor = 1, bool fromEditorWindow = false)
+        public override void Draw(Graphics g, float scalingFactor, float alternativeScalingFactor = 1, bool fromEditorWindow = false)
         {
             DrawLine(g, scalingFactor);
         }

@@ -15,12 +15,12 @@ namespace DrataFen.Drawings
             DrawRectangle(g);
         }
 
-        public override void DrawThingy(Graphics g, float scalingFactor)
+        public override void Draw(Graphics g, float scalingFactor)
         {
             DrawRectangle(g, scalingFactor);
         }
 
-        public override void DrawThingy(Graphics g, float scalingFactor, float alternativeScalingFactor = 1, bool fromEditorWindow = false)
+        public override void Draw(Graphics g, float scalingFactor, float alternativeScalingFactor = 1, bool fromEditorWindow = false)
         {
             DrawRectangle(g, scalingFactor);
         }

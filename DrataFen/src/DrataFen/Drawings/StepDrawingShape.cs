@@ -16,10 +16,10 @@ namespace DrataFen.Drawings
 
         public override void OnDraw(Graphics g)
         {
-            DrawThingy(g, 1);
+            Draw(g, 1);
         }
 
-        public override void DrawThingy(Graphics g, float scalingFactor)
+        public override void Draw(Graphics g, float scalingFactor)
         {
             RectangleF rect = new RectangleF(Rectangle.X * scalingFactor, Rectangle.Y * scalingFactor, Rectangle.Width * scalingFactor, Rectangle.Height * scalingFactor);
 
@@ -41,9 +41,9 @@ namespace DrataFen.Drawings
             g.SmoothingMode = SmoothingMode.None;
         }
 
-        public override void DrawThingy(Graphics g, float scalingFactor, float alternativeScalingFactor = 1, bool fromEditorWindow = false)
+        public override void Draw(Graphics g, float scalingFactor, float alternativeScalingFactor = 1, bool fromEditorWindow = false)
         {
-            DrawThingy(g, scalingFactor);
+            Draw(g, scalingFactor);
         }
     }
 }

@@ -42,7 +42,7 @@ namespace DrataFen.Drawings
         /// fromEditorWindow only ever switches FromEditorWindow on; a false argument leaves earlier
         /// values in place. The frame width is the configured default line width, truncated to int.
         /// </summary>
-        public override void DrawThingy(Graphics g, float scalingFactor, float alternativeScalingFactor = 1f, bool fromEditorWindow = false)
+        public override void Draw(Graphics g, float scalingFactor, float alternativeScalingFactor = 1f, bool fromEditorWindow = false)
         {
             if (fromEditorWindow)
             {

@@ -10,7 +10,7 @@ using DrataFen.Windows.Controls;
 namespace DrataFen.Drawings
 {
     /// <summary>
-    /// Text box with an attached arrow. DrawThingy2 paints the box, then the text, then the arrow,
+    /// Text box with an attached arrow. DrawWithArrow paints the box, then the text, then the arrow,
     /// so the arrow line lies over the box border where they meet.
     /// </summary>
     public class TextDrawingWithArrowShape : TextDrawingShape
@@ -26,7 +26,7 @@ namespace DrataFen.Drawings
             DrawText(g);
         }
 
-        public override void DrawThingy(Graphics g, float scalingFactor)
+        public override void Draw(Graphics g, float scalingFactor)
         {
 
 
@@ -37,7 +37,7 @@ namespace DrataFen.Drawings
         /// Draws nothing, not even the text, when ArrowLine is null. fromEditorWindow only ever
         /// switches FromEditorWindow on; a later false leaves earlier values in place.
         /// </summary>
-        public void DrawThingy2(Graphics g, float scalingFactor, ArrowPointDirection arrowPointDirection
+        public void DrawWithArrow(Graphics g, float scalingFactor, ArrowPointDirection arrowPointDirection
             , float alternativeScalingFactor = 1f, bool fromEditorWindow = false)
         {
 
@@ -249,7 +249,7 @@ namespace DrataFen.Drawings
                     pen = new Pen(borderColor, borderSize);
                 }
 
-                // DrawThingy2 passes 0, so this branch is skipped there.
+                // DrawWithArrow passes 0, so this branch is skipped there.
                 if (cornerRadius > 0)
                 {
                     // Adjust smoothing mode to make shape corners less 'rough'

@@ -213,7 +213,7 @@ namespace DrataFen.Windows.Controls
         }
         public void Draw(System.Drawing.Graphics g)
         {
-            ((BaseDrawingShape)Shape).DrawThingy(g, (float)scalingFactor);
+            ((BaseDrawingShape)Shape).Draw(g, (float)scalingFactor);
         }
 
         public void Update()

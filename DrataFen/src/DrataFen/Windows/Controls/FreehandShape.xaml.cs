@@ -232,7 +232,7 @@ namespace DrataFen.Windows.Controls
 
 		public void Draw(Graphics g)
 		{
-			(Shape as BaseDrawingShape).DrawThingy(g, (float)scalingFactor);
+			(Shape as BaseDrawingShape).Draw(g, (float)scalingFactor);
 		}
 		public void Update(bool applyImage = false)
 		{

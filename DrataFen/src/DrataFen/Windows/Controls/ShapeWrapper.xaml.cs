@@ -263,11 +263,11 @@ namespace DrataFen.Windows.Controls
         {
             if (Shape is TextDrawingWithArrowShape withArrow)
             {
-                withArrow.DrawThingy2(g, (float)scalingFactor, arrowDirection, (float)alternativeScalingFactor, fromEditorWindow);
+                withArrow.DrawWithArrow(g, (float)scalingFactor, arrowDirection, (float)alternativeScalingFactor, fromEditorWindow);
             }
             else
             {
-                ((BaseDrawingShape)Shape).DrawThingy(g, (float)scalingFactor, (float)alternativeScalingFactor, fromEditorWindow);
+                ((BaseDrawingShape)Shape).Draw(g, (float)scalingFactor, (float)alternativeScalingFactor, fromEditorWindow);
             }
         }
 
