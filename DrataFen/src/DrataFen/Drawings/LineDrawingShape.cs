@@ -44,17 +44,17 @@ namespace DrataFen.Drawings
         {
             get
             {
-                int horResult = Points[0].X - Points[1].X;
-                int horResult2 = Points[1].X - Points[0].X;
-                int vertResult = Points[0].Y - Points[1].Y;
-                int vertResult2 = Points[1].Y - Points[0].Y;
+                int leftOffset = Points[0].X - Points[1].X;
+                int rightOffset = Points[1].X - Points[0].X;
+                int topOffset = Points[0].Y - Points[1].Y;
+                int bottomOffset = Points[1].Y - Points[0].Y;
 
                 return new List<Tuple<ArrowPointDirection, int>>()
                 {
-                    Tuple.Create(ArrowPointDirection.Left, horResult),
-                    Tuple.Create(ArrowPointDirection.Right, horResult2),
-                    Tuple.Create(ArrowPointDirection.Top, vertResult),
-                    Tuple.Create(ArrowPointDirection.Bottom, vertResult2)
+                    Tuple.Create(ArrowPointDirection.Left, leftOffset),
+                    Tuple.Create(ArrowPointDirection.Right, rightOffset),
+                    Tuple.Create(ArrowPointDirection.Top, topOffset),
+                    Tuple.Create(ArrowPointDirection.Bottom, bottomOffset)
                 }
                 .OrderByDescending(t => t.Item2).First().Item1;
             }
@@ -106,13 +106,13 @@ namespace DrataFen.Drawings
                 {
                     // Each end is scaled and then truncated toward zero. For example, X=15 at a
                     // factor of 1.5 becomes 22.
-                    Point point2 = points[1];
-                    Point point1 = points[0];
-                    point2.X = (int)(point2.X * scalingFactor);
-                    point2.Y = (int)(point2.Y * scalingFactor);
-                    point1.X = (int)(point1.X * scalingFactor);
-                    point1.Y = (int)(point1.Y * scalingFactor);
-                    g.DrawLine(borderPen, point1, point2);
+                    Point end = points[1];
+                    Point start = points[0];
+                    end.X = (int)(end.X * scalingFactor);
+                    end.Y = (int)(end.Y * scalingFactor);
+                    start.X = (int)(start.X * scalingFactor);
+                    start.Y = (int)(start.Y * scalingFactor);
+                    g.DrawLine(borderPen, start, end);
                 }
 
                 // These are reset to fixed defaults, not to whatever the Graphics had before.
