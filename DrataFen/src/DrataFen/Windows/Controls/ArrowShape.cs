@@ -58,7 +58,7 @@ namespace DrataFen.Windows.Controls
         public Drawings.BaseShape Shape;
         public System.Drawing.Image Full;
         public System.Drawing.Bitmap Shown;
-        public System.Drawing.Rectangle uberride;
+        public System.Drawing.Rectangle imageOffset;
 
         private System.Windows.Media.ScaleTransform ParentScale;
         public bool hideTools = false;
@@ -329,8 +329,8 @@ namespace DrataFen.Windows.Controls
             using (var g = System.Drawing.Graphics.FromImage(img))
             {
                 // The drawing is placed in image pixels where Redraw shows it, 5 units inside the
-                // control position, plus the uberride offset.
-                g.TranslateTransform((float)((Point.X + 5) * scalingFactor + uberride.X), (float)((Point.Y + 5) * scalingFactor + uberride.Y));
+                // control position, plus imageOffset.
+                g.TranslateTransform((float)((Point.X + 5) * scalingFactor + imageOffset.X), (float)((Point.Y + 5) * scalingFactor + imageOffset.Y));
                 Draw(g);
             }
         }
@@ -679,13 +679,13 @@ namespace DrataFen.Windows.Controls
 
         public Rectangle GetShapeRect()
         {
-            // Only the position is scaled. The size is the unscaled shape size plus the uberride
+            // Only the position is scaled. The size is the unscaled shape size plus the imageOffset
             // size.
             return new Rectangle(
                 (int)(Point.X * scalingFactor),
                 (int)(Point.Y * scalingFactor),
-                Shape.Rectangle.Width + uberride.Width,
-                Shape.Rectangle.Height + uberride.Height);
+                Shape.Rectangle.Width + imageOffset.Width,
+                Shape.Rectangle.Height + imageOffset.Height);
 
         }
         public void ShowHideResizeTools(bool show)

@@ -69,7 +69,7 @@ namespace DrataFen.Windows.Controls
 		public bool differentScalingFactors { get; set; }
 		public System.Drawing.Bitmap Shown;
 		public bool TwoPoint { get; private set; }
-		public System.Drawing.Rectangle uberride = default;
+		public System.Drawing.Rectangle imageOffset = default;
 		private System.Windows.Media.ScaleTransform ParentScale;
 
 		public double scalingFactor
@@ -317,9 +317,9 @@ namespace DrataFen.Windows.Controls
 			isDrag = false;
 			using (Graphics imgGfx = Graphics.FromImage(img))
 			{
-				// Point is in unscaled units, so it is scaled before uberride is added.
+				// Point is in unscaled units, so it is scaled before imageOffset is added.
 				imgGfx.TranslateTransform(
-					(float)(Point.X * scalingFactor + this.uberride.X), (float)(Point.Y * scalingFactor + this.uberride.Y));
+					(float)(Point.X * scalingFactor + this.imageOffset.X), (float)(Point.Y * scalingFactor + this.imageOffset.Y));
 				Draw(imgGfx);
 			}
 		}

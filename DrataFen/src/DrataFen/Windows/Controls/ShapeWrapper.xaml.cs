@@ -27,7 +27,7 @@ namespace DrataFen.Windows.Controls
         public BaseShape Shape;
         public System.Drawing.Image Full;
         public System.Drawing.Bitmap Shown;
-        public System.Drawing.Rectangle uberride;
+        public System.Drawing.Rectangle imageOffset;
         public bool hideTools = false;
 
         public bool Resizable { get; private set; }
@@ -285,7 +285,7 @@ namespace DrataFen.Windows.Controls
             }
             using (var g = System.Drawing.Graphics.FromImage(img))
             {
-                g.TranslateTransform((float)((Point.X + Pad) * scalingFactor + uberride.X), (float)((Point.Y + Pad) * scalingFactor + uberride.Y));
+                g.TranslateTransform((float)((Point.X + Pad) * scalingFactor + imageOffset.X), (float)((Point.Y + Pad) * scalingFactor + imageOffset.Y));
                 Draw(g);
             }
         }
@@ -296,7 +296,7 @@ namespace DrataFen.Windows.Controls
         private System.Drawing.Rectangle ImageRect()
         {
             System.Drawing.Rectangle r = Shape.Rectangle;
-            return new System.Drawing.Rectangle((int)((Point.X + Pad + r.X) * scalingFactor) + uberride.X, (int)((Point.Y + Pad + r.Y) * scalingFactor) + uberride.Y,
+            return new System.Drawing.Rectangle((int)((Point.X + Pad + r.X) * scalingFactor) + imageOffset.X, (int)((Point.Y + Pad + r.Y) * scalingFactor) + imageOffset.Y,
                 (int)(r.Width * scalingFactor), (int)(r.Height * scalingFactor));
         }
 
