@@ -121,7 +121,7 @@ namespace DrataFen.Drawings
         {
             // textRect only decides whether to draw; DrawStringInside gets the unpadded rect. At
             // scalingFactor 1 the width must exceed 19 and the height 10.
-            RectangleF textRect = new RectangleF(rect.X + 9f * scalingFactor, (float)rect.Y, rect.Width * scalingFactor - 9f * scalingFactor, rect.Height * scalingFactor);
+            RectangleF textRect = new RectangleF(rect.X + 9f * scalingFactor, rect.Y, rect.Width * scalingFactor - 9f * scalingFactor, rect.Height * scalingFactor);
             if (!string.IsNullOrEmpty(text) && textRect.Width > 10 && textRect.Height > 10)
             {
                 DrawStringInside(g, rect, options, textColor, text, scalingFactor);

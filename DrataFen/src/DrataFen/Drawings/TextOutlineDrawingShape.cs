@@ -29,7 +29,7 @@ namespace DrataFen.Drawings
                     // into holes.
                     gp.FillMode = FillMode.Winding;
 
-                    using (Font font = new Font(options.Font, (float)options.Size, options.Style))
+                    using (Font font = new Font(options.Font, options.Size, options.Style))
                     {
                         using (StringFormat sf = new StringFormat()
                         {

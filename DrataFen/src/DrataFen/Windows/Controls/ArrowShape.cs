@@ -48,7 +48,6 @@ namespace DrataFen.Windows.Controls
             }
             protected set
             {
-                bool horizontalChanged = point.X != value.X;
                 point = value;
             }
         }
@@ -569,8 +568,7 @@ namespace DrataFen.Windows.Controls
                 // canvas position absorbs the offset. For example, with r.X = -3 the control moves
                 // 3 left and the points shift 3 right, so the drawing stays in place on screen.
                 var r = Shape.Rectangle;
-                r = Shape.Rectangle;
-                p = new System.Drawing.Point(p.X + r.X, p.Y + +r.Y);
+                p = new System.Drawing.Point(p.X + r.X, p.Y + r.Y);
                 Shape.Move(-r.X, -r.Y);
                 
                 Update(p);

@@ -49,9 +49,6 @@ namespace DrataFen.Windows.Controls
 			get => point;
 			protected set
 			{
-				var _ = point.X;
-				var __ = value.X;
-
 				point = value;
 			}
 		}
@@ -279,8 +276,6 @@ namespace DrataFen.Windows.Controls
 
 			isDrag = true;
 			e.Handled = true;
-
-			e.Handled = true;
 			this.CaptureMouse();
 		}
 
@@ -348,7 +343,7 @@ namespace DrataFen.Windows.Controls
 					int dumy = y + j + hitscanr;
 					if (0 <= dumx && dumx < Shown.Width && 0 <= dumy && dumy < Shown.Height)
 					{
-						if (((Bitmap)Shown).GetPixel(dumx, dumy).A > 0)
+						if (Shown.GetPixel(dumx, dumy).A > 0)
 						{
 							e.Handled = false;
 							return true;
@@ -468,7 +463,6 @@ namespace DrataFen.Windows.Controls
 				lockv = true;
 				Rectangle replacement =
 				Shape.Rectangle;
-				replacement = Shape.Rectangle;
 				// The shape's own offset, scaled, is added to the control position, and Shape.Move
 				// is called with the negated amounts. This hands the offset over from the shape to
 				// the control.
