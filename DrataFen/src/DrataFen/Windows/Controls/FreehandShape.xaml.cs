@@ -212,14 +212,14 @@ namespace DrataFen.Windows.Controls
 		public void Redraw()
 		{
 			Shown?.Dispose();
-			int dumWidth;
-			int dumHeight;
+			int width;
+			int height;
 
 			// Adds a 5 px margin on every side, matching the translation below. A 100×50 rectangle
 			// at scale 1.5 gives a 165×90 bitmap with the drawing shifted by 7 px.
-			dumWidth = (Shape.Rectangle.Width + 10);
-			dumHeight = (Shape.Rectangle.Height + 10);
-			Shown = new Bitmap((int)(dumWidth * scalingFactor), (int)(dumHeight * scalingFactor));
+			width = (Shape.Rectangle.Width + 10);
+			height = (Shape.Rectangle.Height + 10);
+			Shown = new Bitmap((int)(width * scalingFactor), (int)(height * scalingFactor));
 			using (var imgGfx = Graphics.FromImage(Shown))
 			{
 				imgGfx.TranslateTransform((int)(5 * scalingFactor), (int)(5 * scalingFactor));
@@ -339,11 +339,11 @@ namespace DrataFen.Windows.Controls
 					// to match the 20 px margin added in the constructor. Shown must already
 					// exist, so Redraw has to run first. Returns on the first pixel with any
 					// alpha.
-					int dumx = x + i + hitscanr;
-					int dumy = y + j + hitscanr;
-					if (0 <= dumx && dumx < Shown.Width && 0 <= dumy && dumy < Shown.Height)
+					int mx = x + i + hitscanr;
+					int my = y + j + hitscanr;
+					if (0 <= mx && mx < Shown.Width && 0 <= my && my < Shown.Height)
 					{
-						if (Shown.GetPixel(dumx, dumy).A > 0)
+						if (Shown.GetPixel(mx, my).A > 0)
 						{
 							e.Handled = false;
 							return true;
@@ -357,7 +357,7 @@ namespace DrataFen.Windows.Controls
 
 		public void MouseMV(object s, MouseEventArgs e)
 		{
-			MouseMV3(s, e);
+			MouseMV(s, e, false);
 		}
 
 		private Rectangle RectToRectangle(Rect rect)
@@ -410,7 +410,7 @@ namespace DrataFen.Windows.Controls
 			return screenPoint;
 		}
 
-		public void MouseMV3(object s, System.Windows.Input.MouseEventArgs e, bool ext = false)
+		public void MouseMV(object s, System.Windows.Input.MouseEventArgs e, bool ext = false)
 		{
 			var canvasRef = s as InkCanvas;
 			// Dragging only follows moves sent by the InkCanvas, or those forwarded with ext set.
@@ -461,15 +461,15 @@ namespace DrataFen.Windows.Controls
 				errY -= (Math.Sign(errY) * (int)Math.Floor(Math.Abs(errY)));
 				newPoint = new Point(Point.X + intX, Point.Y + intY);
 				lockv = true;
-				Rectangle replacement =
+				Rectangle offset =
 				Shape.Rectangle;
 				// The shape's own offset, scaled, is added to the control position, and Shape.Move
 				// is called with the negated amounts. This hands the offset over from the shape to
 				// the control.
-				replacement.X = (int)(replacement.X * scalingFactor);
-				replacement.Y = (int)(replacement.Y * scalingFactor);
-				newPoint = new Point(newPoint.X + replacement.X, newPoint.Y + replacement.Y);
-				Shape.Move(-replacement.X, -replacement.Y);
+				offset.X = (int)(offset.X * scalingFactor);
+				offset.Y = (int)(offset.Y * scalingFactor);
+				newPoint = new Point(newPoint.X + offset.X, newPoint.Y + offset.Y);
+				Shape.Move(-offset.X, -offset.Y);
 				this.Update(newPoint);
 			}
 			else
