@@ -262,7 +262,7 @@ namespace DrataFen.Windows
         /// <summary>
         /// GetCursorPos returns physical screen pixels, with no DPI scaling applied.
         /// </summary>
-        public static Point GetMousePosition2()
+        public static Point GetMousePosition()
         {
             Win32Point w32Mouse = new Win32Point();
             GetCursorPos(ref w32Mouse);
@@ -276,7 +276,7 @@ namespace DrataFen.Windows
             if (State == RegionRecordState.Recording  && this.FindName("MyEllipseGeometry") == null)
             {
 
-                Point mouse = GetMousePosition2();
+                Point mouse = GetMousePosition();
                 // The pixel position, taken from the virtual screen's origin, is divided by
                 // scalingFactor to give canvas units.
                 mouse.X = (mouse.X - SystemInformation.VirtualScreen.Left) / scalingFactor;

@@ -143,7 +143,7 @@ namespace DrataFen.Windows
         /// therefore set through the dispatcher. Each tick adds exactly one second whatever the
         /// real interval was, so the shown time assumes a 1 s interval.
         /// </summary>
-        private void RecordingTimer_Elapsed1(object sender, ElapsedEventArgs e)
+        private void RecordingTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
             RecordingTimer = RecordingTimer + TimeSpan.FromSeconds(1);
 
@@ -426,7 +426,7 @@ namespace DrataFen.Windows
                 // A new timer object needs its elapsed handler attached again, or the duration
                 // display would stop updating.
                 recordingTimer = new System.Timers.Timer();
-                recordingTimer.Elapsed += RecordingTimer_Elapsed1;
+                recordingTimer.Elapsed += RecordingTimer_Elapsed;
                 Topmost = true;
                 Focus();
                 

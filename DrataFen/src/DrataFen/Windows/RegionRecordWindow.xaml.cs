@@ -111,7 +111,7 @@ namespace DrataFen.Windows
             checkShowCursor.IsChecked = AppConfig.show_cursor;
             // A high z-index keeps freehand drawings above the other overlay elements.
             App.FreehandZIndex = 10000;
-            recordingTimer.Elapsed += RecordingTimer_Elapsed1;
+            recordingTimer.Elapsed += RecordingTimer_Elapsed;
             differentScalingFactors = DifferentScalingFactors();
             // When every monitor uses the same scaling, coordinates are used unchanged. Otherwise
             // scalingFactor keeps whatever value it already has.
@@ -297,7 +297,7 @@ namespace DrataFen.Windows
 
 
             App.FreehandZIndex = 10000;
-            recordingTimer.Elapsed += RecordingTimer_Elapsed1;
+            recordingTimer.Elapsed += RecordingTimer_Elapsed;
 
             differentScalingFactors = DifferentScalingFactors();
             if (!differentScalingFactors) { scalingFactor = 1; }
@@ -460,7 +460,7 @@ namespace DrataFen.Windows
             Deactivated += RegionRecordWindow_Deactivated;
             checkShowCursor.IsChecked = AppConfig.show_cursor;
             App.FreehandZIndex = 10000;
-            recordingTimer.Elapsed += RecordingTimer_Elapsed1;
+            recordingTimer.Elapsed += RecordingTimer_Elapsed;
 
             differentScalingFactors = DifferentScalingFactors();
             if (!differentScalingFactors) { scalingFactor = 1; }
