@@ -177,7 +177,7 @@ namespace DrataFen.Windows
         /// <summary>
         /// Scaling of the monitor under the cursor, e.g. 1.5 at 144 DPI.
         /// </summary>
-        private double getScalingFactoryForCurrentActiveScreen()
+        private double getScalingFactorForCurrentActiveScreen()
         {
             Screen.FromPoint(System.Windows.Forms.Control.MousePosition).GetDpi(DpiType.Effective, out uint dpiX, out _);
             return dpiX / 96.0;

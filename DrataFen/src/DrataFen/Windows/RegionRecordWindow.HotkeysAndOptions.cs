@@ -382,7 +382,7 @@ namespace DrataFen.Windows
         /// <summary>
         /// Same guard and ordering as for a new melding, but no view model is handed over.
         /// </summary>
-        private void AddToExitingMeldingPopup_SendClicked(object sender, object e)
+        private void AddToExistingMeldingPopup_SendClicked(object sender, object e)
         {
             if (State == RegionRecordState.Recorded)
             {

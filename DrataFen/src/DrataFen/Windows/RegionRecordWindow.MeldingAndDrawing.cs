@@ -147,7 +147,7 @@ namespace DrataFen.Windows
 
             // The popup's send button routes to the add-to-existing handler. Add-another and close
             // share the handlers used by the create-new popup.
-            ctx.SendClicked += AddToExitingMeldingPopup_SendClicked;
+            ctx.SendClicked += AddToExistingMeldingPopup_SendClicked;
             ctx.AddAnotherClicked += CreateNewMeldingPopup_AddAnotherClicked;
             ctx.CloseButtonClicked += CreateNewMeldingPopup_CloseButtonClicked;
 

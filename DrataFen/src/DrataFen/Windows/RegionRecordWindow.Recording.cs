@@ -458,7 +458,7 @@ namespace DrataFen.Windows
 
 
                 recordDelayStack.Visibility = Visibility.Collapsed;
-                RecordingTimer = new TimeSpan();
+                RecordingDuration = new TimeSpan();
                 if (btnShowHideToolsHotKey.Visibility == Visibility.Visible)
                 {
                     btnStop.Visibility = Visibility.Visible;

@@ -145,16 +145,16 @@ namespace DrataFen.Windows
         /// </summary>
         private void RecordingTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
-            RecordingTimer = RecordingTimer + TimeSpan.FromSeconds(1);
+            RecordingDuration = RecordingDuration + TimeSpan.FromSeconds(1);
 
 			Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
             {
 			// Formats as hh:mm:ss, for example 90 s shows as "00:01:30".
-			recordTimerDuration.Text = String.Format("{0:hh\\:mm\\:ss}", RecordingTimer);
+			recordTimerDuration.Text = String.Format("{0:hh\\:mm\\:ss}", RecordingDuration);
 			}));
 			
         }
-        TimeSpan RecordingTimer { get; set; }
+        TimeSpan RecordingDuration { get; set; }
 
         /// <summary>
         /// These properties wrap the fields Cut_tl_ and Cut_br_. The dimension boxes edit Cut_br_.X

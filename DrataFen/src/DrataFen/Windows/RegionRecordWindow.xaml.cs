@@ -170,7 +170,7 @@ namespace DrataFen.Windows
             resizeTR.Visibility = Visibility.Collapsed;
             Mouse.OverrideCursor = null;
             var bounds = RectangleHelpers.GetActiveScreenBounds0Based();
-            initialScaling = getScalingFactoryForCurrentActiveScreen();
+            initialScaling = getScalingFactorForCurrentActiveScreen();
 
             // Converts the active screen's bounds into overlay coordinates by dividing by
             // scalingFactor. For example, bounds X=1920 and Width=1920 with scalingFactor 2 give
