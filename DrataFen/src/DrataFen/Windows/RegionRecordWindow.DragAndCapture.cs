@@ -99,10 +99,9 @@ namespace DrataFen.Windows
 
                         }
 
-                        var f = new FileInfo(outputPath);
                         // The size is checked against the 100 MB upload limit. Going over it only
                         // sets a flag. The file is still kept and returned.
-                        if (f.Length.ToMb() > 100)
+                        if (new FileInfo(outputPath).Length.ToMb() > 100)
                         {
                             FileSizeExceeded = true;
                         }

@@ -289,9 +289,6 @@ namespace DrataFen.Windows
                 if(mouseButtons == System.Windows.Forms.MouseButtons.Left)
                 { 
                     myPath = new System.Windows.Shapes.Path();
-                    Color highlightColor = Colors.Yellow;
-                    highlightColor.A = 75;
-                    SolidColorBrush myHighlightBrush = new SolidColorBrush(highlightColor);
                     myPath.Stroke = solviviabluebrush;
                     myPath.StrokeThickness = 2;
                 }
@@ -380,8 +377,6 @@ namespace DrataFen.Windows
 
         public async void StartRecording()
         {
-            bool showToolbar = showResizeButtons;
-
             btncancelgoback.Visibility = Visibility.Collapsed;
 
             boxDims.Opacity = 0;

@@ -513,7 +513,6 @@ namespace DrataFen.Windows
         /// </summary>
         private void Sw_Deleted(object sender, EventArgs e)
         {
-            int shapeCount = 0;
             ShapeWrapper toDelete = sender as ShapeWrapper;
             cvsMain.Children.Remove(toDelete);
 
@@ -522,17 +521,12 @@ namespace DrataFen.Windows
 			{
 				if (element is ShapeWrapper)
 				{
-					shapeCount++;
 					if (((element as ShapeWrapper).Shape is StepDrawingShape))
 					{ 
 						UpdateFixStepsButton();
 						return;
 					}
-				}  // add in freehand shapes
-                else if (element is ArrowShape || element is FreehandShape)
-                {
-                    shapeCount++;
-                }
+				}
 			}
 			stepOptions.Visibility = Visibility.Collapsed;
 		}
@@ -875,17 +869,9 @@ namespace DrataFen.Windows
         /// </summary>
         private void ArrowShape_Deleted(object sender, EventArgs e)
         {
-            int shapeCount = 0;
             ArrowShape toDelete = sender as ArrowShape;
             cvsMain.Children.Remove(toDelete);
             updateBtnRevert();
-            foreach (UIElement element in cvsMain.Children)
-            {
-                if (element is ShapeWrapper || element is ArrowShape)
-                {
-                    shapeCount++;
-                }
-            }
         }
     }
 }

@@ -374,8 +374,6 @@ namespace DrataFen.Windows
                 m_GlobalHook.Dispose();
 
                 sr?.StopRecording();
-
-                _ = sr;
             }
             catch (OutOfMemoryException)
             {
