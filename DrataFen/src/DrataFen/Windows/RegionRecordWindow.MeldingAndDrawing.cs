@@ -22,7 +22,6 @@ using Zalsavex.CallApplication.OutlookAddin.Models;
 using System.Windows.Ink;
 using Rect = System.Windows.Rect;
 using DrataFen.Zalsavex.Windows.Popups;
-using DrataFen.Capture;
 
 namespace DrataFen.Windows
 {
@@ -699,12 +698,12 @@ namespace DrataFen.Windows
                     // back: with a factor of 1.5 and a width of 30, 100 - 10 + 3 = 93.
                     if (scalingFactor != 1)
                     {
-                        newTL = new System.Drawing.Point(Convert.ToInt32((int)(pos.X - (wrapper.GetShapeRect().Width / scalingFactor) / 2 + 2 * scalingFactor)),
-                            Convert.ToInt32((int)(pos.Y - (wrapper.GetShapeRect().Height / scalingFactor) / 2 + 2 * scalingFactor)));
+                        newTL = new System.Drawing.Point((int)(pos.X - (wrapper.GetShapeRect().Width / scalingFactor) / 2 + 2 * scalingFactor),
+                            (int)(pos.Y - (wrapper.GetShapeRect().Height / scalingFactor) / 2 + 2 * scalingFactor));
                     }
                     else
                     {
-                        newTL = new System.Drawing.Point(Convert.ToInt32((int)(pos.X - (wrapper.GetShapeRect().Width) / 2)), Convert.ToInt32((int)(pos.Y - (wrapper.GetShapeRect().Height) / 2)));
+                        newTL = new System.Drawing.Point((int)(pos.X - (wrapper.GetShapeRect().Width) / 2), (int)(pos.Y - (wrapper.GetShapeRect().Height) / 2));
                     }
 
                     wrapper.Update(newTL, false);

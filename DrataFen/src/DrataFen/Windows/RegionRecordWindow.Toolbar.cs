@@ -246,7 +246,7 @@ namespace DrataFen.Windows {
             bool allowed = true;
             foreach (var item in cvsMain.Children) {
                 if (item is DrataFen.Windows.Controls.ShapeWrapper sw) {
-                    if (sw.Shape is DrataFen.Drawings.BaseEffectShape bas) {
+                    if (sw.Shape is DrataFen.Drawings.BaseEffectShape) {
                         sw.Full = this.baseImage;
                     }
                     if (!((sw.colorsTabs.Visibility == System.Windows.Visibility.Collapsed) 
@@ -298,12 +298,12 @@ namespace DrataFen.Windows {
             DrataFen.Config.AppConfig.show_drawing_options_for_recording = true;
             foreach (var item in cvsMain.Children) {
                 if (item is DrataFen.Windows.Controls.ShapeWrapper sw) {
-                    (item as DrataFen.Windows.Controls.ShapeWrapper).hideTools = false;
+                    sw.hideTools = false;
                     sw.disposeButton.Visibility = System.Windows.Visibility.Visible;
                     sw.ShowHideResizeTools(true);
                 }
                 else if (item is DrataFen.Windows.Controls.ArrowShape ars) {
-                    (item as DrataFen.Windows.Controls.ArrowShape).hideTools = false;
+                    ars.hideTools = false;
                     ars.ShowHideResizeTools(true);
                     if (ars.ArrowActions == null) {
                         ars.ArrowActions = new DrataFen.Windows.Drawing.ArrowActions(ars.Shape, ars.ToolBarHiddenManually);
@@ -323,12 +323,12 @@ namespace DrataFen.Windows {
             DrataFen.Config.AppConfig.show_drawing_options_for_recording = false;
             foreach (var item in cvsMain.Children) {
                 if (item is DrataFen.Windows.Controls.ShapeWrapper sw) {
-                    (item as DrataFen.Windows.Controls.ShapeWrapper).hideTools = true;
+                    sw.hideTools = true;
                     sw.disposeButton.Visibility = System.Windows.Visibility.Collapsed;
                     sw.ShowHideResizeTools(false);
                 }
                 else if (item is DrataFen.Windows.Controls.ArrowShape ars) {
-                    (item as DrataFen.Windows.Controls.ArrowShape).hideTools = true;
+                    ars.hideTools = true;
                     ars.ArrowActions.Visibility = Visibility.Collapsed;
                     ars.ShowHideResizeTools(false);
                 }
