@@ -244,7 +244,7 @@ namespace DrataFen.Windows
 
             // The audio controls come back only for the first recording type. Index 0 is the only
             // one that gets them.
-            if (recordingType.SelectedIndex == 0)
+            if (recordingType.SelectedIndex == (int)OutputType.MP4)
             {
                 btnWithAudio.Visibility = Visibility.Visible;
                 checkRecordAudio.Visibility = Visibility.Visible;

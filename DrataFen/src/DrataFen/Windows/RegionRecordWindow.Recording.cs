@@ -709,7 +709,7 @@ namespace DrataFen.Windows
 
             // Index 0 of recordingType shows the quality and scaling controls. Any other index
             // hides them but leaves them enabled.
-            if (recordingType.SelectedIndex == 0)
+            if (recordingType.SelectedIndex == (int)OutputType.MP4)
             {
                 recordingQuality.Visibility = Visibility.Visible;
                 checkScaleOutPut.Visibility = Visibility.Visible;

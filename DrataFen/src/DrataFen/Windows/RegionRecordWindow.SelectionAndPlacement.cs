@@ -45,7 +45,7 @@ namespace DrataFen.Windows
             SetRecordingIcon();
 
             // Index 0 selects MP4 video. Every other index is treated as an animated GIF.
-            if(recordingType.SelectedIndex == 0)
+            if(recordingType.SelectedIndex == (int)OutputType.MP4)
             {
                 AppConfig.output_type = OutputType.MP4;
                 btnCopy.Visibility = Visibility.Collapsed;

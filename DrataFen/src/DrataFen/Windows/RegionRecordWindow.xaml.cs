@@ -61,7 +61,7 @@ namespace DrataFen.Windows
             // controls are hidden. Index 1 stands for that output type.
             if (AppConfig.output_type == OutputType.Gif)            
             {
-                recordingType.SelectedIndex = 1;
+                recordingType.SelectedIndex = (int)OutputType.Gif;
                 recordingQuality.Visibility = Visibility.Collapsed;
                 checkScaleOutPut.Visibility = Visibility.Collapsed;
                 outputRes.Visibility = Visibility.Collapsed;
@@ -73,7 +73,7 @@ namespace DrataFen.Windows
             }
             else
             {
-                recordingType.SelectedIndex = 0;               
+                recordingType.SelectedIndex = (int)OutputType.MP4;               
                 recordingQuality.Visibility = Visibility.Visible;
                 checkScaleOutPut.Visibility = Visibility.Visible;
                 // The output resolution fields only appear while scaling is turned on.
@@ -249,7 +249,7 @@ namespace DrataFen.Windows
 
             if (AppConfig.output_type == OutputType.Gif)
             {
-                recordingType.SelectedIndex = 1;
+                recordingType.SelectedIndex = (int)OutputType.Gif;
                 recordingQuality.Visibility = Visibility.Collapsed;
                 checkScaleOutPut.Visibility = Visibility.Collapsed;
                 outputRes.Visibility = Visibility.Collapsed;
@@ -263,7 +263,7 @@ namespace DrataFen.Windows
             }
             else
             {
-                recordingType.SelectedIndex = 0;
+                recordingType.SelectedIndex = (int)OutputType.MP4;
                 recordingQuality.Visibility = Visibility.Visible;
                 checkScaleOutPut.Visibility = Visibility.Visible;
                 outputRes.Visibility = scaleRecording ? Visibility.Visible : Visibility.Collapsed;
@@ -418,7 +418,7 @@ namespace DrataFen.Windows
 
             if (AppConfig.output_type == OutputType.Gif)
             {
-                recordingType.SelectedIndex = 1;
+                recordingType.SelectedIndex = (int)OutputType.Gif;
                 recordingQuality.Visibility = Visibility.Collapsed;
                 checkScaleOutPut.Visibility = Visibility.Collapsed;
                 outputRes.Visibility = Visibility.Collapsed;
@@ -430,7 +430,7 @@ namespace DrataFen.Windows
             }
             else
             {
-                recordingType.SelectedIndex = 0;
+                recordingType.SelectedIndex = (int)OutputType.MP4;
                 recordingQuality.Visibility = Visibility.Visible;
                 checkScaleOutPut.Visibility = Visibility.Visible;
                 outputRes.Visibility = scaleRecording ? Visibility.Visible : Visibility.Collapsed;
@@ -584,7 +584,7 @@ namespace DrataFen.Windows
 
             // Index 1 is animated-image output, which carries no audio, so every audio control is
             // hidden whatever the audio flags say.
-            if (recordingType.SelectedIndex == 1)
+            if (recordingType.SelectedIndex == (int)OutputType.Gif)
             {
                 btnWithAudio.Visibility = Visibility.Collapsed;
                 checkRecordAudio.Visibility = Visibility.Collapsed;
