@@ -467,7 +467,7 @@ namespace DrataFen.Windows {
                 outputRes.Visibility = System.Windows.Visibility.Visible;
                 DrataFen.Config.AppConfig.scale_recordings = true;
             }
-            catch (Exception ex) {
+            catch (Exception) {
                 
             }
         }
@@ -477,7 +477,7 @@ namespace DrataFen.Windows {
                 outputRes.Visibility = System.Windows.Visibility.Collapsed;
                 DrataFen.Config.AppConfig.scale_recordings = false;
             }
-            catch (Exception ex) {
+            catch (Exception) {
                 
             }
         }
