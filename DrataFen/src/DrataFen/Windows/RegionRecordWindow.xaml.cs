@@ -61,7 +61,7 @@ namespace DrataFen.Windows
             // controls are hidden. Index 1 stands for that output type.
             if (AppConfig.output_type == OutputType.Gif)            
             {
-                recordingType.SelectedIndex = 1;
+                recordingType.SelectedIndex = (int)OutputType.Gif;
                 recordingQuality.Visibility = Visibility.Collapsed;
                 checkScaleOutPut.Visibility = Visibility.Collapsed;
                 outputRes.Visibility = Visibility.Collapsed;
@@ -73,7 +73,7 @@ namespace DrataFen.Windows
             }
             else
             {
-                recordingType.SelectedIndex = 0;               
+                recordingType.SelectedIndex = (int)OutputType.MP4;               
                 recordingQuality.Visibility = Visibility.Visible;
                 checkScaleOutPut.Visibility = Visibility.Visible;
                 // The output resolution fields only appear while scaling is turned on.
@@ -111,7 +111,7 @@ namespace DrataFen.Windows
             checkShowCursor.IsChecked = AppConfig.show_cursor;
             // A high z-index keeps freehand drawings above the other overlay elements.
             App.FreehandZIndex = 10000;
-            recordingTimer.Elapsed += RecordingTimer_Elapsed1;
+            recordingTimer.Elapsed += RecordingTimer_Elapsed;
             differentScalingFactors = DifferentScalingFactors();
             // When every monitor uses the same scaling, coordinates are used unchanged. Otherwise
             // scalingFactor keeps whatever value it already has.
@@ -170,7 +170,7 @@ namespace DrataFen.Windows
             resizeTR.Visibility = Visibility.Collapsed;
             Mouse.OverrideCursor = null;
             var bounds = RectangleHelpers.GetActiveScreenBounds0Based();
-            initialScaling = getScalingFactoryForCurrentActiveScreen();
+            initialScaling = getScalingFactorForCurrentActiveScreen();
 
             // Converts the active screen's bounds into overlay coordinates by dividing by
             // scalingFactor. For example, bounds X=1920 and Width=1920 with scalingFactor 2 give
@@ -249,7 +249,7 @@ namespace DrataFen.Windows
 
             if (AppConfig.output_type == OutputType.Gif)
             {
-                recordingType.SelectedIndex = 1;
+                recordingType.SelectedIndex = (int)OutputType.Gif;
                 recordingQuality.Visibility = Visibility.Collapsed;
                 checkScaleOutPut.Visibility = Visibility.Collapsed;
                 outputRes.Visibility = Visibility.Collapsed;
@@ -263,7 +263,7 @@ namespace DrataFen.Windows
             }
             else
             {
-                recordingType.SelectedIndex = 0;
+                recordingType.SelectedIndex = (int)OutputType.MP4;
                 recordingQuality.Visibility = Visibility.Visible;
                 checkScaleOutPut.Visibility = Visibility.Visible;
                 outputRes.Visibility = scaleRecording ? Visibility.Visible : Visibility.Collapsed;
@@ -297,7 +297,7 @@ namespace DrataFen.Windows
 
 
             App.FreehandZIndex = 10000;
-            recordingTimer.Elapsed += RecordingTimer_Elapsed1;
+            recordingTimer.Elapsed += RecordingTimer_Elapsed;
 
             differentScalingFactors = DifferentScalingFactors();
             if (!differentScalingFactors) { scalingFactor = 1; }
@@ -418,7 +418,7 @@ namespace DrataFen.Windows
 
             if (AppConfig.output_type == OutputType.Gif)
             {
-                recordingType.SelectedIndex = 1;
+                recordingType.SelectedIndex = (int)OutputType.Gif;
                 recordingQuality.Visibility = Visibility.Collapsed;
                 checkScaleOutPut.Visibility = Visibility.Collapsed;
                 outputRes.Visibility = Visibility.Collapsed;
@@ -430,7 +430,7 @@ namespace DrataFen.Windows
             }
             else
             {
-                recordingType.SelectedIndex = 0;
+                recordingType.SelectedIndex = (int)OutputType.MP4;
                 recordingQuality.Visibility = Visibility.Visible;
                 checkScaleOutPut.Visibility = Visibility.Visible;
                 outputRes.Visibility = scaleRecording ? Visibility.Visible : Visibility.Collapsed;
@@ -460,7 +460,7 @@ namespace DrataFen.Windows
             Deactivated += RegionRecordWindow_Deactivated;
             checkShowCursor.IsChecked = AppConfig.show_cursor;
             App.FreehandZIndex = 10000;
-            recordingTimer.Elapsed += RecordingTimer_Elapsed1;
+            recordingTimer.Elapsed += RecordingTimer_Elapsed;
 
             differentScalingFactors = DifferentScalingFactors();
             if (!differentScalingFactors) { scalingFactor = 1; }
@@ -584,7 +584,7 @@ namespace DrataFen.Windows
 
             // Index 1 is animated-image output, which carries no audio, so every audio control is
             // hidden whatever the audio flags say.
-            if (recordingType.SelectedIndex == 1)
+            if (recordingType.SelectedIndex == (int)OutputType.Gif)
             {
                 btnWithAudio.Visibility = Visibility.Collapsed;
                 checkRecordAudio.Visibility = Visibility.Collapsed;

@@ -45,7 +45,7 @@ namespace DrataFen.Windows
             SetRecordingIcon();
 
             // Index 0 selects MP4 video. Every other index is treated as an animated GIF.
-            if(recordingType.SelectedIndex == 0)
+            if(recordingType.SelectedIndex == (int)OutputType.MP4)
             {
                 AppConfig.output_type = OutputType.MP4;
                 btnCopy.Visibility = Visibility.Collapsed;
@@ -143,18 +143,18 @@ namespace DrataFen.Windows
         /// therefore set through the dispatcher. Each tick adds exactly one second whatever the
         /// real interval was, so the shown time assumes a 1 s interval.
         /// </summary>
-        private void RecordingTimer_Elapsed1(object sender, ElapsedEventArgs e)
+        private void RecordingTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
-            RecordingTimer = RecordingTimer + TimeSpan.FromSeconds(1);
+            RecordingDuration = RecordingDuration + TimeSpan.FromSeconds(1);
 
 			Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
             {
 			// Formats as hh:mm:ss, for example 90 s shows as "00:01:30".
-			recordTimerDuration.Text = String.Format("{0:hh\\:mm\\:ss}", RecordingTimer);
+			recordTimerDuration.Text = String.Format("{0:hh\\:mm\\:ss}", RecordingDuration);
 			}));
 			
         }
-        TimeSpan RecordingTimer { get; set; }
+        TimeSpan RecordingDuration { get; set; }
 
         /// <summary>
         /// These properties wrap the fields Cut_tl_ and Cut_br_. The dimension boxes edit Cut_br_.X
@@ -426,7 +426,7 @@ namespace DrataFen.Windows
                 // A new timer object needs its elapsed handler attached again, or the duration
                 // display would stop updating.
                 recordingTimer = new System.Timers.Timer();
-                recordingTimer.Elapsed += RecordingTimer_Elapsed1;
+                recordingTimer.Elapsed += RecordingTimer_Elapsed;
                 Topmost = true;
                 Focus();
                 
@@ -513,7 +513,6 @@ namespace DrataFen.Windows
         /// </summary>
         private void Sw_Deleted(object sender, EventArgs e)
         {
-            int shapeCount = 0;
             ShapeWrapper toDelete = sender as ShapeWrapper;
             cvsMain.Children.Remove(toDelete);
 
@@ -522,17 +521,12 @@ namespace DrataFen.Windows
 			{
 				if (element is ShapeWrapper)
 				{
-					shapeCount++;
 					if (((element as ShapeWrapper).Shape is StepDrawingShape))
 					{ 
 						UpdateFixStepsButton();
 						return;
 					}
-				}  // add in freehand shapes
-                else if (element is ArrowShape || element is FreehandShape)
-                {
-                    shapeCount++;
-                }
+				}
 			}
 			stepOptions.Visibility = Visibility.Collapsed;
 		}
@@ -875,17 +869,9 @@ namespace DrataFen.Windows
         /// </summary>
         private void ArrowShape_Deleted(object sender, EventArgs e)
         {
-            int shapeCount = 0;
             ArrowShape toDelete = sender as ArrowShape;
             cvsMain.Children.Remove(toDelete);
             updateBtnRevert();
-            foreach (UIElement element in cvsMain.Children)
-            {
-                if (element is ShapeWrapper || element is ArrowShape)
-                {
-                    shapeCount++;
-                }
-            }
         }
     }
 }

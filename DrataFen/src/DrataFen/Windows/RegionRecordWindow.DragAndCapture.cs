@@ -99,10 +99,9 @@ namespace DrataFen.Windows
 
                         }
 
-                        var f = new FileInfo(outputPath);
                         // The size is checked against the 100 MB upload limit. Going over it only
                         // sets a flag. The file is still kept and returned.
-                        if (f.Length.ToMb() > 100)
+                        if (new FileInfo(outputPath).Length.ToMb() > 100)
                         {
                             FileSizeExceeded = true;
                         }
@@ -245,7 +244,7 @@ namespace DrataFen.Windows
 
             // The audio controls come back only for the first recording type. Index 0 is the only
             // one that gets them.
-            if (recordingType.SelectedIndex == 0)
+            if (recordingType.SelectedIndex == (int)OutputType.MP4)
             {
                 btnWithAudio.Visibility = Visibility.Visible;
                 checkRecordAudio.Visibility = Visibility.Visible;

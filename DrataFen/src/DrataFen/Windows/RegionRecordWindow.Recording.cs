@@ -262,7 +262,7 @@ namespace DrataFen.Windows
         /// <summary>
         /// GetCursorPos returns physical screen pixels, with no DPI scaling applied.
         /// </summary>
-        public static Point GetMousePosition2()
+        public static Point GetMousePosition()
         {
             Win32Point w32Mouse = new Win32Point();
             GetCursorPos(ref w32Mouse);
@@ -276,7 +276,7 @@ namespace DrataFen.Windows
             if (State == RegionRecordState.Recording  && this.FindName("MyEllipseGeometry") == null)
             {
 
-                Point mouse = GetMousePosition2();
+                Point mouse = GetMousePosition();
                 // The pixel position, taken from the virtual screen's origin, is divided by
                 // scalingFactor to give canvas units.
                 mouse.X = (mouse.X - SystemInformation.VirtualScreen.Left) / scalingFactor;
@@ -289,9 +289,6 @@ namespace DrataFen.Windows
                 if(mouseButtons == System.Windows.Forms.MouseButtons.Left)
                 { 
                     myPath = new System.Windows.Shapes.Path();
-                    Color highlightColor = Colors.Yellow;
-                    highlightColor.A = 75;
-                    SolidColorBrush myHighlightBrush = new SolidColorBrush(highlightColor);
                     myPath.Stroke = solviviabluebrush;
                     myPath.StrokeThickness = 2;
                 }
@@ -380,8 +377,6 @@ namespace DrataFen.Windows
 
         public async void StartRecording()
         {
-            bool showToolbar = showResizeButtons;
-
             btncancelgoback.Visibility = Visibility.Collapsed;
 
             boxDims.Opacity = 0;
@@ -458,7 +453,7 @@ namespace DrataFen.Windows
 
 
                 recordDelayStack.Visibility = Visibility.Collapsed;
-                RecordingTimer = new TimeSpan();
+                RecordingDuration = new TimeSpan();
                 if (btnShowHideToolsHotKey.Visibility == Visibility.Visible)
                 {
                     btnStop.Visibility = Visibility.Visible;
@@ -714,7 +709,7 @@ namespace DrataFen.Windows
 
             // Index 0 of recordingType shows the quality and scaling controls. Any other index
             // hides them but leaves them enabled.
-            if (recordingType.SelectedIndex == 0)
+            if (recordingType.SelectedIndex == (int)OutputType.MP4)
             {
                 recordingQuality.Visibility = Visibility.Visible;
                 checkScaleOutPut.Visibility = Visibility.Visible;
